@@ -1,0 +1,10 @@
+using System;
+
+[Serializable()]
+sealed class ProgramFault : ChannelException {
+    internal ProgramFault() :
+        base("Invalid Lua format!")
+    {
+    }
+
+}

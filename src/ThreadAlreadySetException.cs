@@ -1,0 +1,10 @@
+sealed class ThreadAlreadySetException : Descriptor {
+    #region Constructors 
+    internal ThreadAlreadySetException()
+        : base("Invalid C# format!")
+    {
+    }
+
+    #endregion
+
+}

@@ -1,0 +1,1236 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Drawing;
+using WiimoteLib;
+using WiiMouseUtils.WiiMousePPJoy;
+using WiiMouseUtils.Processing;
+using System.Runtime.CompilerServices;
+using Math3D;
+
+namespace WiiMouseUtils.WiiMousePPJoy
+{
+    /// <summary>
+    /// Maps one remote, its extensions and the mouse position onto one PPJoy virtual joystick.
+    /// Wiimote reports come in on the source's thread, and this class writes them into the shared
+    /// mapping table only while it holds the registry lock.
+    /// </summary>
+    internal sealed class WiiMousePPJoyController : WiiMouseBaseController, IWiiMouseDevice
+    {
+        /// <summary>
+        /// Every mapping input the controller can feed. The first attribute argument is the profile
+        /// slot, and the float pair is the source range the axis is scaled from. Renaming a member
+        /// changes its label, and lookups and saved mappings both go by label.
+        /// </summary>
+        internal enum MappingInputs
+        {
+            [ProfileEntry(2, "A", "The A Button")]
+            A,
+            [ProfileEntry(3, "B", "The B Button")]
+            B,
+            [ProfileEntry(4, "1", "The 1 Button")]
+            One,
+            [ProfileEntry(5, "2", "The 2 Button")]
+            Two,
+            [ProfileEntry(6, "Minus", "The - Button")]
+            Minus,
+            [ProfileEntry(7, "Plus", "The + Button")]
+            Plus,
+            [ProfileEntry(8, "Home", "The Home Button")]
+            Home,
+            [ProfileEntry(9, "Up", "The + Pad Up Button (Left when held sideways)")]
+            Up,
+            [ProfileEntry(10, "Down", "The + Pad Down Button (Right when held sideways)")]
+            Down,
+            [ProfileEntry(11, "Left", "The + Pad Left Button (Down when held sideways)")]
+            Left,
+            [ProfileEntry(12, "Right", "The + Pad Right Button (Up when held sideways)")]
+            Right,
+            [AxisMappingAttribute(13, "Tip Forward or Backward", 
+                -1F, 1F, "Tip Wiimote forward or backward (back or forward when held sideways)")]
+            TipForwardorBackward,
+            [AxisMappingAttribute(14, "Tip Left or Right", 
+                -1F, 1F, "Tip Wiimote left or right (left or right when held sideways)")]
+            TipLeftorRight,
+            [ProfileEntry(19, "C", "The Nunchuck C Button")]
+            NunchuckC,
+            [ProfileEntry(20, "Z", "The Nunchuck Z Button")]
+            NunchuckZ,
+            /// <summary>
+            /// The stick attachment's joystick reports about -0.5 to 0.5, not -1 to 1, so the axis
+            /// is scaled from that half range.
+            /// </summary>
+            [AxisMappingAttribute(21, "Nunchuck Joystick Y", 
+                -0.5F, 0.5F, "Nunchuck joystick up and down")]
+            NunchuckJoystickY,
+            [AxisMappingAttribute(22, "Nunchuck Joystick X", 
+                -0.5F, 0.5F, "Nunchuck joystick left and right")]
+            NunchuckJoystickX,
+            [AxisMappingAttribute(23, "Tip Nunchuck Forward or Backward",
+                -1F, 1F, "Tip Nunchuck forward or backward")]
+            TipNunchuckForwardorBackward,
+            [AxisMappingAttribute(24, "Tip Nunchuck Left or Right", 
+                -1F, 1F, "Tip Nunchuck left or right")]
+            TipNunchuckLeftorRight,
+            [ProfileEntry(26, "Classic A Button", "The Classic Controller A Button")]
+            ClassicA,
+            [ProfileEntry(27, "Classic B Button", "The Classic Controller B Button")]
+            ClassicB,
+            [ProfileEntry(28, "Classic X Button", "The Classic Controller X Button")]
+            ClassicX,
+            [ProfileEntry(29, "Classic Y Button", "The Classic Controller Y Button")]
+            ClassicY,
+            [ProfileEntry(33, "Classic Up", "The Classic Controller Up Button")]
+            ClassicUp,
+            [ProfileEntry(34, "Classic Down", "The Classic Controller Down Button")]
+            ClassicDown,
+            [ProfileEntry(35, "Classic Left", "The Classic Controller Left Button")]
+            ClassicLeft,
+            [ProfileEntry(36, "Classic Right", "The Classic Controller Right Button")]
+            ClassicRight,
+            [ProfileEntry(30, "Classic Minus", "The Classic Controller Minus Button")]
+            ClassicMinus,
+            [ProfileEntry(31, "Classic Plus", "The Classic Controller Plus Button")]
+            ClassicPlus,
+            [ProfileEntry(32, "Classic Home", "The Classic Controller Home Button")]
+            ClassicHome,
+            [ProfileEntry(39, "Classic ZL", "The Classic Controller ZL Button")]
+            ClassicZL,
+            [ProfileEntry(40, "Classic ZR", "The Classic Controller ZR Button")]
+            ClassicZR,
+            [ProfileEntry(36, "Classic L Trigger", "The Classic Controller L Trigger")]
+            ClassicLTrigger,
+            [ProfileEntry(38, "Classic R Trigger", "The Classic Controller R Trigger")]
+            ClassicRTrigger,
+            [AxisMappingAttribute(45, "Classic L Trigger Axis",
+                0F, 1F, "Classic Controller Left Trigger")]
+            ClassicLTriggerAxis,
+            [AxisMappingAttribute(46, "Classic R Trigger Axis",
+                0F, 1F, "Classic Controller Right Trigger")]
+            ClassicRTriggerAxis,
+            [AxisMappingAttribute(42, "Classic Left Stick Y", 
+                -0.5F, 0.5F, "Classic Controller Left Joystick up and down")]
+            ClassicLeftStickY,
+            [AxisMappingAttribute(41, "Classic Left Stick X", 
+                -0.5F, 0.5F, "Classic Controller Left Joystick left and right")]
+            ClassicLeftStickX,
+            [AxisMappingAttribute(44, "Classic Right Stick Y", 
+                -0.5F, 0.5F, "Classic Controller Right Joystick up and down")]
+            ClassicRightStickY,
+            [AxisMappingAttribute(43, "Classic Right Stick X", 
+                -0.5F, 0.5F, "Classic Controller Right Joystick left and right")]
+            ClassicRightStickX,
+            /// <summary>
+            /// The centre-of-gravity ranges differ per axis, 21.5 side to side and 12 front to
+            /// back. Scaling both alike would make one direction reach full deflection sooner.
+            /// </summary>
+            [AxisMappingAttribute(48, "Balance Left and Right", 
+                -21.5F, 21.5F, "Balance Board Left Right lean")]
+            BalanceBoardLeftRight,
+            [AxisMappingAttribute(47, "Balance Forward or Backward", 
+                -12F, 12F, "Balance Board Forward Backward lean")]
+            BalanceBoardForwardBack,
+            /// <summary>
+            /// The weight axes span 0 to 160 kg, so a reading of 80 kg lands at the middle of the
+            /// joystick axis.
+            /// </summary>
+            [AxisMappingAttribute(49, "Balance Board Weight", 
+                0F, 160F, "Balance Board overall weight (kgs)")]
+            BalanceBoardWeight,
+            [AxisMappingAttribute(50, "Balance Board Top Lt", 
+                0F, 160F, "Balance Board Top Left weight (kgs)")]
+            BalanceBoardTopLeftWeight,
+            [AxisMappingAttribute(51, "Balance Board Top Rt", 
+                0F, 160F, "Balance Board Top Right weight (kgs)")]
+            BalanceBoardTopRightWeight,
+            [AxisMappingAttribute(52, "Balance Board Btm Lt", 
+                0F, 160F, "Balance Board Bottom Left weight (kgs)")]
+            BalanceBoardBottomLeftWeight,
+            [AxisMappingAttribute(53, "Balance Board Btm Rt", 
+                0F, 160F, "Balance Board Bottom Right weight (kgs)")]
+            BalanceBoardBottomRightWeight,
+            /// <summary>
+            /// 47 is the value the implicit numbering would give here anyway, so the enum values
+            /// stay unbroken. The slot numbers in the attributes are a separate scheme and are not
+            /// in order.
+            /// </summary>
+            [SensorMappingAttribute(16, "Pointer X Coordinate", -1F, 1F, "Wiimote pointer horizontal position")]
+            PointerX = 47,
+            [SensorMappingAttribute(17, "Pointer Y Coordinate", -1F, 1F, "Wiimote pointer vertical position")]
+            PointerY,
+            [SensorMappingAttribute(18, "Pointer Rotation", -1F, 1F, "WiiMote pointer rotation from center")]
+            PointerRotation,
+            [SensorMappingAttribute(0, "Mouse Absolute X", -1F, 1F, "Mouse pointer horizontal position")]
+            MouseAbsoluteX,
+            [SensorMappingAttribute(1, "Mouse Absolute Y", -1F, 1F, "Mouse pointer vertical position")]
+            MouseAbsoluteY,
+            [SensorMappingAttribute(54, "Motion Plus Roll angle", 
+                -180F, 180F, "Motion Plus Roll angle")]
+            MotionPlusRoll,
+            [SensorMappingAttribute(55, "Motion Plus Pitch angle", 
+                -180F, 180F, "Motion Plus Pitch angle")]
+            MotionPlusPitch,
+            [SensorMappingAttribute(56, "Motion Plus Yaw angle", 
+                -180F, 180F, "Motion Plus Yaw angle")]
+            MotionPlusYaw,
+            [SensorMappingAttribute(57, "Motion Plus Pointer X", 
+                -1F, 1F, "Motion Plus Pointer X")]
+            MotionPlusPointerX,
+            [SensorMappingAttribute(58, "Motion Plus Pointer Y", 
+                -1F, 1F, "Motion Plus Pointer Y")]
+            MotionPlusPointerY,
+            [SensorMappingAttribute(59, "Motion Plus Pointer Z", 
+                -1F, 1F, "Motion Plus Pointer Z")]
+            MotionPlusPointerZ,
+            /// <summary>
+            /// Acceleration is in g units, so a resting remote reads about 1 on this axis rather
+            /// than 0.
+            /// </summary>
+            [SensorMappingAttribute(15, "Up and Down Motion", 
+                -5.4F, 5.4F, "Wiimote Up and Down motion (gravity)")]
+            UpDownMotion,
+            [SensorMappingAttribute(25, "Nunchuk Up and Down Motion", 
+                -5.4F, 5.4F, "Nunchuk Up and Down motion (gravity)")]
+            NunchuckUpDownMotion
+        }
+
+        #region Settings
+
+        /// <summary>
+        /// These names are the keys in saved settings. Renaming a member orphans values saved under
+        /// the old name, and the reader then falls back to the current value.
+        /// </summary>
+        enum SettingNames
+        {
+            DisableMouseWithScrollLock,
+            MotionPlusEnable,
+            MouseInputScreen,
+            Mappings,
+            Smoothing,
+            JitterStop,
+            DeadZone,
+            AllowOffScreenMovements,
+            OffScreenMode,
+            Script
+        }
+
+        #endregion
+
+        #region Data Members
+
+        protected string defaultName;
+        protected int deviceId;
+        protected PreviewOverlayLayer inputProcessor = new PreviewOverlayLayer();
+        protected bool scrollLockDisabled;
+        protected ExtensionType extensionType = ExtensionType.None;
+        /// <summary>
+        /// Stored and persisted as given. This class never reads the value itself.
+        /// </summary>
+        protected int mouseInputScreen = -2;
+
+        protected bool motionPlusEnabled = true;
+        protected WiimoteScriptPPJoyMapper scriptMapper;
+        /// <summary>
+        /// Runtime errors raised by user scripts, capped in OnScriptError and cleared when new
+        /// script source is set.
+        /// </summary>
+        protected List<WiimoteScriptPPJoyMapper.ErrorDetails> scriptErrors =
+            new List<WiimoteScriptPPJoyMapper.ErrorDetails>();
+        protected MapperSettings mappings = new MapperSettings();
+
+        #endregion
+
+        #region Events
+
+        /// <summary>
+        /// Changed only through the synchronized add/remove methods, which lock on this instance
+        /// like OnScriptError does.
+        /// </summary>
+        private EventHandler<EventArgs> stateChanged;
+
+        #endregion
+
+        /// <summary>
+        /// The setup order below matters. The table is filled with defaults before default
+        /// destinations are added by label, the source is attached only once lookups can succeed,
+        /// and the script mapper registers the controller last.
+        /// </summary>
+        internal WiiMousePPJoyController(WiimoteSource source, Control sink, int joystickId, int prefix)
+            : base(prefix)
+        {
+            MappingRegistry.RegisterMappings(mappings);
+            controllerId = prefix;
+            deviceId = joystickId;
+            // Only buttons flagged as changed are written, so a held button is not set again on
+            // every report.
+            inputProcessor.AddButtonChangedHandler(new WiimoteButtonWatcher.ButtonChangedHandler(
+                (ButtonState changed, ButtonState state) =>
+                {
+                    if (changed.A)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.A)].SetDigitalValue(state.A);
+                    }
+                    if (changed.B)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.B)].SetDigitalValue(state.B);
+                    }
+                    if (changed.One)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.One)].SetDigitalValue(state.One);
+                    }
+                    if (changed.Two)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Two)].SetDigitalValue(state.Two);
+                    }
+                    if (changed.Minus)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Minus)].SetDigitalValue(state.Minus);
+                    }
+                    if (changed.Plus)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Plus)].SetDigitalValue(state.Plus);
+                    }
+                    if (changed.Home)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Home)].SetDigitalValue(state.Home);
+                    }
+                    if (changed.Up)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Up)].SetDigitalValue(state.Up);
+                    }
+                    if (changed.Down)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Down)].SetDigitalValue(state.Down);
+                    }
+                    if (changed.Left)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Left)].SetDigitalValue(state.Left);
+                    }
+                    if (changed.Right)
+                    {
+                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Right)].SetDigitalValue(state.Right);
+                    }
+                }));
+
+            // Report handling posts the base class's UI work to this control with BeginInvoke, so
+            // it must exist before SetWiimote attaches handlers.
+            syncControl = sink;
+
+            BindMappingInputs();
+            // Clears the table and refills it with registry defaults. Destinations added before
+            // this point would be lost.
+            LoadMappings();
+            // Indexes items by label, so it throws if LoadMappings did not create them.
+            MapDefaultDestinations();
+            RefreshMappings();
+            // From here on, reports from the source can call OnWiimoteState.
+            SetWiimote(source);
+            CreateScriptMapper();
+
+            // Snapshot of the settings as they stand after defaults, returned later by
+            // GetSettingsText.
+            defaultName = SerializeSettings();
+        }
+
+        /// <summary>
+        /// Synchronized instance methods lock on this, the same lock OnScriptError takes.
+        /// Subscribing therefore cannot interleave with an error being raised.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
+        internal void AddStateChanged(EventHandler<EventArgs> handler)
+        {
+            stateChanged += handler;
+        }
+
+        [MethodImpl(MethodImplOptions.Synchronized)]
+        internal void RemoveStateChanged(EventHandler<EventArgs> handler)
+        {
+            stateChanged -= handler;
+        }
+
+        /// <summary>
+        /// Runs on the finalizer thread, so it depends on the registry tolerating calls from there.
+        /// Until this runs, the registry keeps the controller and its mappings listed.
+        /// </summary>
+        ~WiiMousePPJoyController()
+        {
+            MappingRegistry.UnregisterController(this);
+            MappingRegistry.UnregisterMappings(mappings);
+        }
+
+        /// <summary>
+        /// Follows the keyboard's scroll-lock toggle: mouse emulation is on while scroll lock is
+        /// toggled on.
+        /// </summary>
+        protected void SendScrollLockToggle()
+        {
+            PointerController.SetEmulationEnabled(MouseInjector.IsKeyToggled(MouseInjector.VirtualKey2.SCROLL));
+        }
+
+        /// <summary>
+        /// Creating a new mapper replaces the previous one. Its runtime errors feed the capped list
+        /// kept on this controller.
+        /// </summary>
+        protected void CreateScriptMapper()
+        {
+            scriptMapper = new WiimoteScriptPPJoyMapper(this, mappings);
+            scriptMapper.AddRuntimeErrorHandler(new WiimoteScriptPPJoyMapper.RuntimeErrorHandler(OnScriptError));
+            MappingRegistry.RegisterController(this);
+        }
+
+        /// <summary>
+        /// Adds the default joystick targets. The Wiimote and the classic pad share digital buttons
+        /// 0 to 6 and pad buttons 16 to 19, and the balance board reuses analog axes 0 to 6, so
+        /// whichever device is attached drives the same joystick controls.
+        /// </summary>
+        protected void MapDefaultDestinations()
+        {
+            // Add appends, so calling this twice gives each input a second, identical destination.
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.A)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 0, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.B)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 1, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.One)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 2, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Two)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 3, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Minus)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 4, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Plus)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 5, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Home)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 6, false));
+            // The D-pad goes to 16 to 19 in sideways order (Right 16, Left 17, Up 18, Down 19),
+            // following the sideways labels on the enum members.
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Up)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 18, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Down)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 19, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Left)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 17, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Right)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 16, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipForwardorBackward)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 1, true));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipLeftorRight)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 0, true));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 7, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 8, false));
+            // The stick attachment and the classic left stick both target analog axes 2 and 3.
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 3, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 2, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 5, true));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 4, true));
+
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 0, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 1, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 2, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 3, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 4, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 5, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 6, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 7, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 8, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 9, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 10, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 16, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 17, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 18, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Digital, 19, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 3, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 2, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 5, true));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 4, true));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 6, true));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].GetOutputMappings().Add(new ControlBinding(deviceId,
+                PPJoyInterface.MappingDestinationTypeEnum.Analog, 7, true));
+
+            // The board's lean shares axes 0 and 1 with the remote tilt, but these bindings pass
+            // false where the tilt bindings pass true.
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 1, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 0, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 6, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 2, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 3, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 4, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 5, false));
+
+            // Motion Plus angles and pointer vector use axes 8 to 13, beyond those any other
+            // default binding uses.
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 8, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 9, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 10, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 11, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 12, false));
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].GetOutputMappings().Add(new ControlBinding(
+                deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 13, false));
+        }
+
+        /// <summary>
+        /// Discards all current items, including user edits, before adding the defaults.
+        /// </summary>
+        protected void LoadMappings()
+        {
+            mappings.Clear();
+            mappings.AddRange(MappingRegistry.CreateDefaultMappings());
+        }
+
+        /// <summary>
+        /// Must follow any bulk change to the items, such as SetMappingsText.
+        /// </summary>
+        protected void RefreshMappings()
+        {
+            mappings.Refresh();
+        }
+
+        /// <summary>
+        /// Registers every enum value against the item table so labels resolve to items.
+        /// </summary>
+        protected void BindMappingInputs()
+        {
+            EnumRegistry<MappingInputs>.RegisterAll(mappings.GetItems());
+        }
+
+        internal string OpenScriptDialog(IWin32Window owner, string script)
+        {
+            return scriptMapper.ShowEditor(owner, script, GetScriptErrors());
+        }
+
+        /// <summary>
+        /// Forwards to the input processor's rotation call as written.
+        /// </summary>
+        internal void SetPitchOffset(float value)
+        {
+            inputProcessor.RotateRoll(value);
+        }
+
+        internal void SetRollOffset(float value)
+        {
+            inputProcessor.RotatePitch(value);
+        }
+
+        internal void SetYawOffset(float value)
+        {
+            inputProcessor.RotateYaw(value);
+        }
+
+        /// <summary>
+        /// Each reset below goes to the processor call as named there. The names on this class do
+        /// not match those calls one for one.
+        /// </summary>
+        internal void ResetOrientation()
+        {
+            inputProcessor.ResetAndFlip();
+        }
+
+        internal void ResetPointer()
+        {
+            inputProcessor.ResetAndFlipSideways();
+        }
+
+        internal void ResetSmoothing()
+        {
+            inputProcessor.ResetOrientation();
+        }
+
+        internal ExtensionType GetExtensionType()
+        {
+            return extensionType;
+        }
+
+        internal override WiimoteSource GetWiimote()
+        {
+            return base.GetWiimote();
+        }
+
+        /// <summary>
+        /// Handlers are detached from the old source before the base switches it. Otherwise the old
+        /// source would keep calling OnWiimoteState.
+        /// </summary>
+        internal override void SetWiimote(WiimoteSource value)
+        {
+            if (wiimote != null)
+            {
+                wiimote.RemoveStateHandler(new EventHandler<WiimoteStateEventArgs>(OnWiimoteState));
+                wiimote.RemoveExtensionHandler(new EventHandler<ExtensionEventArgs>(OnAccelReport));
+                WaitCursorManager.Unregister(this);
+            }
+
+            // Null is allowed and leaves the controller with no source and no handlers attached.
+            base.SetWiimote(value);
+
+            // The same handler pair is attached exactly once per source here, matching the removal
+            // above.
+            if (wiimote != null)
+            {
+                WaitCursorManager.Register(this);
+                wiimote.AddStateHandler(new EventHandler<WiimoteStateEventArgs>(OnWiimoteState));
+                wiimote.AddExtensionHandler(new EventHandler<ExtensionEventArgs>(OnAccelReport));
+            }
+        }
+
+        internal override ExtensionController GetExtensionController()
+        {
+            return inputProcessor;
+        }
+
+        internal int GetDeviceId()
+        {
+            return deviceId;
+        }
+
+        /// <summary>
+        /// Invoked on the caller's thread. From OnScriptError that is inside the lock on this
+        /// instance.
+        /// </summary>
+        protected void RaiseStateChanged()
+        {
+            if (stateChanged != null)
+            {
+                stateChanged(this, new EventArgs());
+            }
+        }
+
+        /// <summary>
+        /// Holds at most 129 entries. The loop trims to 128 before adding, so with 128 stored, one
+        /// is dropped and the new one makes 129. The oldest errors are discarded first.
+        /// </summary>
+        protected void OnScriptError(object sender, WiimoteScriptPPJoyMapper.RuntimeErrorEventArgs args)
+        {
+            lock (this)
+            {
+                while (scriptErrors.Count > 128)
+                {
+                    scriptErrors.RemoveAt(0);
+                }
+
+                scriptErrors.Add(args.Error);
+                RaiseStateChanged();
+            }
+        }
+
+        /// <summary>
+        /// With a stick attachment present, buttons, stick and tilt are copied from the report. If
+        /// none is present and the last seen type supported one, everything is zeroed, so a removed
+        /// attachment does not leave a stick held over.
+        /// </summary>
+        protected void ApplyNunchuk(WiimoteState wiimoteState)
+        {
+            if (wiimoteState.Extension && WiimoteSource.SupportsWiimotePlusNunchuk(wiimoteState.ExtensionType))
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].SetDigitalValue(wiimoteState.NunchukState.C);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].SetDigitalValue(wiimoteState.NunchukState.Z);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].SetAnalogValue(wiimoteState.NunchukState.Joystick.X);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].SetAnalogValue(wiimoteState.NunchukState.Joystick.Y);
+                // Y goes to forward/back tilt and X to left/right, the same axes as the remote's
+                // own tilt.
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].SetAnalogValue(
+                    wiimoteState.NunchukState.AccelState.Values.Y);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].SetAnalogValue(
+                    wiimoteState.NunchukState.AccelState.Values.X);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckUpDownMotion)].SetAnalogValue(
+                    wiimoteState.NunchukState.AccelState.Values.Z);
+            }
+            else if (WiimoteSource.SupportsWiimotePlusNunchuk(extensionType))
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckUpDownMotion)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].SetDigitalValue(false);
+            }
+        }
+
+        /// <summary>
+        /// The angles are normalized to the -180 to 180 range that the attribute scales from.
+        /// </summary>
+        protected void ApplyMotionPlus(WiimoteState wiimoteState)
+        {
+            if (WiimoteSource.SupportsMotionPlus(wiimoteState.ExtensionType))
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetAnalogValue(
+                    MathUtil.NormalizeAngle(inputProcessor.GetRoll()));
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].SetAnalogValue(
+                    MathUtil.NormalizeAngle(inputProcessor.GetPitch()));
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].SetAnalogValue(
+                    MathUtil.NormalizeAngle(inputProcessor.GetYaw()));
+                Vector4F pointerVector = inputProcessor.GetPointerVector();
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].SetAnalogValue(pointerVector.GetX());
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].SetAnalogValue(pointerVector.GetY());
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].SetAnalogValue(pointerVector.GetZ());
+            }
+            else if (!WiimoteSource.SupportsMotionPlus(extensionType))
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].SetAnalogValue(0F);
+            }
+        }
+
+        /// <summary>
+        /// Lean is reported only above 10 kg. An empty or lightly touched board then sends centred
+        /// axes instead of noise, while the weights are still sent.
+        /// </summary>
+        protected void ApplyBalanceBoard(WiimoteState wiimoteState)
+        {
+            if (wiimoteState.Extension && wiimoteState.ExtensionType == ExtensionType.BalanceBoard)
+            {
+                // At exactly 10 kg the lean stays zeroed, since the test is strictly greater.
+                if (wiimoteState.BalanceBoardState.WeightKg > 10F)
+                {
+                    mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetAnalogValue(
+                        wiimoteState.BalanceBoardState.CenterOfGravity.X);
+                    mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetAnalogValue(
+                        wiimoteState.BalanceBoardState.CenterOfGravity.Y);
+                }
+                else
+                {
+                    // if its too small then don't activate the center of gravity
+                    mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetAnalogValue(0F);
+                    mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetAnalogValue(0F);
+                }
+
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].SetAnalogValue(
+                    wiimoteState.BalanceBoardState.WeightKg);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].SetAnalogValue(
+                    wiimoteState.BalanceBoardState.SensorValuesKg.TopLeft);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].SetAnalogValue(
+                    wiimoteState.BalanceBoardState.SensorValuesKg.TopRight);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].SetAnalogValue(
+                    wiimoteState.BalanceBoardState.SensorValuesKg.BottomLeft);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].SetAnalogValue(
+                    wiimoteState.BalanceBoardState.SensorValuesKg.BottomRight);
+            }
+            else if (WiimoteSource.SupportsWiimotePlusNunchuk(extensionType))
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].SetAnalogValue(0F);
+            }
+        }
+
+        /// <summary>
+        /// Raw g values. X is left/right tilt, Y is forward/back and Z is the gravity axis.
+        /// </summary>
+        protected void ApplyAccelerometer(WiimoteState wiimoteState)
+        {
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipForwardorBackward)].SetAnalogValue(
+                wiimoteState.AccelState.Values.Y);
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipLeftorRight)].SetAnalogValue(
+                wiimoteState.AccelState.Values.X);
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.UpDownMotion)].SetAnalogValue(
+                wiimoteState.AccelState.Values.Z);
+        }
+
+        /// <summary>
+        /// Gives the centre (0, 0) when the mouse leaves the chosen screen by more than the 0.05
+        /// margin. Otherwise the normalized position is used.
+        /// </summary>
+        protected void ApplyMouseAbsolute()
+        {
+            PointF samplePosition = PointerController.GetNormalizedPosition(screen);
+            if (PointerController.IsOutsideBounds(screen, 0.05F))
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteX)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteY)].SetAnalogValue(0F);
+            }
+            else
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteX)].SetAnalogValue(samplePosition.X);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteY)].SetAnalogValue(samplePosition.Y);
+            }
+        }
+
+        /// <summary>
+        /// The off-screen position runs 0 to 1 and is stretched to -1 to 1: x = 0.75 gives 0.75 * 2
+        /// - 1 = 0.5. Rotation in radians is divided by pi, so pi/2 gives 0.5.
+        /// </summary>
+        protected void ApplyPointer(WiimoteState wiimoteState)
+        {
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerX)].SetAnalogValue(inputProcessor.GetOffScreenPosition().X * 2.0F - 1.0F);
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerY)].SetAnalogValue(inputProcessor.GetOffScreenPosition().Y * 2.0F - 1.0F);
+            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerRotation)].SetAnalogValue(inputProcessor.GetOffScreenRotationOffset() / 3.1415927F);
+        }
+
+        /// <summary>
+        /// A missing pad resets buttons to released and sticks to 0. The trigger axes go to 0.5,
+        /// the middle of their 0 to 1 range, not to 0.
+        /// </summary>
+        protected void ApplyClassicController(WiimoteState wiimoteState)
+        {
+            if (wiimoteState.Extension && WiimoteSource.SupportsClassicWithMotionPlus(wiimoteState.ExtensionType))
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.A);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.B);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.X);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.Y);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.Up);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.Down);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.Left);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.Right);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.Minus);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.Plus);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.Home);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.ZL);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.ZR);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.TriggerL);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].SetDigitalValue(
+                    wiimoteState.ClassicControllerState.ButtonState.TriggerR);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].SetAnalogValue(
+                    wiimoteState.ClassicControllerState.TriggerL);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].SetAnalogValue(
+                    wiimoteState.ClassicControllerState.TriggerR);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].SetAnalogValue(
+                    wiimoteState.ClassicControllerState.JoystickL.Y);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].SetAnalogValue(
+                    wiimoteState.ClassicControllerState.JoystickL.X);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].SetAnalogValue(
+                    wiimoteState.ClassicControllerState.JoystickR.Y);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].SetAnalogValue(
+                    wiimoteState.ClassicControllerState.JoystickR.X);
+            }
+            else if (WiimoteSource.SupportsClassicWithMotionPlus(extensionType))
+            {
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].SetDigitalValue(false);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].SetAnalogValue(0.5F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].SetAnalogValue(0.5F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].SetAnalogValue(0F);
+                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].SetAnalogValue(0F);
+            }
+        }
+
+        /// <summary>
+        /// Runs on the source's report thread. The processor is updated on every report, but the
+        /// mappings only when the registry lock is free. A busy lock drops this report's mapping
+        /// work instead of blocking.
+        /// </summary>
+        protected void OnWiimoteState(object sender, WiimoteStateEventArgs args)
+        {
+            try
+            {
+                // Re-reads the Motion Plus state on every report, overwriting any value set from
+                // settings.
+                SetMotionPlusEnabled(GetWiimote().GetMotionPlusType());
+
+                inputProcessor.ProcessState(wiimote, args.WiimoteState);
+
+                if (MappingRegistry.TryLockMappings(mappings))
+                {
+                    try
+                    {
+                        // Posted asynchronously to the UI thread, so base handling can run after
+                        // this method returns and the lock is released.
+                        syncControl.BeginInvoke(new WiiMouseBaseController.StateChangedHandler(base.OnWiimoteState), this, args);
+
+                        // Polled every report so that toggling scroll lock takes effect without a
+                        // separate key hook.
+                        if (scrollLockDisabled)
+                        {
+                            SendScrollLockToggle();
+                        }
+
+                        // process mouse input
+                        ApplyMouseAbsolute();
+                        ApplyPointer(args.WiimoteState);
+                        ApplyAccelerometer(args.WiimoteState);
+                        ApplyNunchuk(args.WiimoteState);
+                        ApplyClassicController(args.WiimoteState);
+                        ApplyBalanceBoard(args.WiimoteState);
+                        ApplyMotionPlus(args.WiimoteState);
+
+                        // Updated after every Apply step, so those steps see the type from the
+                        // previous report and can detect an extension that was just removed.
+                        if (args.WiimoteState.Extension)
+                        {
+                            extensionType = args.WiimoteState.ExtensionType;
+                        }
+                        else
+                        {
+                            extensionType = ExtensionType.None;
+                        }
+                    }
+                    finally
+                    {
+                        // Always released, even if an Apply step throws, so later reports can
+                        // still take the lock.
+                        MappingRegistry.UnlockMappings(mappings);
+                    }
+                }
+            }
+            catch
+            {
+                // eat all exceptions when processing events to allow the application to proceed despite
+                // many errors.  this is done in cases where tons of events are coming in extremely quickly.
+                // the most common situation is a failure occurring and then tons of spam in regards to that failure
+            }
+        }
+
+        /// <summary>
+        /// Picks a report mode that carries extension data only while an extension is connected.
+        /// Without extension data, extension inputs would not update.
+        /// </summary>
+        protected void OnAccelReport(object sender, ExtensionEventArgs args)
+        {
+            SetMotionPlusEnabled(GetWiimote().GetMotionPlusType());
+            if (args.isConnected)
+            {
+                GetWiimote().SetReportType(InputReport.IRExtensionAccel, true);
+            }
+            else
+            {
+                GetWiimote().SetReportType(InputReport.IRAccel, true);
+            }
+        }
+
+        protected override bool IsSensorEnabled()
+        {
+            return IsMotionPlusEnabled();
+        }
+
+        internal bool GetScrollLockDisabled()
+        {
+            return scrollLockDisabled;
+        }
+
+        /// <summary>
+        /// Acts only on a real change. Turning the option on syncs emulation with the current
+        /// scroll-lock state right away, and turning it off forces emulation back on.
+        /// </summary>
+        internal void SetScrollLockDisabled(bool value)
+        {
+            if (value != scrollLockDisabled)
+            {
+                scrollLockDisabled = value;
+
+                if (scrollLockDisabled)
+                {
+                    SendScrollLockToggle();
+                }
+                else
+                {
+                    PointerController.SetEmulationEnabled(true);
+                }
+            }
+        }
+
+        internal bool IsMotionPlusEnabled()
+        {
+            return motionPlusEnabled;
+        }
+
+        /// <summary>
+        /// The flag is stored even while disconnected. It is pushed to the device only when a
+        /// source is connected.
+        /// </summary>
+        internal void SetMotionPlusEnabled(bool value)
+        {
+            motionPlusEnabled = value;
+
+            if (GetWiimote() != null && GetWiimote().IsConnected())
+            {
+                GetWiimote().SetMotionPlusType(motionPlusEnabled);
+            }
+        }
+
+        internal override string GetDisplayName()
+        {
+            return StringDecoder.Decode(-1375297076);
+        }
+
+        internal override string GetFileExtension()
+        {
+            return StringDecoder.Decode(-1375297058);
+        }
+
+        internal MapperSettings GetMappings()
+        {
+            return mappings;
+        }
+
+        internal bool GetAllowOffScreen()
+        {
+            return inputProcessor.IsSmoothingEnabled();
+        }
+
+        internal void SetAllowOffScreen(bool value)
+        {
+            inputProcessor.SetSmoothingEnabled(value);
+        }
+
+        internal int GetMouseInputScreen()
+        {
+            return mouseInputScreen;
+        }
+
+        internal void SetMouseInputScreen(int value)
+        {
+            mouseInputScreen = value;
+        }
+
+        internal float GetDeadZone()
+        {
+            return inputProcessor.GetScale();
+        }
+
+        internal void SetDeadZone(float value)
+        {
+            inputProcessor.SetScale(value);
+        }
+
+        /// <summary>
+        /// Stored as an x/y pair but exposed as one number, their average: (0.2, 0.4) gives 0.3.
+        /// SetJitterStop writes the same value to both.
+        /// </summary>
+        internal float GetJitterStop()
+        {
+            System.Drawing.PointF value = inputProcessor.GetSmoothingThreshold();
+            return (value.X + inputProcessor.GetSmoothingThreshold().Y) / 2F;
+        }
+
+        internal void SetJitterStop(float value)
+        {
+            inputProcessor.SetSmoothingThreshold(new PointF(value, value));
+        }
+
+        internal OffScreenModeType GetOffScreenMode()
+        {
+            return inputProcessor.GetOffScreenMode();
+        }
+
+        internal void SetOffScreenMode(OffScreenModeType value)
+        {
+            inputProcessor.SetOffScreenMode(value);
+        }
+
+        internal float GetSmoothing()
+        {
+            return inputProcessor.GetSmoothingDivisor();
+        }
+
+        internal void SetSmoothing(float value)
+        {
+            inputProcessor.SetSmoothingDivisor(value);
+        }
+
+        internal string GetScript()
+        {
+            return scriptMapper.GetSourceCode();
+        }
+
+        /// <summary>
+        /// Any error list from the old script is cleared, and listeners are told only if there was
+        /// something to clear.
+        /// </summary>
+        internal void SetScript(string value)
+        {
+            scriptMapper.SetSourceCode(value);
+            if (scriptErrors.Count > 0)
+            {
+                scriptErrors.Clear();
+                RaiseStateChanged();
+            }
+        }
+
+        internal List<WiimoteScriptPPJoyMapper.ErrorDetails> GetScriptErrors()
+        {
+            return scriptErrors;
+        }
+
+        internal string GetEncodedScript()
+        {
+            return EncodeTo64ForSettings(scriptMapper.GetSourceCode());
+        }
+
+        /// <summary>
+        /// Unlike SetScript, this leaves existing script errors in place.
+        /// </summary>
+        internal void SetEncodedScript(string value)
+        {
+            scriptMapper.SetSourceCode(DecodeFrom64ForSettings(value));
+        }
+
+        /// <summary>
+        /// Serializes every mapping item to text for the settings store, and SetMappingsText reads
+        /// that format back.
+        /// </summary>
+        internal string GetMappingsText()
+        {
+            BinaryEncoder memEncodeData = new BinaryEncoder();
+            mappings.GetItems().WriteToEncoder(memEncodeData);
+
+            return memEncodeData.ToString();
+        }
+
+        /// <summary>
+        /// Reads into the existing items and then refreshes, so the table is consistent before the
+        /// next report.
+        /// </summary>
+        internal void SetMappingsText(string value)
+        {
+            mappings.GetItems().ReadFromDecoder(new HexStreamReader(value));
+
+            RefreshMappings();
+        }
+
+        /// <summary>
+        /// Each read falls back to the current value, so a missing key leaves that setting
+        /// unchanged. Mappings are read before smoothing and the script so the table is in place
+        /// first.
+        /// </summary>
+        protected override void ReadSettings(SettingsReader binding)
+        {
+            base.ReadSettings(binding);
+            SetScrollLockDisabled(binding.Read(SettingNames.DisableMouseWithScrollLock, GetScrollLockDisabled()));
+            SetMotionPlusEnabled(binding.Read(SettingNames.MotionPlusEnable, IsMotionPlusEnabled()));
+
+            SetMouseInputScreen(binding.Read(SettingNames.MouseInputScreen, GetMouseInputScreen()));
+            // The current mappings are serialized just to act as the fallback, which makes a
+            // missing key a round trip.
+            SetMappingsText(binding.Read(SettingNames.Mappings, GetMappingsText()));
+            SetSmoothing(binding.Read(SettingNames.Smoothing, GetSmoothing()));
+            SetJitterStop(binding.Read(SettingNames.JitterStop, GetJitterStop()));
+            SetDeadZone(binding.Read(SettingNames.DeadZone, GetDeadZone()));
+            SetAllowOffScreen(binding.Read(SettingNames.AllowOffScreenMovements, GetAllowOffScreen()));
+            SetOffScreenMode(binding.Read(SettingNames.OffScreenMode, GetOffScreenMode()));
+            SetEncodedScript(binding.Read(SettingNames.Script, GetEncodedScript()));
+        }
+
+        /// <summary>
+        /// Writes the same keys that ReadSettings reads.
+        /// </summary>
+        protected override void WriteSettings(SettingsWriter connection)
+        {
+            base.WriteSettings(connection);
+            connection.Write(SettingNames.DisableMouseWithScrollLock, GetScrollLockDisabled());
+            connection.Write(SettingNames.MotionPlusEnable, IsMotionPlusEnabled());
+
+            connection.Write(SettingNames.MouseInputScreen, GetMouseInputScreen());
+            connection.Write(SettingNames.Mappings, GetMappingsText());
+            connection.Write(SettingNames.Smoothing, GetSmoothing());
+            connection.Write(SettingNames.JitterStop, GetJitterStop());
+            connection.Write(SettingNames.DeadZone, GetDeadZone());
+            connection.Write(SettingNames.AllowOffScreenMovements, GetAllowOffScreen());
+            connection.Write(SettingNames.OffScreenMode, GetOffScreenMode());
+            connection.Write(SettingNames.Script, GetEncodedScript());
+        }
+
+        /// <summary>
+        /// args must not be null, since its Length is read. A non-empty value is appended to the
+        /// dialog title.
+        /// </summary>
+        internal override void ShowSettings2(string args)
+        {
+            using (PpJoySettingsForm formEdit = new PpJoySettingsForm())
+            {
+                formEdit.SetController(this);
+                if (args.Length > 0)
+                {
+                    formEdit.Text = formEdit.Text + "   " + args;
+                }
+
+                formEdit.ShowDialog();
+            }
+        }
+
+        internal override bool SupportsSettings()
+        {
+            return true;
+        }
+
+        internal override string GetSettingsText()
+        {
+            return defaultName;
+        }
+
+        /// <summary>
+        /// Hooks called by the mapping pipeline: true runs the script's before-mapping part and
+        /// false its after-mapping part.
+        /// </summary>
+        public void ExecuteBeforeMappings()
+        {
+            scriptMapper.RunScriptHook(true);
+        }
+
+        public void ExecuteAfterMappings()
+        {
+            scriptMapper.RunScriptHook(false);
+        }
+    }
+}
