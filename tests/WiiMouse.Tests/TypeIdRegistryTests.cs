@@ -25,6 +25,11 @@ public class TypeIdRegistryTests
     Assert.Equal(5, ((Pair)msg).A);
     Assert.Equal(-9, ((Pair)msg).B);
 
+    // A payload shorter than the struct leaves the rest zeroed.
+    BitConverter.GetBytes(77).CopyTo(frame, 8);
+    Assert.True(reg.TryDeserialize(frame, 8, out msg, out type, out msgId));
+    Assert.Equal(0, ((Pair)msg).B);
+
     BitConverter.GetBytes(8u).CopyTo(frame, 0);
     Assert.False(reg.TryDeserialize(frame, frame.Length, out msg, out type, out msgId));
   }
