@@ -364,7 +364,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         protected void SendScrollLockToggle()
         {
-            PointerController.SetEmulationEnabled(MouseInjector.IsKeyToggled(MouseInjector.VirtualKey2.SCROLL));
+            PointerController.SetEmulationEnabled(InputSimulator.IsKeyToggled(InputSimulator.VirtualKey2.SCROLL));
         }
 
         /// <summary>
