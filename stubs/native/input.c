@@ -10,6 +10,7 @@
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 #include <X11/Xlib.h>
 #include <X11/XKBlib.h>
 #include <X11/keysym.h>
@@ -22,6 +23,11 @@ intptr_t SendMessage(intptr_t hwnd, int msg, intptr_t wparam, intptr_t lparam);
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static Display *display;
+
+/* An X error on a window that went away is ignored (the default handler would end the process). */
+static int ignore_error(Display *d, XErrorEvent *e) { return 0; }
+#define GUARD_BEGIN XErrorHandler previous = XSetErrorHandler(ignore_error);
+#define GUARD_END XSync(d, False); XSetErrorHandler(previous);
 
 static Display *open_display(void)
 {
@@ -319,23 +325,25 @@ intptr_t WindowFromPoint(struct point p)
   pthread_mutex_lock(&lock);
   Display *d = open_display();
   if (d) {
+    GUARD_BEGIN
     parent = DefaultRootWindow(d);
     while (XTranslateCoordinates(d, DefaultRootWindow(d), parent, p.x, p.y, &x, &y, &child) && child) {
       found = child;
       parent = child;
     }
+    GUARD_END
   }
   pthread_mutex_unlock(&lock);
   return (intptr_t)found;
 }
 
-/* ---- window styles (kept per window) and position ---- */
+/* ---- window styles (a 32-bit LONG kept per window and index) and position ---- */
 #define STYLE_SLOTS 256
-static struct { intptr_t hwnd; int index; intptr_t value; } styles[STYLE_SLOTS];
+static struct { intptr_t hwnd; int index; int value; } styles[STYLE_SLOTS];
 
-intptr_t GetWindowLong(intptr_t hwnd, int index)
+int GetWindowLong(intptr_t hwnd, int index)
 {
-  intptr_t value = 0;
+  int value = 0;
   pthread_mutex_lock(&lock);
   for (int i = 0; i < STYLE_SLOTS; i++)
     if (styles[i].hwnd == hwnd && styles[i].index == index) { value = styles[i].value; break; }
@@ -343,10 +351,9 @@ intptr_t GetWindowLong(intptr_t hwnd, int index)
   return value;
 }
 
-intptr_t SetWindowLong(intptr_t hwnd, int index, intptr_t value)
+int SetWindowLong(intptr_t hwnd, int index, int value)
 {
-  intptr_t old = 0;
-  int free_slot = -1, i;
+  int old = 0, free_slot = -1, i;
   pthread_mutex_lock(&lock);
   for (i = 0; i < STYLE_SLOTS; i++) {
     if (styles[i].hwnd == hwnd && styles[i].index == index) break;
@@ -358,10 +365,10 @@ intptr_t SetWindowLong(intptr_t hwnd, int index, intptr_t value)
   pthread_mutex_unlock(&lock);
   return old;
 }
-intptr_t GetWindowLongA(intptr_t hwnd, int index) __attribute__((alias("GetWindowLong")));
-intptr_t GetWindowLongW(intptr_t hwnd, int index) __attribute__((alias("GetWindowLong")));
-intptr_t SetWindowLongA(intptr_t hwnd, int index, intptr_t value) __attribute__((alias("SetWindowLong")));
-intptr_t SetWindowLongW(intptr_t hwnd, int index, intptr_t value) __attribute__((alias("SetWindowLong")));
+int GetWindowLongA(intptr_t hwnd, int index) __attribute__((alias("GetWindowLong")));
+int GetWindowLongW(intptr_t hwnd, int index) __attribute__((alias("GetWindowLong")));
+int SetWindowLongA(intptr_t hwnd, int index, int value) __attribute__((alias("SetWindowLong")));
+int SetWindowLongW(intptr_t hwnd, int index, int value) __attribute__((alias("SetWindowLong")));
 
 struct window_pos { intptr_t after; int x, y, cx, cy; unsigned flags; };
 
@@ -430,4 +437,87 @@ int UpdateLayeredWindow(intptr_t hwnd, intptr_t screen_dc, struct point *dest, s
                                    slot >= 0 ? dc_selected[slot] : 0, blend ? blend[2] : 255 };
   if (!update.bitmap) return 0;
   return SendMessage(hwnd, STUB_MSG_UPDATELAYERED, 0, (intptr_t)&update) != 0;
+}
+
+/* Outlines moving from one rectangle to the other, drawn inverted on the root window. */
+struct rect { int left, top, right, bottom; };
+
+int DrawAnimatedRects(intptr_t hwnd, int animation, const struct rect *from, const struct rect *to)
+{
+  const int steps = 8;
+  pthread_mutex_lock(&lock);
+  Display *d = open_display();
+  if (d && from && to) {
+    Window root = DefaultRootWindow(d);
+    XGCValues values = { .function = GXinvert, .subwindow_mode = IncludeInferiors };
+    GC gc = XCreateGC(d, root, GCFunction | GCSubwindowMode, &values);
+    for (int i = 0; i <= steps; i++) {
+      int l = from->left + (to->left - from->left) * i / steps, t = from->top + (to->top - from->top) * i / steps;
+      int r = from->right + (to->right - from->right) * i / steps, b = from->bottom + (to->bottom - from->bottom) * i / steps;
+      XDrawRectangle(d, root, gc, l, t, (unsigned)(r > l ? r - l : 1), (unsigned)(b > t ? b - t : 1));
+      XSync(d, False);
+      usleep(15000);
+      XDrawRectangle(d, root, gc, l, t, (unsigned)(r > l ? r - l : 1), (unsigned)(b > t ? b - t : 1));
+    }
+    XFreeGC(d, gc);
+    XSync(d, False);
+  }
+  pthread_mutex_unlock(&lock);
+  return d != NULL;
+}
+
+/* ---- focus and window rectangles ---- */
+struct gui_thread_info { int size, flags; intptr_t active, focus, capture, menu_owner, move_size, caret; struct rect caret_rect; };
+
+/* The X input focus stands for the focused and active window; X keeps no caret for other programs. */
+int GetGUIThreadInfo(unsigned thread, struct gui_thread_info *info)
+{
+  Window focus = 0;
+  int revert;
+  pthread_mutex_lock(&lock);
+  Display *d = open_display();
+  if (d) XGetInputFocus(d, &focus, &revert);
+  pthread_mutex_unlock(&lock);
+  if (!d || !info) return 0;
+  if (focus == PointerRoot) focus = 0;
+  info->flags = 0;
+  info->active = info->focus = (intptr_t)focus;
+  info->capture = info->menu_owner = info->move_size = info->caret = 0;
+  memset(&info->caret_rect, 0, sizeof info->caret_rect);
+  return 1;
+}
+
+int ClientToScreen(intptr_t hwnd, struct point *p)
+{
+  Window child;
+  int ok = 0;
+  pthread_mutex_lock(&lock);
+  Display *d = open_display();
+  if (d && p && hwnd) {
+    GUARD_BEGIN
+    ok = XTranslateCoordinates(d, (Window)hwnd, DefaultRootWindow(d), p->x, p->y, &p->x, &p->y, &child);
+    GUARD_END
+  }
+  pthread_mutex_unlock(&lock);
+  return ok;
+}
+
+int GetWindowRect(intptr_t hwnd, struct rect *r)
+{
+  XWindowAttributes attributes;
+  Window child;
+  int ok = 0;
+  pthread_mutex_lock(&lock);
+  Display *d = open_display();
+  if (d && r && hwnd) {
+    GUARD_BEGIN
+    if (XGetWindowAttributes(d, (Window)hwnd, &attributes)) {
+      ok = XTranslateCoordinates(d, (Window)hwnd, DefaultRootWindow(d), 0, 0, &r->left, &r->top, &child);
+      r->right = r->left + attributes.width;
+      r->bottom = r->top + attributes.height;
+    }
+    GUARD_END
+  }
+  pthread_mutex_unlock(&lock);
+  return ok;
 }

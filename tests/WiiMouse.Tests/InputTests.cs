@@ -4,40 +4,101 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
 
-// Injected input reaches the X display (Xvfb) through the Windows API stand-in.
+// Injected input reaches the X display (Xvfb) through the Windows API stand-in: checked by a plain
+// X client window of the test's own, as another program would see it.
 public class InputTests
 {
-  [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
-  [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
-  [DllImport("libX11.so.6")] static extern bool XQueryPointer(IntPtr display, IntPtr window, out IntPtr root, out IntPtr child, out int rootX, out int rootY, out int winX, out int winY, out uint mask);
-
-  static Point XPointer(out uint mask)
+  internal sealed class XWindow : IDisposable
   {
-    IntPtr display = XOpenDisplay(IntPtr.Zero);
-    XQueryPointer(display, XDefaultRootWindow(display), out _, out _, out int x, out int y, out _, out _, out mask);
-    return new Point(x, y);
+    [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+    [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+    [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+    [DllImport("libX11.so.6")] static extern IntPtr XCreateSimpleWindow(IntPtr display, IntPtr parent, int x, int y, uint width, uint height, uint border, ulong borderColor, ulong background);
+    [DllImport("libX11.so.6")] static extern int XSelectInput(IntPtr display, IntPtr window, long mask);
+    [DllImport("libX11.so.6")] static extern int XMapRaised(IntPtr display, IntPtr window);
+    [DllImport("libX11.so.6")] static extern int XSetInputFocus(IntPtr display, IntPtr window, int revert, IntPtr time);
+    [DllImport("libX11.so.6")] static extern int XSync(IntPtr display, bool discard);
+    [DllImport("libX11.so.6")] static extern bool XCheckTypedWindowEvent(IntPtr display, IntPtr window, int type, byte[] ev);
+    [DllImport("libX11.so.6")] static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+    [DllImport("libX11.so.6")] static extern bool XQueryPointer(IntPtr display, IntPtr window, out IntPtr root, out IntPtr child, out int rootX, out int rootY, out int winX, out int winY, out uint mask);
+
+    readonly IntPtr display;
+    internal readonly IntPtr Window;
+
+    internal XWindow(Rectangle bounds)
+    {
+      display = XOpenDisplay(IntPtr.Zero);
+      Window = XCreateSimpleWindow(display, XDefaultRootWindow(display), bounds.X, bounds.Y, (uint)bounds.Width, (uint)bounds.Height, 0, 0, 0xffffff);
+      XSelectInput(display, Window, 0x1 | 0x2 | 0x4 | 0x8 | 0x20000); // key and button press/release, structure
+      XMapRaised(display, Window);
+      XSync(display, false);
+      XSetInputFocus(display, Window, 1, IntPtr.Zero);
+      XSync(display, false);
+    }
+
+    internal Point Pointer()
+    {
+      XQueryPointer(display, XDefaultRootWindow(display), out _, out _, out int x, out int y, out _, out _, out _);
+      return new Point(x, y);
+    }
+
+    internal int Keycode(int keysym) => XKeysymToKeycode(display, (IntPtr)keysym);
+
+    // The detail (button or keycode) of the next event of this type, or -1.
+    internal int Next(int type)
+    {
+      byte[] ev = new byte[192];
+      XSync(display, false);
+      return XCheckTypedWindowEvent(display, Window, type, ev) ? BitConverter.ToInt32(ev, 84) : -1;
+    }
+
+    public void Dispose() => XCloseDisplay(display);
+  }
+
+  const int KeyPress = 2, ButtonPress = 4, ButtonRelease = 5;
+
+  [Fact]
+  public void InputSimulatorMovesTheXPointerAndClicksAndScrolls()
+  {
+    using (var window = new XWindow(new Rectangle(100, 100, 200, 200)))
+    {
+      InputSimulator.MoveMouseToAbsolute(150, 160);
+      Assert.Equal(new Point(150, 160), window.Pointer());
+      InputSimulator.MoveMouseBy(30, -20);
+      Assert.Equal(new Point(180, 140), window.Pointer());
+      Assert.Equal(window.Pointer(), CursorHelper2.GetCursorPosition());
+
+      InputSimulator.SendKey(InputSimulator.VirtualKey2.LBUTTON, true, false);
+      Assert.True(InputSimulator.IsKeyDown(InputSimulator.VirtualKey2.LBUTTON));
+      InputSimulator.SendKey(InputSimulator.VirtualKey2.LBUTTON, false, false);
+      Assert.False(InputSimulator.IsKeyDown(InputSimulator.VirtualKey2.LBUTTON));
+      Assert.Equal(1, window.Next(ButtonPress));
+      Assert.Equal(1, window.Next(ButtonRelease));
+
+      // Two notches back (towards the user) turn the X wheel down twice: button 5.
+      InputSimulator.SendMouseEvent(0, 0, -240, 0x0800);
+      Assert.Equal(5, window.Next(ButtonPress));
+      Assert.Equal(5, window.Next(ButtonPress));
+      Assert.Equal(-1, window.Next(ButtonPress));
+    }
   }
 
   [Fact]
-  public void InputSimulatorMovesTheXPointerAbsoluteAndRelative()
+  public void ExtendedKeysGoOutAsTheirOwnKeysNotTheirNumpadTwins()
   {
-    Rectangle screen = Screen.PrimaryScreen.Bounds;
-    InputSimulator.MoveMouseToAbsolute(screen.Width / 2, screen.Height / 4);
-    Assert.Equal(new Point(screen.Width / 2, screen.Height / 4), XPointer(out _));
-    InputSimulator.MoveMouseBy(-10, 7);
-    Assert.Equal(new Point(screen.Width / 2 - 10, screen.Height / 4 + 7), XPointer(out _));
-    Assert.Equal(XPointer(out _), CursorHelper2.GetCursorPosition());
+    using (var window = new XWindow(new Rectangle(0, 0, 50, 50)))
+    {
+      InputSimulator.SendKeys(new[] { InputSimulator.VirtualKey2.LEFT, InputSimulator.VirtualKey2.LEFT, InputSimulator.VirtualKey2.NUMPAD4, InputSimulator.VirtualKey2.NUMPAD4 }, new[] { true, false, true, false });
+      Assert.Equal(window.Keycode(0xff51), window.Next(KeyPress)); // XK_Left
+      Assert.Equal(window.Keycode(0xffb4), window.Next(KeyPress)); // XK_KP_4
+    }
   }
 
   [Fact]
-  public void InputSimulatorButtonIsHeldOnTheXDisplayUntilReleased()
+  public void SingleInstanceGuardRefusesASecondAcquire()
   {
-    InputSimulator.SendKey(InputSimulator.VirtualKey2.LBUTTON, true, false);
-    XPointer(out uint mask);
-    Assert.True(InputSimulator.IsKeyDown(InputSimulator.VirtualKey2.LBUTTON));
-    InputSimulator.SendKey(InputSimulator.VirtualKey2.LBUTTON, false, false);
-    XPointer(out uint after);
-    Assert.Equal(0x100u, mask & 0x100u);
-    Assert.Equal(0u, after & 0x100u);
+    string name = "guard-test-" + Guid.NewGuid();
+    Assert.True(SingleInstanceGuard.TryAcquire(name));
+    Assert.False(SingleInstanceGuard.TryAcquire(name));
   }
 }
