@@ -177,9 +177,9 @@ internal sealed class ControllerManager : IDisposable
 	protected void InitializeUpdater(CommandHandler.Callback callback)
 	{
 		updater = new CommandHandler(Application.ProductName);
-		updater.dle(StringDecoder.Decode(-1375294764));
+		updater.SetProperty(StringDecoder.Decode(-1375294764));
 		// The callback is wrapped in a new delegate of the handler's own callback type.
-		updater.dky(new CommandHandler.Callback(callback.Invoke));
+		updater.AddHandler(new CommandHandler.Callback(callback.Invoke));
 	}
 
 	/// <summary>
@@ -251,7 +251,7 @@ internal sealed class ControllerManager : IDisposable
 				commandLine.Append(args[argIdx] + (argIdx == args.Length - 1 ? String.Empty : StringDecoder.Decode(-1375314764)));
 			}
 
-			CommandHandler.dlb(Application.ProductName, StringDecoder.Decode(-1375294764), commandLine.ToString());
+			CommandHandler.Broadcast(Application.ProductName, StringDecoder.Decode(-1375294764), commandLine.ToString());
 		}
 	}
 

@@ -365,7 +365,7 @@ internal sealed class MainForm2 : global::System.Windows.Forms.Form {
         // names a known type, so a command without it clears any earlier one. The first word picks
         // the action.
         this.controllerManager = new ControllerManager(new CommandHandler.Callback((object sender, CommandHandler.CommandArgs args) => {
-            string commandLine = args.Payload().GetText();
+            string commandLine = args.Payload().Message();
             string[] parts = commandLine.Split(new char[] { ' ' });
             if (parts.Length > 1) {
                 this.controllerManager.SetControllerTypeName(parts[1].ToUpper());

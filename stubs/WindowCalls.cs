@@ -2,7 +2,8 @@
 // stand-in (stubs/native/input.c) turns SetWindowPos and UpdateLayeredWindow into the private
 // messages below, which are carried out here on the Mono window: placed, shown or hidden without
 // activation, kept on top; a layered window shows the bitmap as its background, shaped to the
-// bitmap's non-transparent pixels (X has no per-pixel alpha without a compositor).
+// bitmap's non-transparent pixels (X has no per-pixel alpha without a compositor). Messages that
+// other processes send to this one's windows are taken by a background thread started here.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -31,6 +32,34 @@ internal static partial class WindowMessages
     internal int Alpha;
   }
 
+  private delegate void ListenerStarter();
+
+  [DllImport("user32.dll")]
+  private static extern void WinApiSetListenerStarter(ListenerStarter starter);
+
+  [DllImport("user32.dll")]
+  private static extern int WinApiServeNext();
+
+  private static ListenerStarter listenerStarter;
+
+  /// <summary>
+  /// Messages from other processes (stubs/native/windows.c) are taken by a background thread, so
+  /// the program can end while it waits.
+  /// </summary>
+  [System.Runtime.CompilerServices.ModuleInitializer]
+  internal static void RegisterListener()
+  {
+    try
+    {
+      listenerStarter = () => new System.Threading.Thread(() => { while (WinApiServeNext() != 0) { } }) { IsBackground = true }.Start();
+      WinApiSetListenerStarter(listenerStarter);
+    }
+    catch (Exception)
+    {
+      // Without the native stand-in (as on Windows) the real user32 answers.
+    }
+  }
+
   private static readonly Dictionary<IntPtr, Image> layeredImages = new Dictionary<IntPtr, Image>();
 
   private static void Xplat(string name, params object[] args)
@@ -44,6 +73,16 @@ internal static partial class WindowMessages
         return;
       }
     }
+  }
+
+  /// <summary>
+  /// The control that owns the window, or null; under Mono, Control.FromHandle throws for a window
+  /// of a plain NativeWindow (such as the program's hidden command window).
+  /// </summary>
+  private static Control ControlOf(IntPtr hwnd)
+  {
+    NativeWindow window = NativeWindow.FromHandle(hwnd);
+    return window != null && window.GetType().DeclaringType != typeof(Control) ? null : Control.FromHandle(hwnd);
   }
 
   internal static bool TryWindowCalls(Control c, int msg, IntPtr wParam, IntPtr lParam, out IntPtr result)

@@ -39,7 +39,7 @@ internal static partial class WindowMessages
 
   internal static IntPtr Dispatch(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
   {
-    Control control = Control.FromHandle(hwnd);
+    Control control = ControlOf(hwnd);
     IntPtr result;
     if (TryWindowCalls(control, msg, wParam, lParam, out result)) return result;
     return ToWindow(hwnd, msg, wParam, lParam);

@@ -77,7 +77,12 @@ static void visit_registry(prop_visitor visit, void *context)
     long pid = strtol(entry->d_name, &end, 10);
     if (pid <= 0 || *end) continue;
     snprintf(path, sizeof path, "%s/%s", dir, entry->d_name);
-    if (kill((pid_t)pid, 0) != 0 && errno == ESRCH) { unlink(path); continue; }
+    if (kill((pid_t)pid, 0) != 0 && errno == ESRCH) {
+      unlink(path);
+      socket_path(path, sizeof path, pid);
+      unlink(path);
+      continue;
+    }
     FILE *f = fopen(path, "r");
     if (!f) continue;
     while (!stop && fgets(line, sizeof line, f)) {
@@ -101,39 +106,52 @@ struct request { intptr_t hwnd; int msg; intptr_t wparam, lparam, data_id; int s
 static void *kept[KEPT];
 static int kept_next;
 
+/* The program's side starts a thread of its own (a background thread, which the runtime does not
+   wait for at exit) that calls WinApiServeNext over and over; without it, a plain thread serves. */
+typedef void (*listener_starter)(void);
+static listener_starter starter;
+static int server = -1;
+
+void WinApiSetListenerStarter(listener_starter s) { starter = s; }
+
+/* Takes one message sent by another process, hands it to the window and answers; 0 once the
+   socket is gone. */
+int WinApiServeNext(void)
+{
+  int client = accept(server, NULL, NULL);
+  if (client < 0) return errno == EINTR;
+  struct request r;
+  intptr_t result = 0;
+  if (recv(client, &r, sizeof r, MSG_WAITALL) == sizeof r && r.size >= 0 && r.size < (1 << 24)) {
+    intptr_t *block = malloc(3 * sizeof(intptr_t) + (size_t)r.size);
+    unsigned char *data = (unsigned char *)(block + 3);
+    if (block && (r.size == 0 || recv(client, data, (size_t)r.size, MSG_WAITALL) == r.size)) {
+      intptr_t lparam = r.lparam;
+      if (r.msg == WM_COPYDATA) {
+        /* COPYDATASTRUCT: dwData, cbData (a DWORD in a pointer-sized slot), lpData */
+        block[0] = r.data_id;
+        block[1] = r.size;
+        block[2] = (intptr_t)data;
+        lparam = (intptr_t)block;
+      }
+      result = SendMessage(r.hwnd, r.msg, r.wparam, lparam);
+      pthread_mutex_lock(&props_lock);
+      free(kept[kept_next]);
+      kept[kept_next] = block;
+      kept_next = (kept_next + 1) % KEPT;
+      pthread_mutex_unlock(&props_lock);
+    } else {
+      free(block);
+    }
+  }
+  send(client, &result, sizeof result, MSG_NOSIGNAL);
+  close(client);
+  return 1;
+}
+
 static void *serve(void *arg)
 {
-  int server = (int)(intptr_t)arg;
-  for (;;) {
-    int client = accept(server, NULL, NULL);
-    if (client < 0) { if (errno == EINTR) continue; break; }
-    struct request r;
-    intptr_t result = 0;
-    if (recv(client, &r, sizeof r, MSG_WAITALL) == sizeof r && r.size >= 0 && r.size < (1 << 24)) {
-      intptr_t *block = malloc(3 * sizeof(intptr_t) + (size_t)r.size);
-      unsigned char *data = (unsigned char *)(block + 3);
-      if (block && (r.size == 0 || recv(client, data, (size_t)r.size, MSG_WAITALL) == r.size)) {
-        intptr_t lparam = r.lparam;
-        if (r.msg == WM_COPYDATA) {
-          /* COPYDATASTRUCT: dwData, cbData (a DWORD in a pointer-sized slot), lpData */
-          block[0] = r.data_id;
-          block[1] = r.size;
-          block[2] = (intptr_t)data;
-          lparam = (intptr_t)block;
-        }
-        result = SendMessage(r.hwnd, r.msg, r.wparam, lparam);
-        pthread_mutex_lock(&props_lock);
-        free(kept[kept_next]);
-        kept[kept_next] = block;
-        kept_next = (kept_next + 1) % KEPT;
-        pthread_mutex_unlock(&props_lock);
-      } else {
-        free(block);
-      }
-    }
-    send(client, &result, sizeof result, MSG_NOSIGNAL);
-    close(client);
-  }
+  while (WinApiServeNext()) {}
   return NULL;
 }
 
@@ -142,13 +160,13 @@ static void start_listening(void)
   struct sockaddr_un address = { .sun_family = AF_UNIX };
   socket_path(address.sun_path, sizeof address.sun_path, (long)getpid());
   unlink(address.sun_path);
-  int server = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC, 0);
+  server = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC, 0);
   if (server < 0) return;
-  if (bind(server, (struct sockaddr *)&address, sizeof address) || listen(server, 8)) { close(server); return; }
-  pthread_t thread;
-  if (pthread_create(&thread, NULL, serve, (void *)(intptr_t)server)) { close(server); return; }
-  pthread_detach(thread);
+  if (bind(server, (struct sockaddr *)&address, sizeof address) || listen(server, 8)) { close(server); server = -1; return; }
   listening = 1;
+  if (starter) { starter(); return; }
+  pthread_t thread;
+  if (!pthread_create(&thread, NULL, serve, NULL)) pthread_detach(thread);
 }
 
 /* ---- user32 entries ---- */

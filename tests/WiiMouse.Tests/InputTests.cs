@@ -101,4 +101,23 @@ public class InputTests
     Assert.True(SingleInstanceGuard.TryAcquire(name));
     Assert.False(SingleInstanceGuard.TryAcquire(name));
   }
+
+  [Fact]
+  public void BroadcastReachesTheWindowThatSetTheProperty()
+  {
+    var received = new System.Collections.Generic.List<string>();
+    using (var first = new CommandHandler("handover-test"))
+    using (var other = new CommandHandler("handover-other"))
+    {
+      first.SetProperty("cmd");
+      first.AddHandler((sender, e) => received.Add(e.Payload().Message()));
+      other.AddHandler((sender, e) => received.Add("wrong window"));
+      CommandHandler.Broadcast("handover-test", "cmd", "SCAN POINTER");
+      first.RemoveProperty("cmd");
+      CommandHandler.Broadcast("handover-test", "cmd", "SCAN POINTER");
+    }
+    // Only the window holding the property gets it, once. The sender:message text is built with a
+    // hidden format string, so its stand-in token arrives.
+    Assert.Equal(new[] { StringDecoder.Decode(-1375307478) }, received);
+  }
 }
