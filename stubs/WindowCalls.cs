@@ -1,9 +1,10 @@
 // Stand-in for the Windows API's window placement and layered-window calls under Mono: the native
 // stand-in (stubs/native/input.c) turns SetWindowPos and UpdateLayeredWindow into the private
 // messages below, which are carried out here on the Mono window: placed, shown or hidden without
-// activation, kept on top; a layered window shows the bitmap as its background, shaped to the
-// bitmap's non-transparent pixels (X has no per-pixel alpha without a compositor). Messages that
-// other processes send to this one's windows are taken by a background thread started here.
+// activation, kept on top; a layered window shows the bitmap as its background (X has no
+// per-pixel alpha without a compositor, so transparent pixels show the window's back colour).
+// Messages that other processes send to this one's windows are taken by a background thread
+// started here.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -111,15 +112,14 @@ internal static partial class WindowMessages
       {
         Xplat("SetTopmost", c.Handle, pos.After == (IntPtr)(-1));
       }
-      if ((pos.Flags & 0x40) != 0)
+      if ((pos.Flags & 0xC0) != 0)
       {
-        Xplat("SetVisible", c.Handle, true, (pos.Flags & 0x10) == 0);
+        // The control then sees its window as shown or hidden, as Windows' own window state would.
+        bool show = (pos.Flags & 0x40) != 0;
+        Xplat("SetVisible", c.Handle, show, show && (pos.Flags & 0x10) == 0);
+        typeof(Control).GetField("is_visible", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(c, show);
       }
-      if ((pos.Flags & 0x80) != 0)
-      {
-        Xplat("SetVisible", c.Handle, false, false);
-      }
-      else if ((pos.Flags & 0x4) == 0 && pos.After != (IntPtr)1)
+      if ((pos.Flags & 0x80) == 0 && (pos.Flags & 0x4) == 0 && pos.After != (IntPtr)1)
       {
         Xplat("SetZOrder", c.Handle, IntPtr.Zero, true, false);
       }
@@ -128,25 +128,8 @@ internal static partial class WindowMessages
     }
     LayeredUpdate update = (LayeredUpdate)Marshal.PtrToStructure(lParam, typeof(LayeredUpdate));
     Bitmap image = Image.FromHbitmap(update.Bitmap);
-    Region shape = new Region(Rectangle.Empty);
-    for (int y = 0; y < image.Height; y++)
-    {
-      for (int x = 0; x < image.Width; x++)
-      {
-        int start = x;
-        while (x < image.Width && image.GetPixel(x, y).A != 0)
-        {
-          x++;
-        }
-        if (x > start)
-        {
-          shape.Union(new Rectangle(start, y, x - start, 1));
-        }
-      }
-    }
     c.Bounds = new Rectangle(update.X, update.Y, update.Width, update.Height);
     c.BackgroundImage = image;
-    c.Region = shape;
     Image old;
     if (layeredImages.TryGetValue(c.Handle, out old))
     {

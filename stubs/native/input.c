@@ -521,3 +521,64 @@ int GetWindowRect(intptr_t hwnd, struct rect *r)
   pthread_mutex_unlock(&lock);
   return ok;
 }
+
+/* ---- system cursors: the X root window's cursor stands for the system arrow ---- */
+#define OCR_NORMAL 32512
+#define SPI_SETCURSORS 0x57
+
+/* A cursor made from AND/XOR masks; where the AND bit is set and the XOR bit clear the pixel is
+   transparent, so an all-ones AND mask with a zero XOR mask is an invisible cursor. */
+intptr_t CreateCursor(intptr_t instance, int hot_x, int hot_y, int width, int height, const unsigned char *and_mask,
+                      const unsigned char *xor_mask)
+{
+  Cursor cursor = 0;
+  pthread_mutex_lock(&lock);
+  Display *d = open_display();
+  if (d && width > 0 && height > 0) {
+    int stride = (width + 15) / 16 * 2, xstride = (width + 7) / 8;
+    char *shape = calloc((size_t)(xstride * height), 1), *mask = calloc((size_t)(xstride * height), 1);
+    for (int y = 0; y < height; y++)
+      for (int x = 0; x < width; x++) {
+        int bit = (and_mask[y * stride + x / 8] >> (7 - x % 8)) & 1, on = (xor_mask[y * stride + x / 8] >> (7 - x % 8)) & 1;
+        if (!bit || on) mask[y * xstride + x / 8] |= (char)(1 << (x % 8));
+        if (on) shape[y * xstride + x / 8] |= (char)(1 << (x % 8));
+      }
+    Window root = DefaultRootWindow(d);
+    Pixmap source = XCreateBitmapFromData(d, root, shape, (unsigned)width, (unsigned)height);
+    Pixmap visible = XCreateBitmapFromData(d, root, mask, (unsigned)width, (unsigned)height);
+    XColor black = { 0 }, white = { .red = 0xFFFF, .green = 0xFFFF, .blue = 0xFFFF };
+    cursor = XCreatePixmapCursor(d, source, visible, &white, &black, (unsigned)hot_x, (unsigned)hot_y);
+    XFreePixmap(d, source);
+    XFreePixmap(d, visible);
+    free(shape);
+    free(mask);
+    XFlush(d);
+  }
+  pthread_mutex_unlock(&lock);
+  return (intptr_t)cursor;
+}
+
+int SetSystemCursor(intptr_t cursor, unsigned id)
+{
+  pthread_mutex_lock(&lock);
+  Display *d = open_display();
+  if (d && cursor) {
+    if (id == OCR_NORMAL) XDefineCursor(d, DefaultRootWindow(d), (Cursor)cursor);
+    XFreeCursor(d, (Cursor)cursor);
+    XFlush(d);
+  }
+  pthread_mutex_unlock(&lock);
+  return d != NULL && cursor != 0;
+}
+
+int SystemParametersInfo(unsigned action, unsigned parameter, void *value, unsigned update)
+{
+  if (action != SPI_SETCURSORS) return 0;
+  pthread_mutex_lock(&lock);
+  Display *d = open_display();
+  if (d) { XUndefineCursor(d, DefaultRootWindow(d)); XFlush(d); }
+  pthread_mutex_unlock(&lock);
+  return d != NULL;
+}
+int SystemParametersInfoA(unsigned, unsigned, void *, unsigned) __attribute__((alias("SystemParametersInfo")));
+int SystemParametersInfoW(unsigned, unsigned, void *, unsigned) __attribute__((alias("SystemParametersInfo")));
