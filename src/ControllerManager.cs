@@ -438,20 +438,20 @@ internal sealed class ControllerManager : IDisposable
 
 		// A Balance Board extension forces the joystick type for any controller type that is not
 		// compatible with it.
-		if (!ControllerTypeHelper.BalanceBoardCompatible(type) && wiimote.bez().Extension && wiimote.bez().ExtensionType == ExtensionType.BalanceBoard)
+		if (!ControllerTypeHelper.BalanceBoardCompatible(type) && wiimote.GetState().Extension && wiimote.GetState().ExtensionType == ExtensionType.BalanceBoard)
 		{
 			type = WiiMouse.ControllerType.PPJoystick;
 		}
 
 		// Either one fixed LED pattern is used, or the LED matching the slot is lit. An index of 4
 		// or more lights none.
-		if (WiimoteHandle.bec(wiimote.bez().ExtensionType))
+		if (WiimoteHandle.IsBalanceBoard(wiimote.GetState().ExtensionType))
 		{
-			wiimote.ben(true, false, false, false);
+			wiimote.SetLEDs(true, false, false, false);
 		}
 		else
 		{
-			wiimote.ben(index == 0, index == 1, index == 2, index == 3);
+			wiimote.SetLEDs(index == 0, index == 1, index == 2, index == 3);
 		}
 
 		WiiMouseUtils.WiiMouseBaseController controller;
@@ -560,7 +560,7 @@ internal sealed class ControllerManager : IDisposable
 		foreach (WiimoteHandle wiimote in GetInputs())
 		{
 			// Each remote is released before the list is cleared.
-			wiimote.bek();
+			wiimote.Close();
 		}
 
 		GetInputs().Clear();

@@ -217,8 +217,8 @@ abstract internal class ControllerRenderBase
 	/// <param name="axesButtonPressed">If true the AxisEnablingButton is pressed, otherwise false.</param>
 	internal virtual void DrawStatusText(System.Drawing.Graphics g, int clientWidth, int clientHeight, WiimoteState state, WiimoteHandle wiimote, bool axesButtonPressed)
 	{
-		// The centred message is drawn only when bfe() is false. Otherwise nothing is drawn here.
-		if (!wiimote.bfe())
+		// The centred message is drawn only when IsReporting() is false. Otherwise nothing is drawn here.
+		if (!wiimote.IsReporting())
 		{
 			StringFormat centerFormatter = new StringFormat();
 			centerFormatter.LineAlignment = StringAlignment.Center;

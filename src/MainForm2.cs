@@ -13,7 +13,7 @@ internal sealed class MainForm2 : global::System.Windows.Forms.Form {
     /// Non-null while a scan is running. The scan-finished callback clears it, and
     /// WaitForScanToStop polls for that.
     /// </summary>
-    protected SoundEffectPlayer scanTask;
+    protected DeviceScanner scanTask;
     /// <summary>
     /// Set when a command has already disconnected, so FormClosing does not run TryDisconnect a
     /// second time.
@@ -448,7 +448,7 @@ internal sealed class MainForm2 : global::System.Windows.Forms.Form {
     /// ends WaitForScanToStop. A cancelled scan creates no tabs.
     /// </summary>
     protected void RunScan(bool fullScan, bool interactive) {
-        this.scanTask = new SoundEffectPlayer(new string[0]);
+        this.scanTask = new DeviceScanner(new string[0]);
         this.scanTask.Configure(this.controllerManager.GetInputs(), fullScan, interactive, ControllerManager.HasSilentFlag() ? -2 : -1, new DeviceScanner.MessageCallback(this.SetTitleText), new DeviceScanner.MessageCallback(this.SetStatusText), new DeviceScanner.ScanCallback((DeviceScanner scanner) => {
                                                                                                                        this.ClearScanTask();
                                                                                                                        if (!scanner.IsCancelled()) {

@@ -176,10 +176,10 @@ internal class OffScreenPointerController : WiimoteButtonWatcher
 	/// <param name="prevEnabledExtensionType">Last extension type used.</param>
 	internal override void UpdateReport(ExtensionType extnType, ref WiimoteData notification, ref WiimoteDeviceInfo filter, ExtensionType prevEnabledExtensionType)
 	{
-		// Pointer values are written only for extension types that bea accepts. NaN is written
+		// Pointer values are written only for extension types that ControllerHasMouseKeys accepts. NaN is written
 		// only when the previous type was not accepted either. Otherwise the values already in the
 		// report stay as they are.
-		if (WiimoteHandle.bea(extnType))
+		if (WiimoteHandle.ControllerHasMouseKeys(extnType))
 		{
 			PointF position = GetOffScreenPosition();
 
@@ -187,7 +187,7 @@ internal class OffScreenPointerController : WiimoteButtonWatcher
 			notification.WiimotePointerY = position.Y;
 			notification.WiimotePointerRotation = GetOffScreenRotation();
 		}
-		else if (!WiimoteHandle.bea(prevEnabledExtensionType))
+		else if (!WiimoteHandle.ControllerHasMouseKeys(prevEnabledExtensionType))
 		{
 			notification.WiimotePointerX = Single.NaN;
 			notification.WiimotePointerY = Single.NaN;

@@ -665,6 +665,35 @@ internal class DeviceScanner
 		this.RunScan();
 	}
 
+	/// <summary>
+	/// Sets up the scan MainForm2 runs and starts it: the remotes already in inputs are kept, each
+	/// remote found is added to inputs, and the callbacks are raised through control.
+	/// </summary>
+	internal void Configure(List<WiimoteHandle> inputs, bool fullScan, bool rescanWhenEmpty, int phase, DeviceScanner.MessageCallback status, DeviceScanner.MessageCallback detail, DeviceScanner.ScanCallback finished, DeviceScanner.ScanCallback starting, DeviceScanner.ScanCallback ended, Control control)
+	{
+		this.Devices = new NamedItemCollection();
+		foreach (WiimoteHandle input in inputs)
+		{
+			this.Devices.Add(input);
+		}
+		this.AddDeviceFound(delegate (DeviceScanner scanner, WiimoteHandle device)
+		{
+			if (!inputs.Contains(device))
+			{
+				inputs.Add(device);
+			}
+		});
+		this.AddStatusMessage(status);
+		this.AddDetailMessage(detail);
+		this.AddScanStarting(starting);
+		this.AddScanEnded(ended);
+		this.AddFinished(finished);
+		this.SetScanPhase(phase);
+		this.SetFullScanRequested(fullScan);
+		this.SetRescanWhenEmpty(rescanWhenEmpty);
+		this.StartScanOn(control);
+	}
+
 	internal List<string> GetDeviceNames()
 	{
 		return this.DeviceNames;
@@ -1095,7 +1124,7 @@ internal class DeviceScanner
 							this.Devices.Clear();
 						}
 						this.RaiseCleared();
-						WiimoteHandle.bdx();
+						WiimoteHandle.ReleaseAll();
 						if (this.IsCancelled())
 						{
 							return;
@@ -1174,8 +1203,8 @@ internal class DeviceScanner
 			device.Dispose();
 			return true;
 		}
-		device.bem(InputReport.IRExtensionAccel, ReportPriority.Maximum, true);
-		device.ben(true, true, true, true);
+		device.SetReportType(InputReport.IRExtensionAccel, ReportPriority.Maximum, true);
+		device.SetLEDs(true, true, true, true);
 		return this.IsCancelled();
 	}
 
@@ -1205,7 +1234,7 @@ internal class DeviceScanner
 			WiimoteHandle device = present[i];
 			try
 			{
-				if (!devices.ContainsName(device.bey()))
+				if (!devices.ContainsName(device.GetName()))
 				{
 					if (this.InitializeDevice(device))
 					{

@@ -604,7 +604,7 @@ internal sealed class SettingsForm : ControllerDialog
 		// hidden.
 		if (currentController != null && currentController.GetWiimote() != null)
 		{
-			builtInMotionPlusLabel.Visible = WiimoteHandle.bea(currentController.GetWiimote().bez().ExtensionType) && currentController.GetWiimote().bez().MotionPlusState.BuiltIntoWiimote;
+			builtInMotionPlusLabel.Visible = WiimoteHandle.ControllerHasMouseKeys(currentController.GetWiimote().GetState().ExtensionType) && currentController.GetWiimote().GetState().MotionPlusState.BuiltIntoWiimote;
 		}
 	}
 

@@ -255,7 +255,7 @@ internal sealed partial class WiimoteMouseBridge : IDisposable
 
     protected void SetEnabledFeatures(DeviceEntry device, bool feature1, bool feature2, bool feature3, bool feature4)
     {
-        device.GetController().GetWiimote().SetFeatures(feature1, feature2, feature3, feature4);
+        device.GetController().GetWiimote().SetLEDs(feature1, feature2, feature3, feature4);
     }
 
     protected void SetSpeaker(DeviceEntry device, bool enabled)

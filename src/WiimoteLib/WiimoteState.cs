@@ -3,6 +3,46 @@ using System.Runtime.InteropServices;
 
 namespace WiimoteLib
 {
+	/// <summary>
+	/// Everything one remote reports: filled from its input reports by WiimoteHandle, which hands
+	/// a copy to the state-changed handlers.
+	/// </summary>
+	[Serializable]
+	internal class WiimoteState
+	{
+		internal AccelCalibrationInfo AccelCalibrationInfo;
+		internal AccelState AccelState;
+		internal ButtonState ButtonState;
+		internal IRState IRState;
+		internal float Battery;
+		internal bool Rumble;
+		internal bool Extension;
+		internal ExtensionType ExtensionType;
+		internal NunchukState NunchukState;
+		internal ClassicControllerState ClassicControllerState;
+		internal BalanceBoardState BalanceBoardState;
+		internal MotionPlusState MotionPlusState;
+		internal LEDState LEDState;
+
+		internal WiimoteState()
+		{
+			this.IRState.IRSensors = new IRSensor[4];
+		}
+
+		internal WiimoteState Copy()
+		{
+			WiimoteState copy = (WiimoteState)this.MemberwiseClone();
+			copy.IRState.IRSensors = (IRSensor[])this.IRState.IRSensors.Clone();
+			return copy;
+		}
+	}
+
+	[Serializable]
+	[StructLayout(LayoutKind.Sequential)]
+	internal struct ClassicControllerCalibrationInfo
+	{
+	}
+
 	[Serializable]
 	[Setting]
 	[StructLayout(LayoutKind.Sequential)]

@@ -255,7 +255,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// destinations are added by label, the source is attached only once lookups can succeed,
         /// and the script mapper registers the controller last.
         /// </summary>
-        internal WiiMousePPJoyController(WiimoteSource source, Control sink, int joystickId, int prefix)
+        internal WiiMousePPJoyController(WiimoteHandle source, Control sink, int joystickId, int prefix)
             : base(prefix)
         {
             MappingRegistry.RegisterMappings(mappings);
@@ -576,7 +576,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
             return extensionType;
         }
 
-        internal override WiimoteSource GetWiimote()
+        internal override WiimoteHandle GetWiimote()
         {
             return base.GetWiimote();
         }
@@ -585,11 +585,11 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// Handlers are detached from the old source before the base switches it. Otherwise the old
         /// source would keep calling OnWiimoteState.
         /// </summary>
-        internal override void SetWiimote(WiimoteSource value)
+        internal override void SetWiimote(WiimoteHandle value)
         {
             if (wiimote != null)
             {
-                wiimote.RemoveStateHandler(new EventHandler<WiimoteStateEventArgs>(OnWiimoteState));
+                wiimote.RemoveStateHandler(new EventHandler<WiimoteReportArgs>(OnWiimoteState));
                 wiimote.RemoveExtensionHandler(new EventHandler<ExtensionEventArgs>(OnAccelReport));
                 WaitCursorManager.Unregister(this);
             }
@@ -602,12 +602,12 @@ namespace WiiMouseUtils.WiiMousePPJoy
             if (wiimote != null)
             {
                 WaitCursorManager.Register(this);
-                wiimote.AddStateHandler(new EventHandler<WiimoteStateEventArgs>(OnWiimoteState));
+                wiimote.AddStateHandler(new EventHandler<WiimoteReportArgs>(OnWiimoteState));
                 wiimote.AddExtensionHandler(new EventHandler<ExtensionEventArgs>(OnAccelReport));
             }
         }
 
-        internal override ExtensionController GetExtensionController()
+        internal override ControllerRenderBase GetExtensionController()
         {
             return inputProcessor;
         }
@@ -654,7 +654,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         protected void ApplyNunchuk(WiimoteState wiimoteState)
         {
-            if (wiimoteState.Extension && WiimoteSource.SupportsWiimotePlusNunchuk(wiimoteState.ExtensionType))
+            if (wiimoteState.Extension && WiimoteHandle.SupportsWiimotePlusNunchuk(wiimoteState.ExtensionType))
             {
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].SetDigitalValue(wiimoteState.NunchukState.C);
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].SetDigitalValue(wiimoteState.NunchukState.Z);
@@ -669,7 +669,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckUpDownMotion)].SetAnalogValue(
                     wiimoteState.NunchukState.AccelState.Values.Z);
             }
-            else if (WiimoteSource.SupportsWiimotePlusNunchuk(extensionType))
+            else if (WiimoteHandle.SupportsWiimotePlusNunchuk(extensionType))
             {
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].SetAnalogValue(0F);
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].SetAnalogValue(0F);
@@ -686,7 +686,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         protected void ApplyMotionPlus(WiimoteState wiimoteState)
         {
-            if (WiimoteSource.SupportsMotionPlus(wiimoteState.ExtensionType))
+            if (WiimoteHandle.SupportsMotionPlus(wiimoteState.ExtensionType))
             {
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetAnalogValue(
                     MathUtil.NormalizeAngle(inputProcessor.GetRoll()));
@@ -699,7 +699,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].SetAnalogValue(pointerVector.GetY());
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].SetAnalogValue(pointerVector.GetZ());
             }
-            else if (!WiimoteSource.SupportsMotionPlus(extensionType))
+            else if (!WiimoteHandle.SupportsMotionPlus(extensionType))
             {
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetAnalogValue(0F);
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].SetAnalogValue(0F);
@@ -744,7 +744,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].SetAnalogValue(
                     wiimoteState.BalanceBoardState.SensorValuesKg.BottomRight);
             }
-            else if (WiimoteSource.SupportsWiimotePlusNunchuk(extensionType))
+            else if (WiimoteHandle.SupportsWiimotePlusNunchuk(extensionType))
             {
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetAnalogValue(0F);
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetAnalogValue(0F);
@@ -805,7 +805,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         protected void ApplyClassicController(WiimoteState wiimoteState)
         {
-            if (wiimoteState.Extension && WiimoteSource.SupportsClassicWithMotionPlus(wiimoteState.ExtensionType))
+            if (wiimoteState.Extension && WiimoteHandle.SupportsClassicWithMotionPlus(wiimoteState.ExtensionType))
             {
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].SetDigitalValue(
                     wiimoteState.ClassicControllerState.ButtonState.A);
@@ -850,7 +850,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].SetAnalogValue(
                     wiimoteState.ClassicControllerState.JoystickR.X);
             }
-            else if (WiimoteSource.SupportsClassicWithMotionPlus(extensionType))
+            else if (WiimoteHandle.SupportsClassicWithMotionPlus(extensionType))
             {
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].SetDigitalValue(false);
                 mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].SetDigitalValue(false);
@@ -881,7 +881,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// mappings only when the registry lock is free. A busy lock drops this report's mapping
         /// work instead of blocking.
         /// </summary>
-        protected void OnWiimoteState(object sender, WiimoteStateEventArgs args)
+        protected void OnWiimoteState(object sender, WiimoteReportArgs args)
         {
             try
             {
@@ -889,7 +889,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
                 // settings.
                 SetMotionPlusEnabled(GetWiimote().GetMotionPlusType());
 
-                inputProcessor.ProcessState(wiimote, args.WiimoteState);
+                inputProcessor.ProcessState(wiimote, args.state);
 
                 if (MappingRegistry.TryLockMappings(mappings))
                 {
@@ -908,18 +908,18 @@ namespace WiiMouseUtils.WiiMousePPJoy
 
                         // process mouse input
                         ApplyMouseAbsolute();
-                        ApplyPointer(args.WiimoteState);
-                        ApplyAccelerometer(args.WiimoteState);
-                        ApplyNunchuk(args.WiimoteState);
-                        ApplyClassicController(args.WiimoteState);
-                        ApplyBalanceBoard(args.WiimoteState);
-                        ApplyMotionPlus(args.WiimoteState);
+                        ApplyPointer(args.state);
+                        ApplyAccelerometer(args.state);
+                        ApplyNunchuk(args.state);
+                        ApplyClassicController(args.state);
+                        ApplyBalanceBoard(args.state);
+                        ApplyMotionPlus(args.state);
 
                         // Updated after every Apply step, so those steps see the type from the
                         // previous report and can detect an extension that was just removed.
-                        if (args.WiimoteState.Extension)
+                        if (args.state.Extension)
                         {
-                            extensionType = args.WiimoteState.ExtensionType;
+                            extensionType = args.state.ExtensionType;
                         }
                         else
                         {
@@ -1175,7 +1175,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// <summary>
         /// Writes the same keys that ReadSettings reads.
         /// </summary>
-        protected override void WriteSettings(SettingsWriter connection)
+        protected override void WriteSettings(KeyValueWriter connection)
         {
             base.WriteSettings(connection);
             connection.Write(SettingNames.DisableMouseWithScrollLock, GetScrollLockDisabled());
