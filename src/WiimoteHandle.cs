@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Microsoft.Win32.SafeHandles;
 using WiimoteLib;
 
 /// <summary>
@@ -64,7 +63,7 @@ internal class WiimoteHandle : IDisposable
 	private static extern void HidD_GetHidGuid(out Guid hidGuid);
 
 	[DllImport("hid.dll")]
-	private static extern bool HidD_GetAttributes(SafeFileHandle device, ref HiddAttributes attributes);
+	private static extern bool HidD_GetAttributes(IntPtr device, ref HiddAttributes attributes);
 
 	[DllImport("setupapi.dll", CharSet = CharSet.Auto)]
 	private static extern IntPtr SetupDiGetClassDevs(ref Guid classGuid, string enumerator, IntPtr parent, uint flags);
@@ -79,7 +78,21 @@ internal class WiimoteHandle : IDisposable
 	private static extern bool SetupDiDestroyDeviceInfoList(IntPtr deviceInfoSet);
 
 	[DllImport("kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-	private static extern SafeFileHandle CreateFile(string fileName, uint desiredAccess, uint shareMode, IntPtr securityAttributes, uint creationDisposition, uint flagsAndAttributes, IntPtr templateFile);
+	private static extern IntPtr CreateFile(string fileName, uint desiredAccess, uint shareMode, IntPtr securityAttributes, uint creationDisposition, uint flagsAndAttributes, IntPtr templateFile);
+
+	[DllImport("kernel32.dll", SetLastError = true)]
+	private static extern bool ReadFile(IntPtr file, byte[] buffer, int count, out int read, IntPtr overlapped);
+
+	[DllImport("kernel32.dll", SetLastError = true)]
+	private static extern bool WriteFile(IntPtr file, byte[] buffer, int count, out int written, IntPtr overlapped);
+
+	[DllImport("kernel32.dll", SetLastError = true)]
+	private static extern bool CancelIoEx(IntPtr file, IntPtr overlapped);
+
+	[DllImport("kernel32.dll", SetLastError = true)]
+	private static extern bool CloseHandle(IntPtr handle);
+
+	private static readonly IntPtr InvalidHandle = new IntPtr(-1);
 
 	/// <summary>
 	/// Calls found with the path of each remote present, until it returns false. Throws
@@ -145,16 +158,16 @@ internal class WiimoteHandle : IDisposable
 
 	private static bool IsRemote(string path)
 	{
-		using (SafeFileHandle device = CreateFile(path, 0, FILE_SHARE_READ_WRITE, IntPtr.Zero, OPEN_EXISTING, 0, IntPtr.Zero))
+		IntPtr device = CreateFile(path, 0, FILE_SHARE_READ_WRITE, IntPtr.Zero, OPEN_EXISTING, 0, IntPtr.Zero);
+		if (device == InvalidHandle)
 		{
-			if (device.IsInvalid)
-			{
-				return false;
-			}
-			HiddAttributes attributes = new HiddAttributes();
-			attributes.Size = Marshal.SizeOf(attributes);
-			return HidD_GetAttributes(device, ref attributes) && attributes.VendorID == VendorId && (attributes.ProductID == ProductWiimote || attributes.ProductID == ProductWiimotePlus);
+			return false;
 		}
+		HiddAttributes attributes = new HiddAttributes();
+		attributes.Size = Marshal.SizeOf(attributes);
+		bool remote = HidD_GetAttributes(device, ref attributes) && attributes.VendorID == VendorId && (attributes.ProductID == ProductWiimote || attributes.ProductID == ProductWiimotePlus);
+		CloseHandle(device);
+		return remote;
 	}
 
 	#endregion
@@ -166,7 +179,7 @@ internal class WiimoteHandle : IDisposable
 	private readonly WiimoteState state = new WiimoteState();
 	private readonly Queue<PendingRead> pendingReads = new Queue<PendingRead>();
 	private readonly ManualResetEvent ready = new ManualResetEvent(false);
-	private FileStream stream;
+	private IntPtr handle = InvalidHandle;
 	private Thread readThread;
 	private bool lost;
 	private bool statusReceived;
@@ -206,12 +219,12 @@ internal class WiimoteHandle : IDisposable
 	/// </summary>
 	internal void beg()
 	{
-		SafeFileHandle handle = CreateFile(this.devicePath, GENERIC_READ | GENERIC_WRITE, FILE_SHARE_READ_WRITE, IntPtr.Zero, OPEN_EXISTING, 0, IntPtr.Zero);
-		if (handle.IsInvalid)
+		IntPtr opened = CreateFile(this.devicePath, GENERIC_READ | GENERIC_WRITE, FILE_SHARE_READ_WRITE, IntPtr.Zero, OPEN_EXISTING, 0, IntPtr.Zero);
+		if (opened == InvalidHandle)
 		{
 			throw new IOException(this.devicePath);
 		}
-		this.stream = new FileStream(handle, FileAccess.ReadWrite, ReportLength, false);
+		this.handle = opened;
 		this.lost = false;
 		this.statusReceived = false;
 		this.calibrated = false;
@@ -296,11 +309,12 @@ internal class WiimoteHandle : IDisposable
 
 	internal void Close()
 	{
-		FileStream current = this.stream;
-		this.stream = null;
-		if (current != null)
+		IntPtr current = this.handle;
+		this.handle = InvalidHandle;
+		if (current != InvalidHandle)
 		{
-			current.Close();
+			CancelIoEx(current, IntPtr.Zero);
+			CloseHandle(current);
 		}
 		lock (Opened)
 		{
@@ -344,7 +358,7 @@ internal class WiimoteHandle : IDisposable
 
 	internal bool IsConnected()
 	{
-		return this.stream != null && !this.lost;
+		return this.handle != InvalidHandle && !this.lost;
 	}
 
 	internal bool IsAvailable()
@@ -538,8 +552,8 @@ internal class WiimoteHandle : IDisposable
 
 	private void WriteReport(byte[] report)
 	{
-		FileStream current = this.stream;
-		if (current == null)
+		IntPtr current = this.handle;
+		if (current == InvalidHandle)
 		{
 			return;
 		}
@@ -547,17 +561,13 @@ internal class WiimoteHandle : IDisposable
 		{
 			report[1] |= 0x01;
 		}
-		try
+		int written;
+		lock (this.writeLock)
 		{
-			lock (this.writeLock)
+			if (!WriteFile(current, report, report.Length, out written, IntPtr.Zero))
 			{
-				current.Write(report, 0, report.Length);
-				current.Flush();
+				this.lost = true;
 			}
-		}
-		catch (IOException)
-		{
-			this.lost = true;
 		}
 	}
 
@@ -746,27 +756,14 @@ internal class WiimoteHandle : IDisposable
 
 	private void ReadLoop()
 	{
-		FileStream current = this.stream;
+		IntPtr current = this.handle;
 		byte[] report = new byte[ReportLength];
-		try
+		int count;
+		while (current == this.handle && ReadFile(current, report, ReportLength, out count, IntPtr.Zero) && count > 0)
 		{
-			while (current == this.stream)
-			{
-				int count = current.Read(report, 0, ReportLength);
-				if (count <= 0)
-				{
-					break;
-				}
-				this.ParseReport(report);
-			}
+			this.ParseReport(report);
 		}
-		catch (IOException)
-		{
-		}
-		catch (ObjectDisposedException)
-		{
-		}
-		if (current == this.stream)
+		if (current == this.handle)
 		{
 			this.lost = true;
 			EventHandler<StateChangedEventArgs> handler = this.extensionChanged;

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using WiimoteLib;
+using Xunit;
+
+// The scan MainForm2 runs (DeviceScanner through WiimoteHandle) against the stand-in remote.
+public class DeviceTests : IDisposable
+{
+  readonly string dir = Path.Combine(Path.GetTempPath(), "device-tests-" + Guid.NewGuid().ToString("N"));
+  readonly string reports, stateFile;
+
+  public DeviceTests()
+  {
+    Directory.CreateDirectory(dir);
+    reports = Path.Combine(dir, "reports.txt");
+    stateFile = Path.Combine(dir, "remote.state");
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", stateFile);
+  }
+
+  public void Dispose()
+  {
+    WiimoteHandle.ReleaseAll();
+    Directory.Delete(dir, true);
+  }
+
+  // As MainForm2.RunScan: phase -1 (not silent), finished callback, no control (runs here).
+  // DeviceScanner's constructor stops at its hidden service Guid (Decode(-1375326144) is no Guid
+  // under the StringDecoder stand-in), so the scanner is taken from past its field initialisers.
+  WiimoteHandle Scan()
+  {
+    var inputs = new List<WiimoteHandle>();
+    bool finished = false;
+    var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
+    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { },
+      s => finished = true, s => { }, s => { }, null);
+    Assert.True(finished);
+    return Assert.Single(inputs);
+  }
+
+  string RemoteState()
+  {
+    for (int i = 0; i < 100 && !File.Exists(stateFile); i++) Thread.Sleep(20);
+    return File.ReadAllText(stateFile);
+  }
+
+  static void WaitFor(Func<bool> condition)
+  {
+    for (int i = 0; i < 250 && !condition(); i++) Thread.Sleep(20);
+  }
+
+  [Fact]
+  public void ScanFindsAndConnectsTheRemote()
+  {
+    WiimoteHandle remote = Scan();
+    Assert.True(remote.IsConnected());
+    Assert.True(remote.IsAvailable());
+    Assert.Equal(ExtensionType.None, remote.GetState().ExtensionType);
+    Assert.Equal(100.0f, remote.GetState().Battery);
+    // InitializeDevice asked for IR + extension + accelerometer reports and lit every LED.
+    WaitFor(() => RemoteState().Contains("leds 1 1 1 1"));
+    Assert.Contains("leds 1 1 1 1", RemoteState());
+    Assert.Contains("mode 0x37 continuous", RemoteState());
+    Assert.Contains("ir 1 mode 1", RemoteState());
+  }
+
+  [Fact]
+  public void ReportFileArrivesParsedInOrder()
+  {
+    WiimoteHandle remote = Scan();
+    var states = new List<WiimoteState>();
+    remote.AddStateChanged((s, e) => { lock (states) states.Add(e.state); });
+    File.WriteAllLines(reports, new[] {
+      "pace 5",
+      "buttons A; accel 0 0 1; ir 100 200 2, 300 200 2",
+      "buttons none",
+      "ir 140 210 3, 340 210 3",
+      "accel 1 0 0",
+    });
+    WaitFor(() => { lock (states) return states.Count >= 4; });
+    Assert.Equal(4, states.Count);
+
+    Assert.True(states[0].ButtonState.A);
+    Assert.False(states[1].ButtonState.A);
+    IRSensor[] first = states[0].IRState.IRSensors, moved = states[2].IRState.IRSensors;
+    Assert.True(first[0].Found && first[1].Found && !first[2].Found);
+    Assert.Equal(100, first[0].RawPosition.X);
+    Assert.Equal(300, first[1].RawPosition.X);
+    Assert.Equal(140, moved[0].RawPosition.X);
+    Assert.Equal(210, moved[1].RawPosition.Y);
+    Assert.Equal(200 / 767.0f, first[1].Position.Y, 4);
+    Assert.Equal(1.0f, states[0].AccelState.Values.Z, 2);
+    Assert.Equal(0.0f, states[0].AccelState.Values.X, 2);
+    Assert.Equal(1.0f, states[3].AccelState.Values.X, 2);
+    Assert.Equal(0.0f, states[3].AccelState.Values.Z, 2);
+  }
+
+  [Fact]
+  public void RumbleAndLedsReachTheRemote()
+  {
+    WiimoteHandle remote = Scan();
+    remote.SetLEDs(false, true, false, true);
+    remote.SetRumble(true);
+    WaitFor(() => RemoteState().Contains("rumble 1"));
+    Assert.Contains("leds 0 1 0 1", RemoteState());
+    Assert.Contains("rumble 1", RemoteState());
+    remote.SetRumble(false);
+    WaitFor(() => RemoteState().Contains("rumble 0"));
+    Assert.Contains("leds 0 1 0 1\nrumble 0", RemoteState());
+  }
+}
