@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
 using WiimoteLib;
+using Point = System.Drawing.Point;
 
 /// <summary>
 /// WiiMouse controller manager class.

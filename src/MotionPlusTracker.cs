@@ -8,6 +8,7 @@ using Math3D;
 using WiimoteLib;
 using Matrix4F = Math3D.Matrix4F;
 using Vector4F = Math3D.Vector4F;
+using PointF = System.Drawing.PointF;
 
 internal class MotionPlusTracker : ControllerRenderBase {
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using WiimoteLib;
+using PointF = System.Drawing.PointF;
 
 /// <summary>
 /// Turns two tracked light points into a pointer direction that stands for button presses, either
