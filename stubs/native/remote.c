@@ -11,7 +11,8 @@
      buttons A B 1 2 + - Home Up Down Left Right | none
      accel X Y Z            acceleration in g
      ir X Y SIZE, X Y SIZE  up to four dots, camera pixels (0-1023, 0-767), size 0-15 | none
-     pace MS                pause after each report from here on (default 10)
+     pace MS                pause after each report from here on (default 10); in a continuous
+                            report mode the remote repeats its state at this pace between plays
      wait MS                pause once, sends nothing
      extension nunchuk | classic | none   plugs or pulls an extension (the remote sends a status)
      battery N              battery level byte of the status report (0-200) */
@@ -37,6 +38,7 @@ static int leds, rumble, mode = 0x30, continuous, ir_enabled, speaker_enabled, s
 static long speaker_bytes;
 /* What the user is doing with the remote. */
 static int buttons, battery = 0xc0, extension;
+static long pace = 10;
 static double accel[3] = { 0, 0, 1 };
 static int dots, dot_x[4], dot_y[4], dot_size[4];
 
@@ -228,7 +230,7 @@ static int button_bit(const char *name)
 }
 
 /* Applies one line; returns 1 when it changed what the remote reports. */
-static int play_line(session *s, char *line, long *pace)
+static int play_line(session *s, char *line)
 {
   int changed = 0, status = 0;
   char *comment = strchr(line, '#');
@@ -240,7 +242,7 @@ static int play_line(session *s, char *line, long *pace)
     if (sscanf(field, " %31s %n", word, &used) < 1) continue;
     char *rest = field + used;
     pthread_mutex_lock(&lock);
-    if (strcasecmp(word, "pace") == 0) *pace = atol(rest);
+    if (strcasecmp(word, "pace") == 0) pace = atol(rest);
     else if (strcasecmp(word, "wait") == 0) { pthread_mutex_unlock(&lock); sleep_ms(atol(rest)); continue; }
     else if (strcasecmp(word, "battery") == 0) { battery = atoi(rest); status = 1; }
     else if (strcasecmp(word, "buttons") == 0) {
@@ -279,14 +281,14 @@ static void play_file(session *s, const char *path)
 {
   FILE *f = fopen(path, "r");
   char line[1024];
-  long pace = 10;
   if (!f) return;
   while (s->alive && fgets(line, sizeof line, f))
-    if (play_line(s, line, &pace)) sleep_ms(pace);
+    if (play_line(s, line)) sleep_ms(pace);
   fclose(f);
 }
 
-/* Plays the report file each time it appears or changes, once a report mode has been set. */
+/* Plays the report file each time it appears or changes, once a report mode has been set.
+   Between plays, a continuous report mode repeats the current state at the pace. */
 static void *player(void *argument)
 {
   session *s = argument;
@@ -299,8 +301,12 @@ static void *player(void *argument)
             || now.st_mtim.tv_sec != played.st_mtim.tv_sec || now.st_mtim.tv_nsec != played.st_mtim.tv_nsec)) {
       played = now;
       play_file(s, path);
+    } else if (s->mode_set && continuous) {
+      send_input(s);
+      sleep_ms(pace);
+    } else {
+      sleep_ms(20);
     }
-    sleep_ms(20);
   }
   return NULL;
 }

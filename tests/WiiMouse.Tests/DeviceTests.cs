@@ -80,23 +80,30 @@ public class DeviceTests : IDisposable
       "ir 140 210 3, 340 210 3",
       "accel 1 0 0",
     });
-    WaitFor(() => { lock (states) return states.Count >= 4; });
-    Assert.Equal(4, states.Count);
+    WaitFor(() => { lock (states) return states.Any(s => s.AccelState.Values.X > 0.5f); });
+    // The remote reports continuously, so each state may come more than once: keep the changes.
+    List<WiimoteState> seen;
+    lock (states) seen = states.SkipWhile(s => !s.ButtonState.A).ToList();
+    var changes = seen.Where((s, i) => i == 0 || Key(s) != Key(seen[i - 1])).ToList();
+    Assert.Equal(4, changes.Count);
 
-    Assert.True(states[0].ButtonState.A);
-    Assert.False(states[1].ButtonState.A);
-    IRSensor[] first = states[0].IRState.IRSensors, moved = states[2].IRState.IRSensors;
+    Assert.True(changes[0].ButtonState.A);
+    Assert.False(changes[1].ButtonState.A);
+    IRSensor[] first = changes[0].IRState.IRSensors, moved = changes[2].IRState.IRSensors;
     Assert.True(first[0].Found && first[1].Found && !first[2].Found);
     Assert.Equal(100, first[0].RawPosition.X);
     Assert.Equal(300, first[1].RawPosition.X);
     Assert.Equal(140, moved[0].RawPosition.X);
     Assert.Equal(210, moved[1].RawPosition.Y);
     Assert.Equal(200 / 767.0f, first[1].Position.Y, 4);
-    Assert.Equal(1.0f, states[0].AccelState.Values.Z, 2);
-    Assert.Equal(0.0f, states[0].AccelState.Values.X, 2);
-    Assert.Equal(1.0f, states[3].AccelState.Values.X, 2);
-    Assert.Equal(0.0f, states[3].AccelState.Values.Z, 2);
+    Assert.Equal(1.0f, changes[0].AccelState.Values.Z, 2);
+    Assert.Equal(0.0f, changes[0].AccelState.Values.X, 2);
+    Assert.Equal(1.0f, changes[3].AccelState.Values.X, 2);
+    Assert.Equal(0.0f, changes[3].AccelState.Values.Z, 2);
   }
+
+  static string Key(WiimoteState s) =>
+    $"{s.ButtonState.A} {s.IRState.IRSensors[0].RawPosition.X} {s.AccelState.RawValues.X}";
 
   [Fact]
   public void RumbleAndLedsReachTheRemote()
