@@ -660,7 +660,12 @@ internal class WiimoteHandle : IDisposable
 				this.SendReport(0x1A, 0x00);
 				break;
 		}
-		this.SendReport(0x12, (byte)(continuous ? 0x04 : 0x00), (byte)type);
+		this.SendReportType();
+	}
+
+	private void SendReportType()
+	{
+		this.SendReport(0x12, (byte)(this.continuous ? 0x04 : 0x00), (byte)this.reportType);
 	}
 
 	private static readonly byte[][] SensitivityBlocks = new byte[][]
@@ -846,7 +851,7 @@ internal class WiimoteHandle : IDisposable
 	}
 
 	/// <summary>
-	/// A status report resets the remote's reporting, so the report type is set again; an
+	/// A status report resets the remote's reporting, so the report type is sent again; an
 	/// extension that came is identified by reading 0xA400FA.
 	/// </summary>
 	private void ParseStatus(byte[] report)
@@ -877,7 +882,7 @@ internal class WiimoteHandle : IDisposable
 		}
 		if (!first)
 		{
-			this.SetReportType(this.reportType, this.sensitivity, this.continuous);
+			this.SendReportType();
 		}
 		this.UpdateReady();
 	}
@@ -932,7 +937,7 @@ internal class WiimoteHandle : IDisposable
 		this.state.Extension = true;
 		this.state.ExtensionType = type;
 		this.RaiseExtensionChanged(true);
-		this.SetReportType(this.reportType, this.sensitivity, this.continuous);
+		this.SendReportType();
 	}
 
 	private void ParseReadReply(byte[] report)

@@ -24,7 +24,8 @@ public class DeviceTests : IDisposable
   public void Dispose()
   {
     WiimoteHandle.ReleaseAll();
-    Directory.Delete(dir, true);
+    try { Directory.Delete(dir, true); } catch (IOException) { } // the remote may still be writing its state
+
   }
 
   // As MainForm2.RunScan: phase -1 (not silent), finished callback, no control (runs here).
@@ -104,6 +105,18 @@ public class DeviceTests : IDisposable
 
   static string Key(WiimoteState s) =>
     $"{s.ButtonState.A} {s.IRState.IRSensors[0].RawPosition.X} {s.AccelState.RawValues.X}";
+
+  [Fact]
+  public void PluggedExtensionIsIdentified()
+  {
+    WiimoteHandle remote = Scan();
+    var plugged = new List<ExtensionType>();
+    remote.AddExtensionHandler((s, e) => { lock (plugged) plugged.Add(e.extensionType); });
+    File.WriteAllLines(reports, new[] { "extension nunchuk", "wait 300", "extension none" });
+    WaitFor(() => { lock (plugged) return plugged.Count >= 2; });
+    Assert.Equal(new[] { ExtensionType.Nunchuk, ExtensionType.None }, plugged.ToArray());
+    Assert.False(remote.GetState().Extension);
+  }
 
   [Fact]
   public void RumbleAndLedsReachTheRemote()
