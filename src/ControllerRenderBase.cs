@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using WiimoteLib;
 using WiiMouseUtils.Processing;
-using WiimoteInterop;
+using static WiimoteInterop;
 
 /// <summary>
 /// This base class is extended by all of the WiiMote manipulator classes.

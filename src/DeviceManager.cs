@@ -92,7 +92,7 @@ internal sealed class DeviceManager
 		{
 			// Unknown IDs are ignored, so a repeated disconnect notice for the same ID does
 			// nothing.
-			RemoveById(msgData.fmx);
+			RemoveById(msgData.DeviceId);
 		}
 
 		internal void UpdateDeviceData(WiimoteInterop.WiimoteData msgData)
@@ -217,7 +217,7 @@ internal sealed class DeviceManager
 		syncControl = callerControl;
 		// The second argument is 1024.
 		channel = new MessageChannel(StringDecoder.Decode(-1375326386), 1024, null);
-		WiimoteInterop.fmd(channel.GetSerializer());
+		WiimoteInterop.RegisterCodec(channel.GetSerializer());
 	}
 
 	[MethodImpl(MethodImplOptions.Synchronized)]
@@ -433,8 +433,8 @@ internal sealed class DeviceManager
 			WiimoteInterop.VersionInfo versionInfo = (WiimoteInterop.VersionInfo)structure;
 			// A nonzero protocolRevision is what TryUploadStream uses to allow the large-buffer
 			// path.
-			protocolRevision = versionInfo.fne;
-			firmwareVersion = new Version(versionInfo.fnf, versionInfo.fng, versionInfo.fnh, versionInfo.fni);
+			protocolRevision = versionInfo.ProcessId;
+			firmwareVersion = new Version(versionInfo.Major, versionInfo.Minor, versionInfo.Build, versionInfo.Revision);
 			GetDevices().UpdateVersion((WiimoteInterop.VersionInfo)structure);
 			// Receiving version info raises the handlers registered through AddDisconnectHandler.
 			RaiseDisconnect();
@@ -482,7 +482,7 @@ internal sealed class DeviceManager
 		foreach (WiimoteEntry item in entries)
 		{
 			WiimoteInterop.DisconnectNotice msgData = default(WiimoteInterop.DisconnectNotice);
-			msgData.fmx = item.ID;
+			msgData.DeviceId = item.ID;
 			devices.HandleDisconnect(msgData);
 		}
 	}
@@ -491,8 +491,8 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.RumbleCommand msgData = default(WiimoteInterop.RumbleCommand);
-		msgData.fmg = wiimoteID;
-		msgData.fmh = enabled;
+		msgData.DeviceId = wiimoteID;
+		msgData.Enabled = enabled;
 		messageChannel.Send(msgData);
 	}
 
@@ -500,7 +500,7 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.DeviceIdRequest msgData = default(WiimoteInterop.DeviceIdRequest);
-		msgData.fmy = wiimoteID;
+		msgData.DeviceId = wiimoteID;
 		messageChannel.Send(msgData);
 	}
 
@@ -508,8 +508,8 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.ReportModeRequest msgData = default(WiimoteInterop.ReportModeRequest);
-		msgData.foi = wiimoteID;
-		msgData.foj = WiimoteInterop.ReportMode.DeviceDataRequest;
+		msgData.DeviceId = wiimoteID;
+		msgData.Mode = WiimoteInterop.ReportMode.DeviceDataSingle;
 		messageChannel.Send(msgData);
 	}
 
@@ -517,23 +517,23 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.ReportModeRequest msgData = default(WiimoteInterop.ReportModeRequest);
-		msgData.foi = wiimoteID;
-		msgData.foj = (reportIR ? WiimoteInterop.ReportMode.ReportTypeIRAccel : WiimoteInterop.ReportMode.ReportTypeButtonsAccel);
+		msgData.DeviceId = wiimoteID;
+		msgData.Mode = (reportIR ? WiimoteInterop.ReportMode.DeviceDataContinuousStart : WiimoteInterop.ReportMode.DeviceDataContinuousStop);
 		messageChannel.Send(msgData);
 	}
 
-	internal void SendControllerReport(int wiimoteID, WiimoteInterop.ChannelType channelType, float volume, float rate, string resourceKey, WiimoteInterop.DataFormat dataFormat, int sampleRate, uint sampleLength)
+	internal void SendControllerReport(int wiimoteID, WiimoteInterop.ChannelType channelType, float rate, float volume, string resourceKey, WiimoteInterop.DataFormat dataFormat, int sampleRate, uint sampleLength)
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.ControllerStateReport msgData = default(WiimoteInterop.ControllerStateReport);
-		msgData.fmp = wiimoteID;
-		msgData.fms = channelType;
-		msgData.fmq = volume;
-		msgData.fmr = rate;
-		msgData.fmt = resourceKey;
-		msgData.fmu = dataFormat;
-		msgData.fmv = sampleRate;
-		msgData.fmw = sampleLength;
+		msgData.DeviceId = wiimoteID;
+		msgData.Format = channelType;
+		msgData.SampleRate = rate;
+		msgData.Volume = volume;
+		msgData.FilePath = resourceKey;
+		msgData.Mode = dataFormat;
+		msgData.RepeatCount = sampleRate;
+		msgData.Duration = sampleLength;
 		messageChannel.Send(msgData);
 	}
 
@@ -541,20 +541,20 @@ internal sealed class DeviceManager
 	/// This only works for keys already uploaded by TryUploadStream. It sends the numeric resource
 	/// ID, not the key, and returns false for unknown keys.
 	/// </summary>
-	internal bool TryUpdateResource(int wiimoteID, float volume, float rate, string resourceKey, WiimoteInterop.DataFormat dataFormat, int sampleRate, uint sampleLength)
+	internal bool TryUpdateResource(int wiimoteID, float rate, float volume, string resourceKey, WiimoteInterop.DataFormat dataFormat, int sampleRate, uint sampleLength)
 	{
 		int value;
 		if (resourceIds.TryGetValue(resourceKey, out value))
 		{
 			MessageChannel messageChannel = GetChannel();
 			WiimoteInterop.CalibrationData msgData = default(WiimoteInterop.CalibrationData);
-			msgData.fmi = wiimoteID;
-			msgData.fmk = volume;
-			msgData.fml = rate;
-			msgData.fmj = value;
-			msgData.fmm = dataFormat;
-			msgData.fmn = sampleRate;
-			msgData.fmo = sampleLength;
+			msgData.DeviceId = wiimoteID;
+			msgData.SampleRate = rate;
+			msgData.Volume = volume;
+			msgData.BufferId = value;
+			msgData.Mode = dataFormat;
+			msgData.RepeatCount = sampleRate;
+			msgData.Duration = sampleLength;
 			messageChannel.Send(msgData);
 			return true;
 		}
@@ -565,8 +565,8 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.FloatSetting msgData = default(WiimoteInterop.FloatSetting);
-		msgData.fme = wiimoteID;
-		msgData.fmf = time;
+		msgData.DeviceId = wiimoteID;
+		msgData.Value = time;
 		messageChannel.Send(msgData);
 	}
 
@@ -574,7 +574,7 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.CloseRequest msgData = default(WiimoteInterop.CloseRequest);
-		msgData.fnb = resourceId;
+		msgData.BufferId = resourceId;
 		messageChannel.Send(msgData);
 	}
 
@@ -582,27 +582,27 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.ChunkHeader msgData = default(WiimoteInterop.ChunkHeader);
-		msgData.fnx = resourceId;
-		msgData.foa = channelType;
-		msgData.fny = time;
-		msgData.fnz = length;
-		msgData.fob = bufferPointer;
+		msgData.BufferId = resourceId;
+		msgData.Format = channelType;
+		msgData.SampleRate = time;
+		msgData.TotalSize = length;
+		msgData.SharedMemory = bufferPointer;
 		messageChannel.Send(msgData);
 	}
 
 	internal unsafe void SendMemoryWrite(int resourceId, WiimoteInterop.ChannelType channelType, float time, int bufferOffset, int bufferLength, byte[] buffer)
 	{
 		WiimoteInterop.MemoryWriteRequest msgData = default(WiimoteInterop.MemoryWriteRequest);
-		msgData.fnq = resourceId;
-		msgData.fnv = channelType;
-		msgData.fnr = time;
-		msgData.fns = bufferOffset;
+		msgData.BufferId = resourceId;
+		msgData.Format = channelType;
+		msgData.SampleRate = time;
+		msgData.ChunkIndex = bufferOffset;
 		// 512 is the fixed chunk size used by the chunked upload in TryUploadStream.
-		msgData.fnu = 512;
-		msgData.fnt = bufferLength;
+		msgData.ChunkSize = 512;
+		msgData.TotalSize = bufferLength;
 		// The whole buffer is copied into the fixed field. The caller in TryUploadStream always
 		// passes a 512-byte array.
-		Marshal.Copy(buffer, 0, (IntPtr)msgData.fnw, buffer.Length);
+		Marshal.Copy(buffer, 0, (IntPtr)msgData.Data, buffer.Length);
 		GetChannel().Send(msgData);
 	}
 
@@ -610,7 +610,7 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.ConnectionRequest msgData = default(WiimoteInterop.ConnectionRequest);
-		msgData.foh = wiimoteID;
+		msgData.DeviceId = wiimoteID;
 		messageChannel.Send(msgData);
 	}
 
@@ -618,13 +618,13 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.AccelerometerReport msgData = default(WiimoteInterop.AccelerometerReport);
-		msgData.fnj = wiimoteID;
-		msgData.fnk = clampMinZ;
-		msgData.fnl = clampMaxZ;
-		msgData.fnm = dataRange;
-		msgData.fnn = clampFlags;
-		msgData.fno = dataFormat;
-		msgData.fnp = flags;
+		msgData.DeviceId = wiimoteID;
+		msgData.SampleRate = clampMinZ;
+		msgData.Volume = clampMaxZ;
+		msgData.BitDepth = dataRange;
+		msgData.BufferSize = clampFlags;
+		msgData.Mode = dataFormat;
+		msgData.RepeatCount = flags;
 		messageChannel.Send(msgData);
 	}
 
@@ -632,11 +632,11 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.FeatureFlags msgData = default(WiimoteInterop.FeatureFlags);
-		msgData.foc = wiimoteID;
-		msgData.fod = accelReporting;
-		msgData.foe = setButtonReporting;
-		msgData.fof = buttonReporting;
-		msgData.fog = setAppendData;
+		msgData.DeviceId = wiimoteID;
+		msgData.Feature1 = accelReporting;
+		msgData.Feature2 = setButtonReporting;
+		msgData.Feature3 = buttonReporting;
+		msgData.Feature4 = setAppendData;
 		messageChannel.Send(msgData);
 	}
 
@@ -644,8 +644,8 @@ internal sealed class DeviceManager
 	{
 		MessageChannel messageChannel = GetChannel();
 		WiimoteInterop.DataToggle msgData = default(WiimoteInterop.DataToggle);
-		msgData.fmz = wiimoteID;
-		msgData.fna = continuousConnect;
+		msgData.DeviceId = wiimoteID;
+		msgData.Enabled = continuousConnect;
 		messageChannel.Send(msgData);
 	}
 

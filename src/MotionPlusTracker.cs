@@ -1,4 +1,4 @@
-using WiimoteInterop;
+using static WiimoteInterop;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -421,10 +421,8 @@ internal class MotionPlusTracker : ControllerRenderBase {
         return calibrationStage;
     }
 
-    internal override bool IsOffScreen {
-        get {
-            return false;
-        }
+    internal override bool IsOffScreen() {
+        return false;
     }
 
     internal float GetRoll() {

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using WiimoteLib;
 using WiiMouseUtils.Processing;
-using WiimoteInterop;
+using static WiimoteInterop;
 
 /// <summary>
 /// Pointer controller that smooths the pointer position and handles the pointer leaving the screen.

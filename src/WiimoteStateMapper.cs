@@ -1,4 +1,4 @@
-using WiimoteInterop;
+using static WiimoteInterop;
 
 /// <summary>
 /// Copies a WiimoteLib handle state into WiimoteData and WiimoteDeviceInfo, one device part per

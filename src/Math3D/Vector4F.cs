@@ -272,6 +272,15 @@ namespace Math3D
 
         internal void SetW(float p_fValue) { this.mfW = p_fValue; }
 
+        /// <summary>The X Component of the Vector</summary>
+        internal float X { get { return this.mfX; } set { this.mfX = value; } }
+
+        /// <summary>The Y Component of the Vector</summary>
+        internal float Y { get { return this.mfY; } set { this.mfY = value; } }
+
+        /// <summary>The Z Component of the Vector</summary>
+        internal float Z { get { return this.mfZ; } set { this.mfZ = value; } }
+
 
 
         #endregion

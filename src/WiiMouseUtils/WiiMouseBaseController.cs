@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using Microsoft.Win32;
-using WiimoteInterop;
+using static WiimoteInterop;
 using System.Globalization;
 using System.Text;
 
