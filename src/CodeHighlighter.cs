@@ -87,19 +87,19 @@ sealed class CodeHighlighter : SyntaxHighlighterBase {
     public CodeHighlighter() {
     }
 
-    protected override char[] OpenBrackets {
+    protected override char[] OpeningBrackets {
         get { return openingBrackets; }
     }
 
-    protected override char[] CloseBrackets {
+    protected override char[] ClosingBrackets {
         get { return closingBrackets; }
     }
 
-    protected override int LookAheadLength {
+    protected override int StateCount {
         get { return 4; }
     }
 
-    protected override string CommentPrefix {
+    protected override string SeparatorCharacters {
         get { return StringDecoder.Decode(-1375321776); }
     }
 
@@ -107,11 +107,11 @@ sealed class CodeHighlighter : SyntaxHighlighterBase {
         get { return true; }
     }
 
-    protected override string[] SingleLineCommentTokens {
+    protected override string[] BlockCommentStarts {
         get { return singleLineCommentTokens; }
     }
 
-    protected override string[] MultiLineCommentTokens {
+    protected override string[] BlockCommentEnds {
         get { return multiLineCommentTokens; }
     }
 
@@ -123,7 +123,7 @@ sealed class CodeHighlighter : SyntaxHighlighterBase {
         return (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c >= '0' && c <= '9') || c == '_';
     }
 
-    protected override void ProcessCharacter(TokenizerBase.TokenState tokenState, int value) {
+    protected override void ProcessChar(TokenizerBase.TokenState tokenState, int value) {
         byte c = (byte)value;
         HighlighterState state = (HighlighterState)tokenState;
         try {
@@ -225,7 +225,7 @@ sealed class CodeHighlighter : SyntaxHighlighterBase {
         return singleQuotes % 2 == 0;
     }
 
-    protected override void HighlightSpan(HighlightingTextBox textBox, SyntaxHighlighterBase.HighlightSpan span) {
+    protected override void HighlightRange(HighlightingTextBox textBox, SyntaxHighlighterBase.HighlightSpan span) {
         textBox.Select(span.Start, span.Length);
         textBox.SetSelFormat(2137888u, false, false, uint.MaxValue);
         textBox.CharsFormatted(true, span.Start, span.Start + span.Length);
@@ -248,7 +248,7 @@ sealed class CodeHighlighter : SyntaxHighlighterBase {
         }
 
         public Type SHType {
-            get { return typeof(ScriptHighlighter); }
+            get { return typeof(CodeHighlighter); }
         }
     }
 

@@ -150,7 +150,7 @@ public sealed class DebugOutputPanel : UserControl
 	{
 		// Runs every 250 ms on the UI thread, so appending to the text box needs no cross-thread
 		// call.
-		string text = ScriptDebug.Debug.ProcessDebug();
+		string text = ScriptDebug.Debug.TakeContents();
 		// Skips the update entirely on an empty batch so an idle script causes no repaint or
 		// scroll.
 		if (text.Length > 0)

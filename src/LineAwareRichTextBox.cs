@@ -372,18 +372,18 @@ public class LineAwareRichTextBox : RichTextBox
 	#endregion
 	#region Methods
 
-    public void SetSelectionFlags(CHARFORMAT2_MASK mask, CFE_EFFECTS effects)
+    public void SetSelectionFlags(TopicVisibility mask, LinkVisibility effects)
     {
 		NativeMethods2.CHARFORMAT2 cf2 = NativeMethods2.CreateCharFormat((NativeMethods2.CharFormatMask)mask, (NativeMethods2.CharFormatEffects)effects);
         NativeMethods2.SendMessage(this.Handle, EM_SETCHARFORMAT, SCF_SELECTION, ref cf2);
     }
 
-    public CFE_EFFECTS GetSelectionFlags()
+    public LinkVisibility GetSelectionFlags()
     {
         NativeMethods2.CHARFORMAT2 cf = NativeMethods2.CreateCharFormat(NativeMethods2.CharFormatMask.CFM_LINK | NativeMethods2.CharFormatMask.CFM_HIDDEN, 0);
 		NativeMethods2.SendMessage(this.Handle, EM_GETCHARFORMAT, SCF_SELECTION, ref cf);
 
-        return (CFE_EFFECTS)cf.dwEffects;
+        return (LinkVisibility)cf.dwEffects;
     }
 
     /// <summary>

@@ -388,7 +388,7 @@ internal sealed class SyntaxHighlighter : AutoIndentHandler
 		/// <summary>
 		/// Gets the type of the highlighter class for this language.
 		/// </summary>
-		public Type SHType { get { return typeof(ScriptHighlighter); } }
+		public Type SHType { get { return typeof(SyntaxHighlighter); } }
 
 		#endregion Public methods
 	}
