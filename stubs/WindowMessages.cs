@@ -41,6 +41,7 @@ internal static partial class WindowMessages
   {
     Control control = Control.FromHandle(hwnd);
     IntPtr result;
+    if (TryRichEdit(control, msg, wParam, lParam, out result)) return result;
     return ToWindow(hwnd, msg, wParam, lParam);
   }
 

@@ -384,7 +384,7 @@ namespace WiiMouseUtils.WiiMousePPJoy {
         }
 
         internal static int RunScriptFunctionInt(string code) {
-            return ScriptEvaluator.CountErrors("WiiMouse:Script", code);
+            return ScriptEvaluator.CountErrors("CSharp", code);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace WiiMouseUtils.WiiMousePPJoy {
         }
 
         internal static void HandleCompileRequest(object sender, CompileResultEventArgs e) {
-            ScriptEvaluator.CompileSource("WiiMouse:Script", e.Code, e.Errors);
+            ScriptEvaluator.CompileSource("CSharp", e.Code, e.Errors);
         }
 
         internal string ShowEditor(IWin32Window wnd, string code, List<ErrorDetails> errors) {
@@ -461,7 +461,7 @@ namespace WiiMouseUtils.WiiMousePPJoy {
                 object dummy;
                 try {
                     string classMapping = forBeforeMapping ? "BeforeMapping" : "AfterMapping";
-                    string divClassName = "ScriptClass";
+                    string divClassName = GetScriptTemplatePath();
                     // A false return, meaning the class or method was not found, is thrown here so
                     // that it goes through the same record-and-notify path as a script exception.
                     if (!ScriptEvaluator.InvokeStatic(assemblyCache, divClassName, classMapping, out dummy, new object[] { this }))
@@ -494,7 +494,7 @@ namespace WiiMouseUtils.WiiMousePPJoy {
             // Releases the previous assembly's temp files before compiling the new text. Compile
             // errors are collected into scriptErrors.
             ScriptEvaluator.DeleteTempFiles(ref assemblyCache, ref parameters);
-            assemblyCache = ScriptEvaluator.CompileAssembly("WiiMouse:Script", scriptText, scriptErrors, scriptDebugString, true, out parameters);
+            assemblyCache = ScriptEvaluator.CompileAssembly("CSharp", scriptText, scriptErrors, scriptDebugString, true, out parameters);
         }
 
         internal bool IsScriptReady() {
