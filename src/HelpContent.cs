@@ -18,10 +18,10 @@ internal sealed partial class HelpContent
     /// The two placeholders are filled by the static constructor before the regex is built, so this
     /// string must keep exactly the {0} and {1} slots.
     /// </summary>
-    protected static String LinkPattern = @"^{0}#r<{1}*>$";
+    protected static String LinkPattern = @"(\[({0}|{1}):)([^|\]]*)(\|)([^\]]*)(\])";
     protected static String AreaPattern = StringDecoder.Decode( -1375319698 );
     protected static String ImagePattern = StringDecoder.Decode( -1375319698 );
-    protected static String CommandPattern = @"^#f<{0}*>#r<{1}*>#a<{2}*>$";
+    protected static String CommandPattern = @"^#({0}|{1}|{2})<([^|>]*)\|([^>]*)>$";
     protected static String MarkerFormat = StringDecoder.Decode( -1375319619 );
     protected static String RtfStartMarker = String.Format( MarkerFormat, StringDecoder.Decode( -1375319606 ) );
     protected static String RtfEndMarker = String.Format( MarkerFormat, StringDecoder.Decode( -1375319587 ) );

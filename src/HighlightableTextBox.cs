@@ -40,9 +40,9 @@ public sealed class HighlightableTextBox : RichTextBoxBase
 	/// <summary>
 	/// The outline is drawn after the base paint so that it lies on top of the text.
 	/// </summary>
-	protected override void ezo(PaintEventArgs e)
+	protected override void OnPaintOver(PaintEventArgs e)
 	{
-		base.ezo(e);
+		base.OnPaintOver(e);
 		if (highlightPath != null && outlinePen != null)
 		{
 			e.Graphics.DrawPath(outlinePen, highlightPath);

@@ -428,7 +428,7 @@ internal sealed class MainForm2 : global::System.Windows.Forms.Form {
     /// </summary>
     protected void OpenPage(bool automatic) {
         try {
-            UpdateDialog.ShowUpdateDialogForApp(typeof(global::HelpForm), automatic ? UpdateDialog.UpdateDisplayMode.Startup : UpdateDialog.UpdateDisplayMode.Manual, pageKey, false, true);
+            UpdateDialog.ShowUpdateDialogForApp(typeof(global::HelpViewerForm), automatic ? UpdateDialog.UpdateDisplayMode.Startup : UpdateDialog.UpdateDisplayMode.Manual, pageKey, false, true);
         } catch {
         }
     }
