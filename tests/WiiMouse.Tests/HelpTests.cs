@@ -1,0 +1,74 @@
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+
+// The help viewer: the help document from the resources, F1 on a control with a topic, the
+// outline, and a link to another topic; the compressed-RTF reader it rests on.
+public class HelpTests
+{
+  static T Field<T>(object target, string name)
+  {
+    return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+  }
+
+  static void Raise(Control control, string method, object args)
+  {
+    typeof(Control).Assembly.GetType("System.Windows.Forms." + (method == "OnLinkClicked" ? "RichTextBox" : "Control"))
+      .GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new[] { args });
+  }
+
+  static string Decompress(byte[] data)
+  {
+    using (MemoryStream output = new MemoryStream())
+    {
+      Assert.True(RtfDecompressor.DecompressStream(new MemoryStream(data), output));
+      return Encoding.ASCII.GetString(output.ToArray());
+    }
+  }
+
+  [Fact]
+  public void F1OpensTheControlsTopicWithTheOutlineAndALinkMovesToAnotherTopic()
+  {
+    // Mono's RichTextBox has no StreamIn, so the document is handed over as RTF text.
+    string rtf = Decompress(LocalizedResources.GetBinaryBytes());
+    HelpTopicProvider.SetViewerFactory(() => new HelpViewerForm(rtf, HelpViewerForm.ResourceImagesToDictionary(typeof(WiiMouse.HelpImages)), 500));
+    using (Form form = new Form())
+    using (HelpTopicProvider topics = new HelpTopicProvider())
+    {
+      Button button = new Button();
+      form.Controls.Add(button);
+      topics.SetTopicName(button, "-1375331983");
+      form.Show();
+      Raise(button, "OnKeyDown", new KeyEventArgs(Keys.F1));
+      Application.DoEvents();
+
+      HelpViewerForm viewer = (HelpViewerForm)HelpTopicProvider.GetViewer();
+      Assert.True(viewer.Visible);
+      Assert.Equal("-1375331983", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
+      TreeView outline = Field<TreeView>(viewer, "outlineTreeView");
+      Assert.Equal("Help", outline.Nodes[0].Text);
+      Assert.Equal("Main window", outline.Nodes[0].Nodes[0].Text);
+
+      HighlightableTextBox topic = Field<HighlightableTextBox>(viewer, "topicTextBox");
+      Assert.Contains("[-1375318524:-1375331694|Controllers]", topic.Text);
+      Raise(topic, "OnLinkClicked", new LinkClickedEventArgs("[-1375318524:-1375331694|Controllers]"));
+      Assert.Equal("-1375331694", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
+      Assert.StartsWith("#0<-1375331694|Controllers", topic.Text);
+      HelpTopicProvider.SetViewerFactory(null);
+    }
+  }
+
+  [Fact]
+  public void CompressedRtfIsExpandedAndADamagedChecksumIsRefused()
+  {
+    // The example of the compressed-RTF format's description.
+    byte[] data = { 0x2d, 0x00, 0x00, 0x00, 0x2b, 0x00, 0x00, 0x00, 0x4c, 0x5a, 0x46, 0x75, 0xf1, 0xc5, 0xc7, 0xa7,
+      0x03, 0x00, 0x0a, 0x00, 0x72, 0x63, 0x70, 0x67, 0x31, 0x32, 0x35, 0x42, 0x32, 0x0a, 0xf3, 0x20,
+      0x68, 0x65, 0x6c, 0x09, 0x00, 0x20, 0x62, 0x77, 0x05, 0xb0, 0x6c, 0x64, 0x7d, 0x0a, 0x80, 0x0f, 0xa0 };
+    Assert.Equal("{\\rtf1\\ansi\\ansicpg1252\\pard hello world}\r\n", Decompress(data));
+    data[12] ^= 1;
+    Assert.False(RtfDecompressor.DecompressStream(new MemoryStream(data), new MemoryStream()));
+  }
+}
