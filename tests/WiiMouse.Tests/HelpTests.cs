@@ -56,8 +56,26 @@ public class HelpTests
       Raise(topic, "OnLinkClicked", new LinkClickedEventArgs("[-1375318524:-1375331694|Controllers]"));
       Assert.Equal("-1375331694", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
       Assert.StartsWith("#0<-1375331694|Controllers", topic.Text);
+
+      // An application link names what it is for (here the about box's key).
+      string appLink = null;
+      viewer.AppLinkClicked += (sender, args) => appLink = args.LinkText;
+      Raise(topic, "OnLinkClicked", new LinkClickedEventArgs("[@:-1375314016|About]"));
+      Assert.Equal("-1375314016", appLink);
       HelpTopicProvider.SetViewerFactory(null);
     }
+  }
+
+  [Fact]
+  public void TheHelpLinkOpensTheFirstTopic()
+  {
+    string rtf = Decompress(LocalizedResources.GetBinaryBytes());
+    HelpTopicProvider.SetViewerFactory(() => new HelpViewerForm(rtf, null, -1));
+    Assert.True(HelpTopicProvider.DisplayHelp());
+    Application.DoEvents();
+    HelpViewerForm viewer = (HelpViewerForm)HelpTopicProvider.GetViewer();
+    Assert.Equal("-1375294831", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
+    HelpTopicProvider.SetViewerFactory(null);
   }
 
   [Fact]
