@@ -97,19 +97,19 @@ internal abstract class SyntaxHighlighterBase : SyntaxLineProcessor
 	}
 
 	/// <summary>
-	/// Vetoes an undo step in the middle of a word: a step ends at whitespace, a separator or a
-	/// bracket.
+	/// Vetoes an undo step inside a word, so a word typed is undone at once: a step starts only
+	/// where the typed character follows whitespace, a separator or a bracket.
 	/// </summary>
 	public override bool ShouldAddUndoBreak(HighlightingTextBox textBox, string fullText, string selectedText)
 	{
 		int caret = textBox.SelectionStart;
-		if (caret == 0 || caret > fullText.Length || selectedText.Length > 0)
+		if (caret < 2 || caret > fullText.Length || selectedText.Length > 0)
 		{
 			return true;
 		}
-		char typed = fullText[caret - 1];
-		return char.IsWhiteSpace(typed) || SeparatorCharacters.IndexOf(typed) != -1
-			|| Array.IndexOf(OpeningBrackets, typed) != -1 || Array.IndexOf(ClosingBrackets, typed) != -1;
+		char previous = fullText[caret - 2];
+		return char.IsWhiteSpace(previous) || SeparatorCharacters.IndexOf(previous) != -1
+			|| Array.IndexOf(OpeningBrackets, previous) != -1 || Array.IndexOf(ClosingBrackets, previous) != -1;
 	}
 
 	private int FindToken(string text, string[] tokens, int from)
