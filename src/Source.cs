@@ -47,12 +47,12 @@ internal static class RoundedRectangleExtensions
 
 	internal static void DrawRoundedRectangle(this Graphics g, Pen pen, RectangleF rect, float radius)
 	{
-		g.DrawRoundedRectangle(pen, rect.Left, rect.Top, rect.Width, rect.Height, radius);
+		DrawRoundedRectangle(g, pen, rect.Left, rect.Top, rect.Width, rect.Height, radius);
 	}
 
 	internal static void DrawRoundedRectangle(this Graphics g, Pen pen, Rectangle rect, float radius)
 	{
-		g.DrawRoundedRectangle(pen, rect.Left, rect.Top, rect.Width, rect.Height, radius);
+		DrawRoundedRectangle(g, pen, rect.Left, rect.Top, rect.Width, rect.Height, radius);
 	}
 
 	internal static void FillRoundedRectangle(this Graphics g, Brush b, float x, float y, float width, float height, float radius)
@@ -66,12 +66,12 @@ internal static class RoundedRectangleExtensions
 
 	internal static void FillRoundedRectangle(this Graphics g, Brush b, RectangleF rect, float radius)
 	{
-		g.FillRoundedRectangle(b, rect.Left, rect.Top, rect.Width, rect.Height, radius);
+		FillRoundedRectangle(g, b, rect.Left, rect.Top, rect.Width, rect.Height, radius);
 	}
 
 	internal static void FillRoundedRectangle(this Graphics g, Brush b, Rectangle rect, float radius)
 	{
-		g.FillRoundedRectangle(b, rect.Left, rect.Top, rect.Width, rect.Height, radius);
+		FillRoundedRectangle(g, b, rect.Left, rect.Top, rect.Width, rect.Height, radius);
 	}
 
 	internal static void FillAndDrawRoundedRectangle(this Graphics g, Pen pen, Brush b, RectangleF rect, float radius)

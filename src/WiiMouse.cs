@@ -178,7 +178,7 @@ public class RichTextBoxBase2 : LineAwareRichTextBox
 		NativeMethods2.GetClientRect(this.Handle, out clientRect, false);
 		Rectangle bounds = (Rectangle)clientRect;
 		int firstVisibleCharIndex = this.GetCharIndexFromPosition(bounds.Location);
-		int lastVisibleCharIndex = this.GetCharIndexFromPosition(new Point(bounds.Right, bounds.Bottom));
+		int lastVisibleCharIndex = this.GetCharIndexFromPosition(new System.Drawing.Point(bounds.Right, bounds.Bottom));
 		int firstVisibleLineIndex = base.GetLineFromCharIndex(firstVisibleCharIndex);
 		int lastVisibleLineIndex = base.GetLineFromCharIndex(lastVisibleCharIndex);
 		return this.IsLineRangeRepaintable(firstVisibleLineIndex, lastVisibleLineIndex);
