@@ -79,4 +79,23 @@ public class EditorTests
       Assert.NotEqual(Comment, ColorAt(box, 9));
     }
   }
+
+  [Fact]
+  public void TypingABlockCommentOpenerColoursTheLinesItOpens()
+  {
+    using (var form = new Form())
+    {
+      var box = new HighlightingTextBox { Dock = DockStyle.Fill };
+      form.Controls.Add(box);
+      form.Show();
+      box.Text = "a x\nb y)\nc z\n";
+      box.SyntaxHighlighter = new CSharpHighlighter();
+      Assert.NotEqual(Comment, ColorAt(box, 6));
+      box.Select(2, 0);
+      Type(box, "(");
+      Application.DoEvents();
+      Assert.Equal(Comment, ColorAt(box, 7));
+      Assert.NotEqual(Comment, ColorAt(box, 12));
+    }
+  }
 }
