@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Xunit;
 
 // The update check as the updates link starts it, against the update-server stand-in: what the
-// message box that comes up says.
+// message box that comes up says (the type only names the assembly whose version is installed).
 public class UpdateTests
 {
   // The caption and text of the message box that the manual check shows.
@@ -29,7 +29,7 @@ public class UpdateTests
           }
       };
       timer.Start();
-      UpdateDialog.ShowUpdateDialogForApp(typeof(HelpViewerForm), UpdateDialog.UpdateDisplayMode.Manual, "-1375331245", false, true);
+      UpdateDialog.ShowUpdateDialogForApp(typeof(UpdateDialog), UpdateDialog.UpdateDisplayMode.Manual, "-1375331245", false, true);
       for (DateTime limit = DateTime.Now.AddSeconds(20); shown == null && DateTime.Now < limit; Thread.Sleep(10))
         Application.DoEvents();
       return shown;
