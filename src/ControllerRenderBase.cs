@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using WiimoteLib;
+using PointF = System.Drawing.PointF;
 using WiiMouseUtils.Processing;
 using static WiimoteInterop;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using WiimoteLib;
+using PointF = System.Drawing.PointF;
 using WiiMouseUtils.Processing;
 using static WiimoteInterop;
 

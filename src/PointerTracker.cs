@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using WiimoteLib;
+using PointF = System.Drawing.PointF;
 
 /// <summary>
 /// Turns the two light points into a cursor position and rotation, scaled by the points' spacing.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using WiimoteLib;
+using PointF = System.Drawing.PointF;
 
 /// <summary>
 /// Turns two tracked light points into a pointer direction that stands for button presses, either
@@ -438,12 +439,12 @@ sealed class TiltHoldGesture: TwoFingerGesture
 
 	#endregion
 
-	internal override void DrawOverlay(Graphics g, int width, int height, WiimoteState state, WiimoteHandle handle, bool debug)
+	internal override void DrawStatusText(Graphics g, int width, int height, WiimoteState state, WiimoteHandle handle, bool debug)
 	{
 		if (debug)
         {
             g.DrawString(StringDecoder.Decode(-1375331140), BodyFont, Brushes.Gray, 10, 10);
         }
-		base.DrawOverlay (g, width, height, state, handle, false);
+		base.DrawStatusText (g, width, height, state, handle, false);
 	}
 }

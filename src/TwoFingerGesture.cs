@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using WiimoteLib;
+using PointF = System.Drawing.PointF;
 
 /// <summary>
 /// Pointer tracker where the distance between the two closest tracked points gives the scale.
@@ -37,7 +38,7 @@ internal class TwoFingerGesture : PointerTracker2 {
       PointF center = ControllerRenderBase.AveragePositionCount(points, 2);
       gestureCenter = center;
     }
-    return TryApplyScale(points, -scaleTolerance, 1f + scaleTolerance);
+    return FilterTouchPoints(points, -scaleTolerance, 1f + scaleTolerance);
   }
   internal override void DrawStatusText(Graphics graphics, int width, int height, WiimoteState state, WiimoteHandle handle, bool showText) {
     if (showText) {

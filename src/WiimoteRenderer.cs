@@ -459,7 +459,7 @@ internal static class WiimoteRenderer
 	internal static Point DrawIRCamera(
 		Graphics g, Font font, Point p,
 		string label, float boxsize,
-		float x, float y, float z, float w,
+		float x, float y, float z,
 		WiimoteInterop.IRSensor sensor1,
 		WiimoteInterop.IRSensor sensor2,
 		WiimoteInterop.IRSensor sensor3,
@@ -688,7 +688,7 @@ internal static class WiimoteRenderer
 						"LED1", "LED2", "LED3", "LED4",
 						"PLUS", "MINUS" },
 					new bool[] {
-						data.WiimoteSoundsRunning > 0, data.WiimoteRumble,
+						data.WiimoteSoundsRunning, data.WiimoteRumble,
 						data.WiimoteLed1, data.WiimoteLed2,
 						data.WiimoteLed3, data.WiimoteLed4,
 						data.MotionPlusBuiltIn, data.MotionPlusAvailable,

@@ -16,7 +16,7 @@ sealed class StatusOverlay : PointerTracker
   internal override void DrawStatusText(Graphics d, int x, int y, WiimoteState ws, WiimoteHandle env, bool disabled)
   {
     if (disabled)
-      d.DrawString("Wiimote Disabled", LabelFont, Brushes.Gray, 10, 10);
+      d.DrawString("Wiimote Disabled", BodyFont, Brushes.Gray, 10, 10);
     base.DrawStatusText(d, x, y, ws, env, false);
   }
 }

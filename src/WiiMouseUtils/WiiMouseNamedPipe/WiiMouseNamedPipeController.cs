@@ -136,7 +136,7 @@ namespace WiiMouseUtils.WiiMouseNamedPipe
 
         internal void SetCursorSensitivity(float degrees)
         {
-            this.PointerState.SetRotation(this.wiimote.GetState(), MathUtil.DegreesToRadians(degrees));
+            this.PointerState.TryAlignOrientation(this.wiimote.GetState(), MathUtil.DegreesToRadians(degrees));
         }
 
         internal override ControllerRenderBase GetExtensionController()
