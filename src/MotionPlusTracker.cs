@@ -9,6 +9,7 @@ using WiimoteLib;
 using PointF = System.Drawing.PointF;
 using Matrix4F = Math3D.Matrix4F;
 using Vector4F = Math3D.Vector4F;
+using PointF = System.Drawing.PointF;
 
 internal class MotionPlusTracker : ControllerRenderBase {
     /// <summary>
