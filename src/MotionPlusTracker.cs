@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using Math3D;
 using WiimoteLib;
-using PointF = System.Drawing.PointF;
 using Matrix4F = Math3D.Matrix4F;
 using Vector4F = Math3D.Vector4F;
 using PointF = System.Drawing.PointF;
