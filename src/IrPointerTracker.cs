@@ -200,8 +200,8 @@ internal sealed class IrPointerTracker : ControllerRenderBase
 			PointF? point = entry.Value.MapToNormalised(smoothedDot, MappingBehavior.Disallow);
 			if (point.HasValue)
 			{
-				selectedIndex = entry.Key;
 				smoothedPoint = point.Value;
+				selectedIndex = entry.Key;
 				return;
 			}
 			if (fallback < 0 || entry.Key == selectedIndex)
@@ -209,11 +209,11 @@ internal sealed class IrPointerTracker : ControllerRenderBase
 				fallback = entry.Key;
 			}
 		}
-		selectedIndex = fallback;
 		if (fallback >= 0)
 		{
 			smoothedPoint = mappings[fallback].MapToNormalised(smoothedDot, MappingBehavior.Truncate).Value;
 		}
+		selectedIndex = fallback;
 	}
 
 	/// <summary>

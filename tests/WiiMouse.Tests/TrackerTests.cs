@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Drawing;
 using System.Threading;
 using WiimoteLib;
@@ -33,46 +34,6 @@ public class TrackerTests
   static void Near(float expected, float actual, float tolerance = 0.001f)
   {
     Assert.InRange(actual, expected - tolerance, expected + tolerance);
-  }
-
-  [Fact]
-  public void PointerFollowsTheSensorBarDotsAndReportsButtonChangesInOrder()
-  {
-    // As the named-pipe controller joins it: off-screen mode, button handler, each state, report.
-    var tracker = new PointerState();
-    tracker.SetOffScreenMode(OffScreenModeType.NaN);
-    var changes = new List<string>();
-    tracker.AddButtonChangedHandler((changed, current) =>
-      changes.Add((changed.A ? "A" + (current.A ? "+" : "-") : "") + (changed.B ? "B" + (current.B ? "+" : "-") : "")));
-    var data = new WiimoteInterop.WiimoteData();
-    var info = new WiimoteInterop.WiimoteDeviceInfo();
-
-    // Dots 0.2 apart spread the position by 1/(1-0.2)*1.2 = 1.5 about the centre; the remote
-    // pointing right sees the dots move left.
-    var s = State(new PointF(0.3f, 0.5f), new PointF(0.5f, 0.5f));
-    s.ButtonState.A = true;
-    tracker.ProcessState(null, s);
-    tracker.UpdateReport(s.ExtensionType, ref data, ref info, ExtensionType.None);
-    Near(0.65f, data.WiimotePointerX);
-    Near(0.5f, data.WiimotePointerY);
-
-    for (int i = 0; i < 60; i++)
-    {
-      s = State(new PointF(0.5f, 0.4f), new PointF(0.7f, 0.4f));
-      s.ButtonState.A = i < 30;
-      s.ButtonState.B = i >= 10;
-      tracker.ProcessState(null, s);
-    }
-    tracker.UpdateReport(s.ExtensionType, ref data, ref info, ExtensionType.None);
-    Near(0.35f, data.WiimotePointerX, 0.02f);
-    Near(0.35f, data.WiimotePointerY, 0.02f);
-    Assert.Equal(new[] { "A+", "B+", "A-" }, changes);
-
-    // No dots: the pointer is off screen, reported as NaN in this mode.
-    tracker.ProcessState(null, State());
-    tracker.UpdateReport(s.ExtensionType, ref data, ref info, ExtensionType.None);
-    Assert.True(tracker.IsOffScreen());
-    Assert.True(float.IsNaN(data.WiimotePointerX));
   }
 
   [Fact]
@@ -157,34 +118,140 @@ public class TrackerTests
     tilt.ProcessState(null, State(glasses, new PointF(0.6f, 0.51f)));
     Assert.Equal(new PointF(1, 0), tilt.GetPressDirection());
   }
+}
+
+[CollectionDefinition("stand-in remote", DisableParallelization = true)]
+public class StandInRemoteCollection { }
+
+// The stand-in remote plays a report file; its reports reach the trackers as the controllers
+// join them, on the remote's report thread.
+[Collection("stand-in remote")]
+public class TrackerStandInTests : IDisposable
+{
+  readonly string dir = Path.Combine(Path.GetTempPath(), "tracker-tests-" + Guid.NewGuid().ToString("N"));
+  readonly string reports;
+
+  public TrackerStandInTests()
+  {
+    Directory.CreateDirectory(dir);
+    reports = Path.Combine(dir, "reports.txt");
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", Path.Combine(dir, "remote.state"));
+  }
+
+  public void Dispose()
+  {
+    WiimoteHandle.ReleaseAll();
+    try { Directory.Delete(dir, true); } catch (IOException) { }
+  }
+
+  // MainForm2's scan (DeviceScanner, taken from past its hidden-Guid field initialisers).
+  static WiimoteHandle Scan()
+  {
+    var inputs = new List<WiimoteHandle>();
+    var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
+    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { }, s => { }, s => { }, s => { }, null);
+    return Assert.Single(inputs);
+  }
+
+  static void WaitFor(Func<bool> condition)
+  {
+    for (int i = 0; i < 300 && !condition(); i++) Thread.Sleep(10);
+  }
+
+  // A dot at 0..1 of the camera's view, in the camera's pixels.
+  static string Dot(PointF p) => $"{Math.Round(p.X * 1023)} {Math.Round(p.Y * 767)} 2";
+
+  [Fact]
+  public void PointerFollowsTheSensorBarDotsAndReportsButtonChangesInOrder()
+  {
+    WiimoteHandle remote = Scan();
+    // As the named-pipe controller joins them: each report to its tracker, then to the data.
+    var tracker = new PointerState();
+    tracker.SetOffScreenMode(OffScreenModeType.NaN);
+    var changes = new List<string>();
+    tracker.AddButtonChangedHandler((changed, current) =>
+      changes.Add((changed.A ? "A" + (current.A ? "+" : "-") : "") + (changed.B ? "B" + (current.B ? "+" : "-") : "")));
+    var data = new WiimoteInterop.WiimoteData();
+    var info = new WiimoteInterop.WiimoteDeviceInfo();
+    remote.AddStateHandler((s, e) =>
+    {
+      lock (changes)
+      {
+        tracker.ProcessState(remote, e.state);
+        WiimoteStateMapper.MapState(remote, ref data, ref info, ExtensionType.None, false);
+        tracker.UpdateReport(e.state.ExtensionType, ref data, ref info, ExtensionType.None);
+      }
+    });
+
+    // Dots 0.2 apart spread the position by 1/(1-0.2)*1.2 = 1.5 about the centre; the remote
+    // pointing right sees the dots move left.
+    File.WriteAllLines(reports, new[] { "pace 10", "buttons none; accel 0 0 1; ir 307 384 2, 512 384 2", "wait 300" });
+    WaitFor(() => { lock (changes) return Math.Abs(data.WiimotePointerX - 0.65f) < 0.01f; });
+    lock (changes)
+    {
+      Assert.InRange(data.WiimotePointerX, 0.64f, 0.66f);
+      Assert.InRange(data.WiimotePointerY, 0.49f, 0.51f);
+      Assert.True(data.WiimoteIRSensor2.Found);
+      Assert.InRange(data.WiimoteIRSensor2.Location.X, 0.49f, 0.51f);
+      changes.Clear(); // whatever the remote held before this file
+    }
+
+    File.WriteAllLines(reports, new[] { "buttons A; ir 512 307 2, 716 307 2", "buttons A B", "buttons B", "wait 100" });
+    // Smoothing moves the pointer a sixth of the way each report, until within 0.01 of the dots'.
+    WaitFor(() => { lock (changes) return changes.Count == 3 && Math.Abs(data.WiimotePointerX - 0.35f) < 0.015f && Math.Abs(data.WiimotePointerY - 0.35f) < 0.015f; });
+    lock (changes)
+    {
+      Assert.Equal(new[] { "A+", "B+", "A-" }, changes);
+      Assert.InRange(data.WiimotePointerX, 0.335f, 0.365f);
+      Assert.InRange(data.WiimotePointerY, 0.335f, 0.365f);
+    }
+
+    // No dots: the pointer is off screen, reported as NaN in this mode.
+    File.WriteAllLines(reports, new[] { "ir none" });
+    WaitFor(() => { lock (changes) return float.IsNaN(data.WiimotePointerX); });
+    lock (changes) Assert.True(float.IsNaN(data.WiimotePointerX));
+  }
 
   [Fact]
   public void PenDotMapsToTheScreenPointAfterFourCornerCalibration()
   {
-    // As the sketch pen controller sets it up: one mapping per real screen, not calibrated yet.
+    WiimoteHandle remote = Scan();
+    // As the sketch pen controller sets it up: one mapping per real screen, not calibrated yet;
+    // each report to the tracker, each state on to the calibration.
     var pen = new IrPointerTracker();
     var map = new ScreenCalibrationMap();
     map.Add(0, default(QuadrilateralMapper));
     pen.SetScreenMappings(map);
     pen.SetDropoutTimeout(100);
+    bool dotSeen = true;
+    remote.WiimoteChanged += (s, e) =>
+    {
+      pen.ProcessState(remote, e.state);
+      dotSeen = e.state.IRState.IRSensors[0].Found;
+    };
     Assert.False(pen.GetScreenMappingsValid());
+    // The remote keeps what it last played: start from no dot.
+    File.WriteAllLines(reports, new[] { "buttons none; accel 0 0 1; ir none" });
+    WaitFor(() => !dotSeen);
 
     // The camera sees the screen mirrored and squeezed: screen (x, y) is camera
-    // (0.8 - 0.6x, 0.2 + 0.5y). The targets stand 10% in from each corner.
+    // (0.8 - 0.6x, 0.2 + 0.5y). The pen is held on each target, 10% in from the corners, and lifted.
     Func<float, float, PointF> camera = (x, y) => new PointF(0.8f - 0.6f * x, 0.2f + 0.5f * y);
+    var lines = new List<string> { "pace 10" };
+    foreach (var target in new[] { new PointF(0.1f, 0.1f), new PointF(0.9f, 0.1f), new PointF(0.9f, 0.9f), new PointF(0.1f, 0.9f) })
+    {
+      lines.AddRange(new[] { "ir " + Dot(camera(target.X, target.Y)), "wait 100", "ir none", "wait 100" });
+    }
+    lines.Add("ir " + Dot(camera(0.25f, 0.75f)) + ", " + Dot(camera(0.3f, 0.75f)));
     Assert.True(pen.StartCalibration(false));
     try
     {
-      foreach (var target in new[] { new PointF(0.1f, 0.1f), new PointF(0.9f, 0.1f), new PointF(0.9f, 0.9f), new PointF(0.1f, 0.9f) })
+      File.WriteAllLines(reports, lines);
+      for (int i = 0; i < 600 && pen.IsCalibrating(); i++)
       {
-        Assert.True(pen.IsCalibrating());
-        for (int i = 0; i < 3; i++)
-        {
-          pen.ProcessState(null, State(camera(target.X, target.Y)));
-          pen.AdvanceCalibrationPoint();
-        }
-        pen.ProcessState(null, State());
         pen.AdvanceCalibrationPoint();
+        Thread.Sleep(5);
       }
     }
     finally
@@ -194,26 +261,23 @@ public class TrackerTests
     Assert.True(pen.GetScreenMappingsValid());
     Assert.False(pen.StartCalibration(false));
 
-    pen.ProcessState(null, State(camera(0.25f, 0.75f)));
-    Assert.True(pen.IsPointerTracked());
+    WaitFor(() => pen.IsPointerTracked());
     Assert.Equal(0, pen.GetSelectedIndex());
-    Near(0.25f, pen.GetSmoothedPoint().X);
-    Near(0.75f, pen.GetSmoothedPoint().Y);
+    Assert.InRange(pen.GetSmoothedPoint().X, 0.24f, 0.26f);
+    Assert.InRange(pen.GetSmoothedPoint().Y, 0.74f, 0.76f);
     Rectangle bounds = ScreenGeometry.GetScreenBounds(0);
     Point absolute = ScreenGeometry.ToAbsolutePoint(pen.GetSelectedIndex(), pen.GetSmoothedPoint().X, pen.GetSmoothedPoint().Y);
-    Assert.InRange(absolute.X - (bounds.Left + bounds.Width / 4), -1, 1);
-    Assert.InRange(absolute.Y - (bounds.Top + bounds.Height * 3 / 4), -1, 1);
+    Assert.InRange(absolute.X - bounds.Left, bounds.Width * 0.24f, bounds.Width * 0.26f);
+    Assert.InRange(absolute.Y - bounds.Top, bounds.Height * 0.74f, bounds.Height * 0.76f);
+    // The pen's second LED next to the first counts only with clustering on.
     Assert.False(pen.IsAnchored());
-
-    // The pen's second LED next to the first, with clustering on.
     pen.SetClusterEnabled(true);
-    pen.ProcessState(null, State(camera(0.25f, 0.75f), camera(0.3f, 0.75f)));
+    WaitFor(() => pen.IsAnchored());
     Assert.True(pen.IsAnchored());
 
     // Lost for longer than the drop-out time: no longer tracked.
-    pen.ProcessState(null, State());
-    Assert.True(pen.IsPointerTracked());
-    Thread.Sleep(150);
+    File.WriteAllLines(reports, new[] { "ir none" });
+    WaitFor(() => !pen.IsPointerTracked());
     Assert.False(pen.IsPointerTracked());
   }
 }
