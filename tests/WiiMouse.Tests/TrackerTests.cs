@@ -9,28 +9,10 @@ using Xunit;
 using Point = System.Drawing.Point;
 using PointF = System.Drawing.PointF;
 
-// The trackers each controller hands its remote's states to: the pointer from the sensor bar's two
-// dots, button changes, Motion Plus orientation, the finger pinch, the glasses' tilt-hold and the
-// sketch pen's four-corner calibration.
+// The trackers each controller hands its remote's states to. The stand-in remote sends no Motion
+// Plus data, so that state is built here as the remote's parser fills it.
 public class TrackerTests
 {
-  // A state as the remote reports it: buttons, accelerometer, up to four IR dots (0..1 of the
-  // camera's view), extension and Motion Plus rates in degrees per second.
-  static WiimoteState State(params PointF[] dots)
-  {
-    var s = new WiimoteState();
-    s.ExtensionType = ExtensionType.None;
-    s.AccelState.Values.Z = 1f;
-    for (int i = 0; i < dots.Length; i++)
-    {
-      s.IRState.IRSensors[i].Found = true;
-      s.IRState.IRSensors[i].Position.X = dots[i].X;
-      s.IRState.IRSensors[i].Position.Y = dots[i].Y;
-      s.IRState.IRSensors[i].Size = 2;
-    }
-    return s;
-  }
-
   static void Near(float expected, float actual, float tolerance = 0.001f)
   {
     Assert.InRange(actual, expected - tolerance, expected + tolerance);
@@ -39,12 +21,12 @@ public class TrackerTests
   [Fact]
   public void MotionPlusRatesTurnThePointerVector()
   {
+    // As the named-pipe controller joins its tracker: each state, then the data sent to clients.
     var tracker = new PointerState();
     var data = new WiimoteInterop.WiimoteData();
     var info = new WiimoteInterop.WiimoteDeviceInfo();
-    var s = State();
+    var s = new WiimoteState();
     s.ExtensionType = ExtensionType.MotionPlus;
-    s.AccelState.Values.Z = 0f;
     s.MotionPlusState.GyroState.Values.Pitch = 90f;
     tracker.ProcessState(null, s);
     Thread.Sleep(100);
@@ -67,56 +49,43 @@ public class TrackerTests
   }
 
   [Fact]
-  public void FingersPinchPressesAtTheirCentre()
+  public void PipeMessagesFitTheChannelAndDecodeOnTheOtherEnd()
   {
-    var tracker = new PointerTracker2();
-    tracker.SetScale(1f);
-    tracker.ProcessState(null, State(new PointF(0.3f, 0.4f), new PointF(0.5f, 0.4f)));
-    Assert.False(tracker.IsPressed());
-    Near(0.4f, tracker.CurrentOutput.X);
-    Near(0.4f, tracker.CurrentOutput.Y);
-
-    // The fingers close in to 0.04 apart: a press.
-    tracker.ProcessState(null, State(new PointF(0.38f, 0.4f), new PointF(0.42f, 0.4f)));
-    Assert.True(tracker.IsPressed());
-    Assert.Equal(new PointF(1, 0), tracker.GetPressDirection());
-  }
-
-  [Fact]
-  public void GlassesHoldStillForARightPressAndTiltForTheDirection()
-  {
-    var glasses = new PointF(0.5f, 0.5f);
-    var hold = new TiltHoldGesture();
-    hold.SetMode(TiltHoldGesture.GestureMode.Hold);
-    hold.SetHoldSeconds(0.1f);
-    hold.ProcessState(null, State(glasses));
-    Assert.False(hold.IsPressed());
-
-    // The second LED comes 0.1 from the first and stays: waiting, then after the hold time a
-    // right press, the pointer held where the wait began.
-    hold.ProcessState(null, State(glasses, new PointF(0.6f, 0.5f)));
-    hold.ProcessState(null, State(glasses, new PointF(0.6f, 0.5f)));
-    Assert.False(hold.IsPressed());
-    Thread.Sleep(150);
-    hold.ProcessState(null, State(glasses, new PointF(0.6f, 0.5f)));
-    Assert.True(hold.IsPressed());
-    Assert.Equal(new PointF(0, -1), hold.GetPressDirection());
-    Assert.Equal(glasses, hold.CurrentOutput);
-    Assert.Equal(TiltHoldGesture.GestureState.RightDown, hold.GetState());
-
-    hold.ProcessState(null, State(glasses));
-    Assert.False(hold.IsPressed());
-    Assert.Equal(TiltHoldGesture.GestureState.NothingDown, hold.GetState());
-
-    // Tilt mode: the pair tilted past the angle limit presses right, level presses left.
-    var tilt = new TiltHoldGesture();
-    tilt.SetMode(TiltHoldGesture.GestureMode.Tilt);
-    tilt.ProcessState(null, State(glasses, new PointF(0.587f, 0.55f)));
-    Assert.True(tilt.IsPressed());
-    Assert.Equal(new PointF(0, -1), tilt.GetPressDirection());
-    tilt.ProcessState(null, State(glasses));
-    tilt.ProcessState(null, State(glasses, new PointF(0.6f, 0.51f)));
-    Assert.Equal(new PointF(1, 0), tilt.GetPressDirection());
+    // Both ends register the message types through RegisterCodec; every message fits the
+    // channels' 1024-byte buffer.
+    var codec = new TypeIdRegistry();
+    WiimoteInterop.RegisterCodec(codec);
+    var data = new WiimoteInterop.WiimoteData { ID = 3, WiimoteButtonA = true, WiimotePointerX = 0.25f };
+    data.WiimoteIRSensor4.Found = true;
+    data.WiimoteIRSensor4.Location.Y = 0.75f;
+    var report = new WiimoteInterop.ControllerStateReport { DeviceId = 3, FilePath = "/tmp/click.wav", Duration = 500 };
+    var version = new WiimoteInterop.VersionInfo { DeviceCount = 1, Major = 2 };
+    unsafe { version.DeviceIds[0] = 3; }
+    foreach (object message in new object[] { data, report, version, new WiimoteInterop.MemoryWriteRequest(), new WiimoteInterop.WiimoteDeviceInfo() })
+    {
+      Assert.True(codec.TryGetId(message, out uint id));
+      byte[] bytes = StructMarshaler.StructToBytes(message);
+      Assert.InRange(bytes.Length, 1, 1024);
+      byte[] frame = new byte[bytes.Length + 4];
+      BitConverter.GetBytes(id).CopyTo(frame, 0);
+      bytes.CopyTo(frame, 4);
+      Assert.True(codec.TryDeserialize(frame, frame.Length, out object decoded, out Type type, out uint decodedId));
+      Assert.Equal(message.GetType(), type);
+      if (message is WiimoteInterop.WiimoteData)
+      {
+        var d = (WiimoteInterop.WiimoteData)decoded;
+        Assert.True(d.WiimoteButtonA && d.WiimoteIRSensor4.Found);
+        Assert.Equal(0.75f, d.WiimoteIRSensor4.Location.Y);
+        Assert.Equal(0.25f, d.WiimotePointerX);
+      }
+      if (message is WiimoteInterop.ControllerStateReport)
+        Assert.Equal("/tmp/click.wav", ((WiimoteInterop.ControllerStateReport)decoded).FilePath);
+      if (message is WiimoteInterop.VersionInfo)
+      {
+        var v = (WiimoteInterop.VersionInfo)decoded;
+        unsafe { Assert.Equal(3, v.DeviceIds[0]); }
+      }
+    }
   }
 }
 
@@ -279,5 +248,59 @@ public class TrackerStandInTests : IDisposable
     File.WriteAllLines(reports, new[] { "ir none" });
     WaitFor(() => !pen.IsPointerTracked());
     Assert.False(pen.IsPointerTracked());
+  }
+
+  [Fact]
+  public void FingersPinchPressesAtTheirCentre()
+  {
+    WiimoteHandle remote = Scan();
+    var fingers = new PointerTracker2();
+    fingers.SetScale(1f);
+    remote.AddStateChanged((s, e) => fingers.ProcessState(remote, e.state));
+    File.WriteAllLines(reports, new[] { "pace 10", "buttons none; accel 0 0 1; ir 307 307 2, 512 307 2" });
+    WaitFor(() => Math.Abs(fingers.CurrentOutput.X - 0.4f) < 0.005f);
+    Assert.False(fingers.IsPressed());
+    Assert.InRange(fingers.CurrentOutput.Y, 0.395f, 0.405f);
+
+    // The fingers close in to 0.04 apart: a press, to the left.
+    File.WriteAllLines(reports, new[] { "ir 389 307 2, 430 307 2" });
+    WaitFor(() => fingers.IsPressed());
+    Assert.True(fingers.IsPressed());
+    Assert.Equal(new PointF(1, 0), fingers.GetPressDirection());
+  }
+
+  [Fact]
+  public void GlassesTiltPressesAtOnceAndHoldPressesAfterItsTime()
+  {
+    WiimoteHandle remote = Scan();
+    var tilt = new TiltHoldGesture();
+    tilt.SetMode(TiltHoldGesture.GestureMode.Tilt);
+    var hold = new TiltHoldGesture();
+    hold.SetMode(TiltHoldGesture.GestureMode.Hold);
+    hold.SetHoldSeconds(0.5f);
+    remote.AddStateChanged((s, e) => { tilt.ProcessState(remote, e.state); hold.ProcessState(remote, e.state); });
+    File.WriteAllLines(reports, new[] { "pace 10", "buttons none; accel 0 0 1; ir 512 384 2" });
+    WaitFor(() => Math.Abs(tilt.CurrentOutput.X - 0.5f) < 0.01f);
+
+    // The second LED comes 0.1 from the glasses' one, tilted 30 degrees: past the tilt's 10 degree
+    // limit that is a right press at once; the hold waits, then presses right with the pointer
+    // held where the wait began.
+    File.WriteAllLines(reports, new[] { "ir 512 384 2, 601 422 2" });
+    WaitFor(() => tilt.IsPressed());
+    Assert.Equal(new PointF(0, -1), tilt.GetPressDirection());
+    Assert.False(hold.IsPressed());
+    WaitFor(() => hold.IsPressed());
+    Assert.Equal(new PointF(0, -1), hold.GetPressDirection());
+    Assert.InRange(hold.CurrentOutput.X, 0.49f, 0.51f);
+    Assert.Equal(TiltHoldGesture.GestureState.RightDown, hold.GetState());
+
+    File.WriteAllLines(reports, new[] { "ir 512 384 2" });
+    WaitFor(() => !hold.IsPressed() && !tilt.IsPressed());
+    Assert.Equal(TiltHoldGesture.GestureState.NothingDown, hold.GetState());
+
+    // Level: a left press.
+    File.WriteAllLines(reports, new[] { "ir 512 384 2, 614 390 2" });
+    WaitFor(() => tilt.IsPressed());
+    Assert.Equal(new PointF(1, 0), tilt.GetPressDirection());
   }
 }
