@@ -175,6 +175,14 @@ public class TrackerStandInTests : IDisposable
       Assert.InRange(data.WiimotePointerX, 0.335f, 0.365f);
       Assert.InRange(data.WiimotePointerY, 0.335f, 0.365f);
     }
+    // The status control draws the pointer where it is, green while on screen.
+    using (var bitmap = new Bitmap(200, 100))
+    {
+      using (var g = Graphics.FromImage(bitmap))
+        lock (changes) tracker.DrawStatusText(g, 200, 100, remote.GetState(), remote, false);
+      Color dot = bitmap.GetPixel(70, 35);
+      Assert.True(dot.G > 100 && dot.R < 50, dot.ToString());
+    }
 
     // No dots: the pointer is off screen, reported as NaN in this mode.
     File.WriteAllLines(reports, new[] { "ir none" });
