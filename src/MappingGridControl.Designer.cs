@@ -231,12 +231,12 @@ public sealed class MappingGridControl : UserControl
 
 	internal void SaveMappings()
 	{
-		this.settings.ClearMappings();
+		this.settings.ClearEncoder();
 		for (int i = 0; i < this.grid.Rows.Count; i++)
 		{
 			if (this.grid.Rows[i].Cells[4].Value != null && this.grid.Rows[i].Cells[2].Value != null && this.grid.Rows[i].Cells[5].Value != null)
 			{
-				this.settings.GetInputs()[(string)this.grid.Rows[i].Cells[2].Value].GetSamples().Add(new ControlBinding((ControlBinding)this.grid.Rows[i].Tag));
+				this.settings.GetEncoder()[(string)this.grid.Rows[i].Cells[2].Value].GetSamples().Add(new ControlBinding((ControlBinding)this.grid.Rows[i].Tag));
 			}
 		}
 	}
@@ -251,7 +251,7 @@ public sealed class MappingGridControl : UserControl
 			this.grid.Rows.Clear();
 			if (this.settings != null)
 			{
-				foreach (KeyValuePair<string, ControlBase> current in this.settings.GetInputs())
+				foreach (KeyValuePair<string, ControlBase> current in this.settings.GetEncoder())
 				{
 					foreach (ControlBinding current2 in current.Value.GetSamples())
 					{
@@ -335,7 +335,7 @@ public sealed class MappingGridControl : UserControl
 	{
 		if (this.GetRowCellAt(row, MappingGridControl.MappingColumn.Input).Value != null)
 		{
-			ControlBase input = this.settings.GetInputs()[(string)this.GetRowCellAt(row, MappingGridControl.MappingColumn.Input).Value];
+			ControlBase input = this.settings.GetEncoder()[(string)this.GetRowCellAt(row, MappingGridControl.MappingColumn.Input).Value];
 			this.GetRowCellAt(row, MappingGridControl.MappingColumn.Input).ToolTipText = input.GetName();
 		}
 	}
@@ -446,9 +446,9 @@ public sealed class MappingGridControl : UserControl
 		else
 		{
 			string key = (string)this.GetCellAt(rowIndex, MappingGridControl.MappingColumn.Input).Value;
-			if (this.settings.GetInputs().ContainsKey(key))
+			if (this.settings.GetEncoder().ContainsKey(key))
 			{
-				result = this.settings.GetInputs()[key];
+				result = this.settings.GetEncoder()[key];
 			}
 			else
 			{
@@ -499,7 +499,7 @@ public sealed class MappingGridControl : UserControl
 	protected void DetectInput(int rowIndex)
 	{
 		KeyValuePair<string, ControlBase> pair = default(KeyValuePair<string, ControlBase>);
-		if (this.GetMappings().GetInputs().TryDetectInput(ref pair))
+		if (this.GetMappings().GetEncoder().TryGetBest(ref pair))
 		{
 			if (this.grid.Rows[rowIndex].IsNewRow)
 			{
@@ -571,7 +571,7 @@ public sealed class MappingGridControl : UserControl
 			this.GetJoystickColumn(MappingGridControl.MappingColumn.Output).Items.Clear();
 			if (this.settings != null)
 			{
-				foreach (KeyValuePair<string, ControlBase> current in this.settings.GetInputs())
+				foreach (KeyValuePair<string, ControlBase> current in this.settings.GetEncoder())
 				{
 					this.GetJoystickColumn(MappingGridControl.MappingColumn.Input).Items.Add(current.Key);
 				}
@@ -580,8 +580,8 @@ public sealed class MappingGridControl : UserControl
 				{
 					this.GetJoystickColumn(MappingGridControl.MappingColumn.Joystick).Items.Add((i + 1).ToString());
 				}
-				uint num = this.settings.GetAxisCount();
-				uint num2 = this.settings.GetButtonCount();
+				uint num = this.settings.MaxPrimaryIndex();
+				uint num2 = this.settings.MaxSecondaryIndex();
 				for (uint num3 = 1u; num3 <= num; num3 += 1u)
 				{
 					this.GetJoystickColumn(MappingGridControl.MappingColumn.Output).Items.Add(MappingDestinationExtensions.FormatMessage(PPJoyInterface.MappingDestinationClassEnum.Axis, new object[]

@@ -13,17 +13,17 @@ internal sealed class MouseInputEventArgs : InjectedInput {
   /// <summary>
   /// When several argument sets are present, Click beats Move, which beats Wheel.
   /// </summary>
-  public MouseInputType Type {
+  public MouseActionKind Type {
     get {
-      MouseInputType type = MouseInputType.None;
+      MouseActionKind type = MouseActionKind.None;
       if (wheelArgs != null) {
-        type = MouseInputType.Wheel;
+        type = MouseActionKind.Wheel;
       }
       if (moveArgs != null) {
-        type = MouseInputType.Move;
+        type = MouseActionKind.Move;
       }
       if (clickArgs != null) {
-        type = MouseInputType.Click;
+        type = MouseActionKind.Click;
       }
       return type;
     }

@@ -8,9 +8,7 @@ internal sealed class NullSensorValue : DigitalSignal {
     internal NullSensorValue(string name) : base(name) {
     }
 
-    internal override float GetAnalogValue {
-        get {
-            return 0f;
-        }
+    internal override float GetAnalogValue() {
+        return 0f;
     }
 }

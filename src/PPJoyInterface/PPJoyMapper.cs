@@ -78,9 +78,9 @@ namespace PPJoyInterface
             // && short-circuits, so mmMappings[joystickIndex] is read only after the index is
             // checked against Count. An out-of-range slot or axis returns 0, which looks the same
             // as a real 0 reading.
-            if ((mmMappings.Count > joystickIndex) && (mmMappings[joystickIndex].GetAnalogCount() > axis))
+            if ((mmMappings.Count > joystickIndex) && (mmMappings[joystickIndex].GetAxisCount() > axis))
             {
-                return mmMappings[joystickIndex].GetAnalogValues()[axis];
+                return mmMappings[joystickIndex].GetAxes()[axis];
             }
             return 0;
         }
@@ -92,9 +92,9 @@ namespace PPJoyInterface
         public void SetPPJoyAxisValue(int joystickIndex, int axis, float value)
         {
             // Out-of-range slots or axes are ignored without any error.
-            if ((mmMappings.Count > joystickIndex) && (mmMappings[joystickIndex].GetAnalogCount() > axis))
+            if ((mmMappings.Count > joystickIndex) && (mmMappings[joystickIndex].GetAxisCount() > axis))
             {
-                mmMappings[joystickIndex].GetAnalogValues()[axis] = value;
+                mmMappings[joystickIndex].GetAxes()[axis] = value;
             }
         }
 
@@ -105,9 +105,9 @@ namespace PPJoyInterface
         public void SetPPJoyButtonValue(int joystickIndex, int button, bool value)
         {
             // Out-of-range slots or buttons are ignored without any error.
-            if ((mmMappings.Count > joystickIndex) && (mmMappings[joystickIndex].GetDigitalCount() > button))
+            if ((mmMappings.Count > joystickIndex) && (mmMappings[joystickIndex].GetButtonCount() > button))
             {
-                mmMappings[joystickIndex].GetDigitalValues()[button] = value;
+                mmMappings[joystickIndex].GetButtons()[button] = value;
             }
         }
 
@@ -116,9 +116,9 @@ namespace PPJoyInterface
         /// <param name="button">The button index</param>
         public bool GetPPJoyButtonValue(int joystickIndex, int button)
         {
-            if ((mmMappings.Count > joystickIndex) && (mmMappings[joystickIndex].GetDigitalCount() > button))
+            if ((mmMappings.Count > joystickIndex) && (mmMappings[joystickIndex].GetButtonCount() > button))
             {
-                return mmMappings[joystickIndex].GetDigitalValues()[button];
+                return mmMappings[joystickIndex].GetButtons()[button];
             }
             // An out-of-range slot or button reads as not pressed.
             return false;

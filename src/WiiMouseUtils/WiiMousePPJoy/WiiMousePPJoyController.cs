@@ -268,47 +268,47 @@ namespace WiiMouseUtils.WiiMousePPJoy
                 {
                     if (changed.A)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.A)].SetDigitalValue(state.A);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.A)].SetPressed(state.A);
                     }
                     if (changed.B)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.B)].SetDigitalValue(state.B);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.B)].SetPressed(state.B);
                     }
                     if (changed.One)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.One)].SetDigitalValue(state.One);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.One)].SetPressed(state.One);
                     }
                     if (changed.Two)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Two)].SetDigitalValue(state.Two);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Two)].SetPressed(state.Two);
                     }
                     if (changed.Minus)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Minus)].SetDigitalValue(state.Minus);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Minus)].SetPressed(state.Minus);
                     }
                     if (changed.Plus)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Plus)].SetDigitalValue(state.Plus);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Plus)].SetPressed(state.Plus);
                     }
                     if (changed.Home)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Home)].SetDigitalValue(state.Home);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Home)].SetPressed(state.Home);
                     }
                     if (changed.Up)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Up)].SetDigitalValue(state.Up);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Up)].SetPressed(state.Up);
                     }
                     if (changed.Down)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Down)].SetDigitalValue(state.Down);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Down)].SetPressed(state.Down);
                     }
                     if (changed.Left)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Left)].SetDigitalValue(state.Left);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Left)].SetPressed(state.Left);
                     }
                     if (changed.Right)
                     {
-                        mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Right)].SetDigitalValue(state.Right);
+                        mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Right)].SetPressed(state.Right);
                     }
                 }));
 
@@ -386,121 +386,121 @@ namespace WiiMouseUtils.WiiMousePPJoy
         protected void MapDefaultDestinations()
         {
             // Add appends, so calling this twice gives each input a second, identical destination.
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.A)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.A)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 0, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.B)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.B)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 1, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.One)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.One)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 2, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Two)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Two)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 3, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Minus)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Minus)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 4, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Plus)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Plus)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 5, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Home)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Home)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 6, false));
             // The D-pad goes to 16 to 19 in sideways order (Right 16, Left 17, Up 18, Down 19),
             // following the sideways labels on the enum members.
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Up)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Up)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 18, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Down)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Down)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 19, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Left)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Left)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 17, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.Right)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.Right)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 16, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipForwardorBackward)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipForwardorBackward)].GetSamples().Add(new ControlBinding(deviceId, 
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 1, true));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipLeftorRight)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipLeftorRight)].GetSamples().Add(new ControlBinding(deviceId, 
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 0, true));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 7, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 8, false));
             // The stick attachment and the classic left stick both target analog axes 2 and 3.
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].GetSamples().Add(new ControlBinding(deviceId, 
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 3, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].GetSamples().Add(new ControlBinding(deviceId, 
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 2, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 5, true));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].GetOutputMappings().Add(new ControlBinding(deviceId, 
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].GetSamples().Add(new ControlBinding(deviceId, 
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 4, true));
 
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 0, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 1, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 2, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 3, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 4, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 5, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 6, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 7, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 8, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 9, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 10, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 16, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 17, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 18, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Digital, 19, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 3, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 2, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 5, true));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 4, true));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 6, true));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].GetOutputMappings().Add(new ControlBinding(deviceId,
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].GetSamples().Add(new ControlBinding(deviceId,
                 PPJoyInterface.MappingDestinationTypeEnum.Analog, 7, true));
 
             // The board's lean shares axes 0 and 1 with the remote tilt, but these bindings pass
             // false where the tilt bindings pass true.
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 1, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 0, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 6, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 2, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 3, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 4, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 5, false));
 
             // Motion Plus angles and pointer vector use axes 8 to 13, beyond those any other
             // default binding uses.
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 8, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 9, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 10, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 11, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 12, false));
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].GetOutputMappings().Add(new ControlBinding(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].GetSamples().Add(new ControlBinding(
                 deviceId, PPJoyInterface.MappingDestinationTypeEnum.Analog, 13, false));
         }
 
@@ -518,7 +518,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         protected void RefreshMappings()
         {
-            mappings.Refresh();
+            mappings.AddDefaultSlot();
         }
 
         /// <summary>
@@ -526,7 +526,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         protected void BindMappingInputs()
         {
-            EnumRegistry<MappingInputs>.RegisterAll(mappings.GetItems());
+            EnumRegistry<MappingInputs>.RegisterAll(mappings.GetEncoder());
         }
 
         internal string OpenScriptDialog(IWin32Window owner, string script)
@@ -656,28 +656,28 @@ namespace WiiMouseUtils.WiiMousePPJoy
         {
             if (wiimoteState.Extension && WiimoteSource.SupportsWiimotePlusNunchuk(wiimoteState.ExtensionType))
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].SetDigitalValue(wiimoteState.NunchukState.C);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].SetDigitalValue(wiimoteState.NunchukState.Z);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].SetAnalogValue(wiimoteState.NunchukState.Joystick.X);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].SetAnalogValue(wiimoteState.NunchukState.Joystick.Y);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].SetPressed(wiimoteState.NunchukState.C);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].SetPressed(wiimoteState.NunchukState.Z);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].SetLevel(wiimoteState.NunchukState.Joystick.X);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].SetLevel(wiimoteState.NunchukState.Joystick.Y);
                 // Y goes to forward/back tilt and X to left/right, the same axes as the remote's
                 // own tilt.
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].SetLevel(
                     wiimoteState.NunchukState.AccelState.Values.Y);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].SetLevel(
                     wiimoteState.NunchukState.AccelState.Values.X);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckUpDownMotion)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckUpDownMotion)].SetLevel(
                     wiimoteState.NunchukState.AccelState.Values.Z);
             }
             else if (WiimoteSource.SupportsWiimotePlusNunchuk(extensionType))
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckUpDownMotion)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].SetDigitalValue(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickY)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckJoystickX)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckForwardorBackward)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipNunchuckLeftorRight)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckUpDownMotion)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckC)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.NunchuckZ)].SetPressed(false);
             }
         }
 
@@ -688,25 +688,25 @@ namespace WiiMouseUtils.WiiMousePPJoy
         {
             if (WiimoteSource.SupportsMotionPlus(wiimoteState.ExtensionType))
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetLevel(
                     MathUtil.NormalizeAngle(inputProcessor.GetRoll()));
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].SetLevel(
                     MathUtil.NormalizeAngle(inputProcessor.GetPitch()));
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].SetLevel(
                     MathUtil.NormalizeAngle(inputProcessor.GetYaw()));
                 Vector4F pointerVector = inputProcessor.GetPointerVector();
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].SetAnalogValue(pointerVector.GetX());
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].SetAnalogValue(pointerVector.GetY());
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].SetAnalogValue(pointerVector.GetZ());
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].SetLevel(pointerVector.GetX());
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].SetLevel(pointerVector.GetY());
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].SetLevel(pointerVector.GetZ());
             }
             else if (!WiimoteSource.SupportsMotionPlus(extensionType))
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].SetAnalogValue(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusYaw)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerX)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].SetLevel(0F);
             }
         }
 
@@ -721,38 +721,38 @@ namespace WiiMouseUtils.WiiMousePPJoy
                 // At exactly 10 kg the lean stays zeroed, since the test is strictly greater.
                 if (wiimoteState.BalanceBoardState.WeightKg > 10F)
                 {
-                    mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetAnalogValue(
+                    mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetLevel(
                         wiimoteState.BalanceBoardState.CenterOfGravity.X);
-                    mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetAnalogValue(
+                    mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetLevel(
                         wiimoteState.BalanceBoardState.CenterOfGravity.Y);
                 }
                 else
                 {
                     // if its too small then don't activate the center of gravity
-                    mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetAnalogValue(0F);
-                    mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetAnalogValue(0F);
+                    mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetLevel(0F);
+                    mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetLevel(0F);
                 }
 
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].SetLevel(
                     wiimoteState.BalanceBoardState.WeightKg);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].SetLevel(
                     wiimoteState.BalanceBoardState.SensorValuesKg.TopLeft);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].SetLevel(
                     wiimoteState.BalanceBoardState.SensorValuesKg.TopRight);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].SetLevel(
                     wiimoteState.BalanceBoardState.SensorValuesKg.BottomLeft);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].SetLevel(
                     wiimoteState.BalanceBoardState.SensorValuesKg.BottomRight);
             }
             else if (WiimoteSource.SupportsWiimotePlusNunchuk(extensionType))
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].SetAnalogValue(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardForwardBack)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardLeftRight)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardWeight)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopLeftWeight)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardTopRightWeight)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomLeftWeight)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.BalanceBoardBottomRightWeight)].SetLevel(0F);
             }
         }
 
@@ -761,11 +761,11 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         protected void ApplyAccelerometer(WiimoteState wiimoteState)
         {
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipForwardorBackward)].SetAnalogValue(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipForwardorBackward)].SetLevel(
                 wiimoteState.AccelState.Values.Y);
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipLeftorRight)].SetAnalogValue(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.TipLeftorRight)].SetLevel(
                 wiimoteState.AccelState.Values.X);
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.UpDownMotion)].SetAnalogValue(
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.UpDownMotion)].SetLevel(
                 wiimoteState.AccelState.Values.Z);
         }
 
@@ -778,13 +778,13 @@ namespace WiiMouseUtils.WiiMousePPJoy
             PointF samplePosition = PointerController.GetNormalizedPosition(screen);
             if (PointerController.IsOutsideBounds(screen, 0.05F))
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteX)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteY)].SetAnalogValue(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteX)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteY)].SetLevel(0F);
             }
             else
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteX)].SetAnalogValue(samplePosition.X);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteY)].SetAnalogValue(samplePosition.Y);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteX)].SetLevel(samplePosition.X);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MouseAbsoluteY)].SetLevel(samplePosition.Y);
             }
         }
 
@@ -794,9 +794,9 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         protected void ApplyPointer(WiimoteState wiimoteState)
         {
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerX)].SetAnalogValue(inputProcessor.GetOffScreenPosition().X * 2.0F - 1.0F);
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerY)].SetAnalogValue(inputProcessor.GetOffScreenPosition().Y * 2.0F - 1.0F);
-            mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerRotation)].SetAnalogValue(inputProcessor.GetOffScreenRotationOffset() / 3.1415927F);
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerX)].SetLevel(inputProcessor.GetOffScreenPosition().X * 2.0F - 1.0F);
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerY)].SetLevel(inputProcessor.GetOffScreenPosition().Y * 2.0F - 1.0F);
+            mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.PointerRotation)].SetLevel(inputProcessor.GetOffScreenRotationOffset() / 3.1415927F);
         }
 
         /// <summary>
@@ -807,72 +807,72 @@ namespace WiiMouseUtils.WiiMousePPJoy
         {
             if (wiimoteState.Extension && WiimoteSource.SupportsClassicWithMotionPlus(wiimoteState.ExtensionType))
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.A);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.B);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.X);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.Y);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.Up);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.Down);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.Left);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.Right);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.Minus);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.Plus);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.Home);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.ZL);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.ZR);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.TriggerL);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].SetDigitalValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].SetPressed(
                     wiimoteState.ClassicControllerState.ButtonState.TriggerR);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].SetLevel(
                     wiimoteState.ClassicControllerState.TriggerL);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].SetLevel(
                     wiimoteState.ClassicControllerState.TriggerR);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].SetLevel(
                     wiimoteState.ClassicControllerState.JoystickL.Y);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].SetLevel(
                     wiimoteState.ClassicControllerState.JoystickL.X);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].SetLevel(
                     wiimoteState.ClassicControllerState.JoystickR.Y);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].SetAnalogValue(
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].SetLevel(
                     wiimoteState.ClassicControllerState.JoystickR.X);
             }
             else if (WiimoteSource.SupportsClassicWithMotionPlus(extensionType))
             {
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].SetDigitalValue(false);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].SetAnalogValue(0.5F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].SetAnalogValue(0.5F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].SetAnalogValue(0F);
-                mappings.GetItems()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].SetAnalogValue(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicA)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicB)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicX)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicY)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicUp)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicDown)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeft)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRight)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicMinus)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicPlus)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicHome)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZL)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicZR)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTrigger)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTrigger)].SetPressed(false);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLTriggerAxis)].SetLevel(0.5F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRTriggerAxis)].SetLevel(0.5F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickY)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicLeftStickX)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickY)].SetLevel(0F);
+                mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.ClassicRightStickX)].SetLevel(0F);
             }
         }
 
@@ -1133,7 +1133,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         internal string GetMappingsText()
         {
             BinaryEncoder memEncodeData = new BinaryEncoder();
-            mappings.GetItems().WriteToEncoder(memEncodeData);
+            mappings.GetEncoder().WriteToEncoder(memEncodeData);
 
             return memEncodeData.ToString();
         }
@@ -1144,7 +1144,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         /// </summary>
         internal void SetMappingsText(string value)
         {
-            mappings.GetItems().ReadFromDecoder(new HexStreamReader(value));
+            mappings.GetEncoder().Load(new HexStreamReader(value));
 
             RefreshMappings();
         }
