@@ -5,7 +5,8 @@ using System.Windows.Forms;
 /// The about box: the program's name and version, and its donation and e-mail links.
 /// </summary>
 internal sealed class AboutForm : Form {
-    internal const string DonateLink = "https://www.paypal.com/donate/";
+    // The real addresses are not known here: the links open blank targets.
+    internal const string DonateLink = "about:blank";
     internal const string EmailLink = "mailto:";
 
     private Label nameLabel;
