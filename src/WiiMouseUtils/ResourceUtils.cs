@@ -1,7 +1,7 @@
 namespace WiiMouseUtils
 {
     /// <summary>
-    /// Fixed labels of the keyboard overlay.
+    /// Fixed texts: a keyboard overlay label and the resource warning message.
     /// </summary>
     internal static class ResourceUtils
     {
@@ -9,5 +9,10 @@ namespace WiiMouseUtils
         /// The label a status badge draws as the left-pointing triangle glyph ("3" in Webdings).
         /// </summary>
         internal const string IndicatorFormLeft = "\u25C4";
+
+        /// <summary>
+        /// The message of a resource warning: its code.
+        /// </summary>
+        internal const string WarningCodeFormat = "{0}";
     }
 }
