@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using WiimoteLib;
+using PointF = System.Drawing.PointF;
 using WiiMouseUtils.Processing;
-using WiimoteInterop;
+using static WiimoteInterop;
 
 /// <summary>
 /// This base class is extended by all of the WiiMote manipulator classes.
@@ -217,8 +218,8 @@ abstract internal class ControllerRenderBase
 	/// <param name="axesButtonPressed">If true the AxisEnablingButton is pressed, otherwise false.</param>
 	internal virtual void DrawStatusText(System.Drawing.Graphics g, int clientWidth, int clientHeight, WiimoteState state, WiimoteHandle wiimote, bool axesButtonPressed)
 	{
-		// The centred message is drawn only when bfe() is false. Otherwise nothing is drawn here.
-		if (!wiimote.bfe())
+		// The centred message is drawn only when IsReporting() is false. Otherwise nothing is drawn here.
+		if (!wiimote.IsReporting())
 		{
 			StringFormat centerFormatter = new StringFormat();
 			centerFormatter.LineAlignment = StringAlignment.Center;

@@ -1,4 +1,4 @@
-using WiimoteInterop;
+using static WiimoteInterop;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -8,6 +8,7 @@ using Math3D;
 using WiimoteLib;
 using Matrix4F = Math3D.Matrix4F;
 using Vector4F = Math3D.Vector4F;
+using PointF = System.Drawing.PointF;
 
 internal class MotionPlusTracker : ControllerRenderBase {
     /// <summary>
@@ -421,10 +422,8 @@ internal class MotionPlusTracker : ControllerRenderBase {
         return calibrationStage;
     }
 
-    internal override bool IsOffScreen {
-        get {
-            return false;
-        }
+    internal override bool IsOffScreen() {
+        return false;
     }
 
     internal float GetRoll() {
