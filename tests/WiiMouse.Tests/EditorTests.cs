@@ -98,4 +98,18 @@ public class EditorTests
       Assert.NotEqual(Comment, ColorAt(box, 12));
     }
   }
+
+  [Fact]
+  public void DebugOutputShowsWhatScriptsWrote()
+  {
+    using (var form = new Form())
+    {
+      var panel = new DebugOutputPanel { Dock = DockStyle.Fill };
+      form.Controls.Add(panel);
+      form.Show();
+      ScriptDebug.Debug.WriteLine("axis ", 0.5f);
+      typeof(DebugOutputPanel).GetMethod("timer_Tick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { null, EventArgs.Empty });
+      Assert.Contains("axis 0.5", Field<LineAwareRichTextBox>(panel, "area").Text);
+    }
+  }
 }
