@@ -39,7 +39,7 @@ internal class MainForm : FingersSettingsForm
         ((System.ComponentModel.ISupportInitialize)(this.SpeedTrackBar)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.SmoothingTrackBar)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.ScaleTrackBar)).BeginInit();
-        ((System.ComponentModel.ISupportInitialize)(this.SensitivityTrackBar)).BeginInit();
+        ((System.ComponentModel.ISupportInitialize)(this.ThresholdTrackBar)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.RangeTrackBar)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.GripTrackBar)).BeginInit();
         this.pnlControls.SuspendLayout();
@@ -83,7 +83,7 @@ internal class MainForm : FingersSettingsForm
         ((System.ComponentModel.ISupportInitialize)(this.SpeedTrackBar)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.SmoothingTrackBar)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.ScaleTrackBar)).EndInit();
-        ((System.ComponentModel.ISupportInitialize)(this.SensitivityTrackBar)).EndInit();
+        ((System.ComponentModel.ISupportInitialize)(this.ThresholdTrackBar)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.RangeTrackBar)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.GripTrackBar)).EndInit();
         this.pnlControls.ResumeLayout(false);

@@ -548,23 +548,26 @@ internal sealed class SettingsForm : ControllerDialog
 	/// </summary>
 	protected override void ApplyChanges()
 	{
-		// The casts throw InvalidCastException if the attached controller is not a
-		// WiiMouseMPPointerController.
+		// The casts throw InvalidCastException if the attached controller is not a pointer
+		// controller; the screen size, distance and scale belong to WiiMouseMPPointerController.
 		currentController.SetScreen(screenCombo.Screen);
-		((WiiMouseMPPointerController)currentController).SetOverlaySuppressed(HoldToAimCheck.Checked);
-		((WiiMouseMPPointerController)currentController).GetOverlay().bqs(PointerSpeedTrack.Value / 100f);
-		((WiiMouseMPPointerController)currentController).SetScrollEnabled(SmoothingCheck.Checked);
-		((WiiMouseMPPointerController)currentController).SetTrackingEnabled(RelativeCheck.Checked);
-		((WiiMouseMPPointerController)currentController).SetTrackerScale(SmoothingTrack.Value / 100f);
-		((WiiMouseMPPointerController)currentController).SetUniformScale(DeadzoneTrack.Value / 1000f);
-		((WiiMouseMPPointerController)currentController).SetOverlayOpacity((byte)SensorLevelTrack.Value);
-		((WiiMouseMPPointerController)currentController).SetHorizontalScroll(horizontalScrollCheck.Checked);
-		((WiiMouseMPPointerController)currentController).SetVerticalScroll(verticalScrollCheck.Checked);
-		((WiiMouseMPPointerController)currentController).SetScreenWidthCMs(HorizontalSensitivityTrack.Value);
-		((WiiMouseMPPointerController)currentController).SetScreenHeightCMs(VerticalSensitivityTrack.Value);
-		((WiiMouseMPPointerController)currentController).SetDistanceCMs(ScrollSpeedTrack.Value);
-		((WiiMouseMPPointerController)currentController).SetMPSensitivity(GetScale());
-		((WiiMouseMPPointerController)currentController).SetLatchEnabled(latchCheck.Checked);
+		((WiiMousePointerBaseController)currentController).SetOverlaySuppressed(HoldToAimCheck.Checked);
+		((WiiMousePointerBaseController)currentController).GetOverlay().SetScale(PointerSpeedTrack.Value / 100f);
+		((WiiMousePointerBaseController)currentController).SetScrollEnabled(SmoothingCheck.Checked);
+		((WiiMousePointerBaseController)currentController).SetTrackingEnabled(RelativeCheck.Checked);
+		((WiiMousePointerBaseController)currentController).SetTrackerScale(SmoothingTrack.Value / 100f);
+		((WiiMousePointerBaseController)currentController).SetUniformScale(DeadzoneTrack.Value / 1000f);
+		((WiiMousePointerBaseController)currentController).SetOverlayOpacity((byte)SensorLevelTrack.Value);
+		((WiiMousePointerBaseController)currentController).SetHorizontalScroll(horizontalScrollCheck.Checked);
+		((WiiMousePointerBaseController)currentController).SetVerticalScroll(verticalScrollCheck.Checked);
+		if (currentController is WiiMouseMPPointerController)
+		{
+			((WiiMouseMPPointerController)currentController).SetScreenWidthCMs(HorizontalSensitivityTrack.Value);
+			((WiiMouseMPPointerController)currentController).SetScreenHeightCMs(VerticalSensitivityTrack.Value);
+			((WiiMouseMPPointerController)currentController).SetDistanceCMs(ScrollSpeedTrack.Value);
+			((WiiMouseMPPointerController)currentController).SetMPSensitivity(GetScale());
+		}
+		((WiiMousePointerBaseController)currentController).SetLatchEnabled(latchCheck.Checked);
 		base.ApplyChanges();
 	}
 
@@ -577,20 +580,23 @@ internal sealed class SettingsForm : ControllerDialog
 	protected override void RefreshState()
 	{
 		screenCombo.Screen = currentController.GetScreen();
-		PointerSpeedTrack.Value = (int)(((WiiMouseMPPointerController)currentController).GetOverlay().bqr() * 100.0);
-		SmoothingCheck.Checked = ((WiiMouseMPPointerController)currentController).IsScrollEnabled();
-		RelativeCheck.Checked = ((WiiMouseMPPointerController)currentController).IsTrackingEnabled();
-		SmoothingTrack.Value = (int)(((WiiMouseMPPointerController)currentController).GetTrackerScale() * 100.0);
-		DeadzoneTrack.Value = (int)(((WiiMouseMPPointerController)currentController).GetAverageScale() * 1000.0);
-		SensorLevelTrack.Value = ((WiiMouseMPPointerController)currentController).GetOverlayOpacity();
-		HoldToAimCheck.Checked = ((WiiMouseMPPointerController)currentController).IsOverlaySuppressed();
-		horizontalScrollCheck.Checked = ((WiiMouseMPPointerController)currentController).IsHorizontalScroll();
-		verticalScrollCheck.Checked = ((WiiMouseMPPointerController)currentController).IsVerticalScroll();
-		HorizontalSensitivityTrack.Value = (int)((WiiMouseMPPointerController)currentController).GetScreenWidthCMs();
-		VerticalSensitivityTrack.Value = (int)((WiiMouseMPPointerController)currentController).GetScreenHeightCMs();
-		ScrollSpeedTrack.Value = (int)((WiiMouseMPPointerController)currentController).GetDistanceCMs();
-		SetScale(((WiiMouseMPPointerController)currentController).GetMPSensitivity());
-		latchCheck.Checked = ((WiiMouseMPPointerController)currentController).IsLatchEnabled();
+		PointerSpeedTrack.Value = (int)(((WiiMousePointerBaseController)currentController).GetOverlay().GetScale() * 100.0);
+		SmoothingCheck.Checked = ((WiiMousePointerBaseController)currentController).IsScrollEnabled();
+		RelativeCheck.Checked = ((WiiMousePointerBaseController)currentController).IsTrackingEnabled();
+		SmoothingTrack.Value = (int)(((WiiMousePointerBaseController)currentController).GetTrackerScale() * 100.0);
+		DeadzoneTrack.Value = (int)(((WiiMousePointerBaseController)currentController).GetAverageScale() * 1000.0);
+		SensorLevelTrack.Value = ((WiiMousePointerBaseController)currentController).GetOverlayOpacity();
+		HoldToAimCheck.Checked = ((WiiMousePointerBaseController)currentController).IsOverlaySuppressed();
+		horizontalScrollCheck.Checked = ((WiiMousePointerBaseController)currentController).IsHorizontalScroll();
+		verticalScrollCheck.Checked = ((WiiMousePointerBaseController)currentController).IsVerticalScroll();
+		if (currentController is WiiMouseMPPointerController)
+		{
+			HorizontalSensitivityTrack.Value = (int)((WiiMouseMPPointerController)currentController).GetScreenWidthCMs();
+			VerticalSensitivityTrack.Value = (int)((WiiMouseMPPointerController)currentController).GetScreenHeightCMs();
+			ScrollSpeedTrack.Value = (int)((WiiMouseMPPointerController)currentController).GetDistanceCMs();
+			SetScale(((WiiMouseMPPointerController)currentController).GetMPSensitivity());
+		}
+		latchCheck.Checked = ((WiiMousePointerBaseController)currentController).IsLatchEnabled();
 		// The tracks were set without raising Scroll, so the value labels are refreshed once here.
 		UpdateValueLabels();
 		base.RefreshState();
@@ -600,6 +606,11 @@ internal sealed class SettingsForm : ControllerDialog
 	{
 		// The base call runs first because the check below reads currentController.
 		base.AttachController(controller);
+		// The screen panel's Motion Plus settings are shown only for the Motion Plus pointer.
+		foreach (Control control in screenPanel.Controls)
+		{
+			control.Visible = control == screenCombo || control == ScreenLabel || (control != builtInMotionPlusLabel && currentController is WiiMouseMPPointerController);
+		}
 		// Without a controller or wiimote, the label keeps its previous visibility, which starts
 		// hidden.
 		if (currentController != null && currentController.GetWiimote() != null)

@@ -75,7 +75,7 @@ internal sealed class SingleLedSettingsPanel : MainForm
         ((System.ComponentModel.ISupportInitialize)SpeedTrackBar).BeginInit();
         ((System.ComponentModel.ISupportInitialize)SmoothingTrackBar).BeginInit();
         ((System.ComponentModel.ISupportInitialize)ScaleTrackBar).BeginInit();
-        ((System.ComponentModel.ISupportInitialize)cur).BeginInit();
+        ((System.ComponentModel.ISupportInitialize)ThresholdTrackBar).BeginInit();
         ((System.ComponentModel.ISupportInitialize)RangeTrackBar).BeginInit();
         ((System.ComponentModel.ISupportInitialize)GripTrackBar).BeginInit();
         pnlControls.SuspendLayout();
@@ -127,12 +127,12 @@ internal sealed class SingleLedSettingsPanel : MainForm
         this.ScaleTrackBar.Size = new System.Drawing.Size(397, 35);
         this.ScaleTrackBar.TabIndex = 11;
         // 
-        // cur
+        // ThresholdTrackBar
         // 
-        this.cur.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
-        this.cur.Location = new System.Drawing.Point(94, 161);
-        this.cur.Size = new System.Drawing.Size(397, 35);
-        this.cur.TabIndex = 9;
+        this.ThresholdTrackBar.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
+        this.ThresholdTrackBar.Location = new System.Drawing.Point(94, 161);
+        this.ThresholdTrackBar.Size = new System.Drawing.Size(397, 35);
+        this.ThresholdTrackBar.TabIndex = 9;
         // 
         // RangeLabel
         // 
@@ -194,7 +194,7 @@ internal sealed class SingleLedSettingsPanel : MainForm
         this.pnlControls.Controls.SetChildIndex(this.ResetButton, 0);
         this.pnlControls.Controls.SetChildIndex(this.CenteredCheckBox, 0);
         this.pnlControls.Controls.SetChildIndex(this.ScaleTrackBar, 0);
-        this.pnlControls.Controls.SetChildIndex(this.cur, 0);
+        this.pnlControls.Controls.SetChildIndex(this.ThresholdTrackBar, 0);
         this.pnlControls.Controls.SetChildIndex(this.SmoothingTrackBar, 0);
         this.pnlControls.Controls.SetChildIndex(this.ScreenLabel, 0);
         this.pnlControls.Controls.SetChildIndex(this.rightClickGroupBox, 0);
@@ -490,7 +490,7 @@ internal sealed class SingleLedSettingsPanel : MainForm
         ((System.ComponentModel.ISupportInitialize)this.SpeedTrackBar).EndInit();
         ((System.ComponentModel.ISupportInitialize)this.SmoothingTrackBar).EndInit();
         ((System.ComponentModel.ISupportInitialize)this.ScaleTrackBar).EndInit();
-        ((System.ComponentModel.ISupportInitialize)this.cur).EndInit();
+        ((System.ComponentModel.ISupportInitialize)this.ThresholdTrackBar).EndInit();
         ((System.ComponentModel.ISupportInitialize)this.RangeTrackBar).EndInit();
         ((System.ComponentModel.ISupportInitialize)this.GripTrackBar).EndInit();
         this.pnlControls.ResumeLayout(false);

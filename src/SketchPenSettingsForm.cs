@@ -102,7 +102,7 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
         calibrateButton.UseVisualStyleBackColor = true;
         calibrateButton.Click += delegate (object sender, EventArgs e)
         {
-            if (ConfirmScreens() && !((WiiMouseSketchPenController)GetController()).gkc(true) && MessageBox.Show(StringDecoder.Decode(-1375323722), StringDecoder.Decode(-1375322578), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            if (ConfirmScreens() && !((WiiMouseSketchPenController)GetController()).SetActive(true) && MessageBox.Show(StringDecoder.Decode(-1375323722), StringDecoder.Decode(-1375322578), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 simpleCalibrateButton.PerformClick();
             }
@@ -160,13 +160,13 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
         calibrationOptionCheckBox.Click += OnControlChanged;
         statusTimer.Tick += delegate (object sender, EventArgs e)
         {
-            if (((WiiMouseSketchPenController)GetController()).gku())
+            if (((WiiMouseSketchPenController)GetController()).IsPenDown())
             {
                 statusLabel.ForeColor = SystemColors.ControlText;
                 statusLabel.Text = StringDecoder.Decode(-1375322420);
                 return;
             }
-            if (((WiiMouseSketchPenController)GetController()).gkv())
+            if (((WiiMouseSketchPenController)GetController()).IsOutOfRange())
             {
                 statusLabel.ForeColor = Color.Red;
                 statusLabel.Text = StringDecoder.Decode(-1375322387);
@@ -477,9 +477,9 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
 
     protected override void OnFormClosing(FormClosingEventArgs e)
     {
-        // Closing by the user while gkv() is true offers calibration instead of closing; the
+        // Closing by the user while IsOutOfRange() is true offers calibration instead of closing; the
         // GetController() null check keeps a detached form closable.
-        if (e.CloseReason == CloseReason.UserClosing && GetController() != null && ((WiiMouseSketchPenController)GetController()).gkv() && MessageBox.Show(StringDecoder.Decode(-1375324009), StringDecoder.Decode(-1375323948), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+        if (e.CloseReason == CloseReason.UserClosing && GetController() != null && ((WiiMouseSketchPenController)GetController()).IsOutOfRange() && MessageBox.Show(StringDecoder.Decode(-1375324009), StringDecoder.Decode(-1375323948), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
         {
             // Cancelling keeps the form open for the calibration that the next line starts.
             e.Cancel = true;
@@ -542,44 +542,44 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
     protected override void ApplyChanges()
     {
         WiiMouseSketchPenController wiiMouseSketchPenController = (WiiMouseSketchPenController)currentController;
-        wiiMouseSketchPenController.gkt(screenListView.Screens);
+        wiiMouseSketchPenController.SetButtonMap(screenListView.Screens);
         // Each scale here must mirror RefreshState, e.g. opacity 85 becomes 0.85 and is multiplied
         // back to 85 on reload.
-        wiiMouseSketchPenController.gkr(opacityTrackBar.Value / 100f);
-        wiiMouseSketchPenController.gkx(calibrationOptionCheckBox.Checked);
+        wiiMouseSketchPenController.SetSmoothing(opacityTrackBar.Value / 100f);
+        wiiMouseSketchPenController.SetAutoCalibrate(calibrationOptionCheckBox.Checked);
         // Scale is passed as the raw trackbar value, while its label shows the value divided by
         // 1000.
-        wiiMouseSketchPenController.glb(scaleTrackBar.Value);
-        wiiMouseSketchPenController.gkp(thresholdTrackBar.Value / 1000f);
-        wiiMouseSketchPenController.gkn(dragTrackBar.Value / 1000f);
-        wiiMouseSketchPenController.gkh(pressAndHoldCheckBox.Checked);
-        wiiMouseSketchPenController.gkj(dragOptionCheckBox.Checked);
-        wiiMouseSketchPenController.gkl(rightClickRadioButton.Checked ? WiiMouseSketchPenController.vo.RightClick : WiiMouseSketchPenController.vo.ShowKeyboard);
+        wiiMouseSketchPenController.SetLedLostTimeout(scaleTrackBar.Value);
+        wiiMouseSketchPenController.SetJitterStop(thresholdTrackBar.Value / 1000f);
+        wiiMouseSketchPenController.SetDualLedRightClickMinDistance(dragTrackBar.Value / 1000f);
+        wiiMouseSketchPenController.SetDualLedRightClick(pressAndHoldCheckBox.Checked);
+        wiiMouseSketchPenController.SetAllowRightToLeft(dragOptionCheckBox.Checked);
+        wiiMouseSketchPenController.SetDualLedMode(rightClickRadioButton.Checked ? WiiMouseSketchPenController.PenButtonMode.RightClick : WiiMouseSketchPenController.PenButtonMode.ShowKeyboard);
         base.ApplyChanges();
     }
 
     protected override void RefreshState()
     {
         WiiMouseSketchPenController wiiMouseSketchPenController = (WiiMouseSketchPenController)currentController;
-        screenListView.Screens = wiiMouseSketchPenController.gks();
+        screenListView.Screens = wiiMouseSketchPenController.GetButtonMap();
         // The trackbar holds percent 0..99 while the controller takes a 0..1 fraction; setting
         // Value outside 0..99 throws ArgumentOutOfRangeException, so a stored opacity of 1.0
         // (giving 100) fails here.
-        opacityTrackBar.Value = (int)(wiiMouseSketchPenController.gkq() * 100f);
-        calibrationOptionCheckBox.Checked = wiiMouseSketchPenController.gkw();
-        scaleTrackBar.Value = wiiMouseSketchPenController.gla();
+        opacityTrackBar.Value = (int)(wiiMouseSketchPenController.GetSmoothing() * 100f);
+        calibrationOptionCheckBox.Checked = wiiMouseSketchPenController.GetAutoCalibrate();
+        scaleTrackBar.Value = wiiMouseSketchPenController.GetLedLostTimeout();
         // Threshold is stored as a fraction times 1000: 0.01 becomes 10, within the 0..100 range.
         // A stored value above 0.1 would exceed Maximum and throw.
-        thresholdTrackBar.Value = (int)(wiiMouseSketchPenController.gko() * 1000.0);
+        thresholdTrackBar.Value = (int)(wiiMouseSketchPenController.GetJitterStop() * 1000.0);
         // Drag time in seconds becomes milliseconds, e.g. 0.25 gives 250. Minimum is 1 and Maximum
         // 1000, so a stored zero or anything over one second throws.
-        dragTrackBar.Value = (int)(wiiMouseSketchPenController.gkm() * 1000f);
-        pressAndHoldCheckBox.Checked = wiiMouseSketchPenController.gkg();
-        dragOptionCheckBox.Checked = wiiMouseSketchPenController.gki();
+        dragTrackBar.Value = (int)(wiiMouseSketchPenController.GetDualLedRightClickMinDistance() * 1000f);
+        pressAndHoldCheckBox.Checked = wiiMouseSketchPenController.GetDualLedRightClick();
+        dragOptionCheckBox.Checked = wiiMouseSketchPenController.GetAllowRightToLeft();
         // Both radio buttons are set explicitly because a value matching neither would otherwise
         // leave the previous selection standing.
-        rightClickRadioButton.Checked = (wiiMouseSketchPenController.gkk() == WiiMouseSketchPenController.vo.RightClick);
-        showKeyboardRadioButton.Checked = (wiiMouseSketchPenController.gkk() == WiiMouseSketchPenController.vo.ShowKeyboard);
+        rightClickRadioButton.Checked = (wiiMouseSketchPenController.GetDualLedMode() == WiiMouseSketchPenController.PenButtonMode.RightClick);
+        showKeyboardRadioButton.Checked = (wiiMouseSketchPenController.GetDualLedMode() == WiiMouseSketchPenController.PenButtonMode.ShowKeyboard);
         // Labels and enabled states are refreshed by hand because assigning Value and Checked in
         // code does not raise the Scroll and Click events that normally update them.
         UpdateScaleLabel();
@@ -593,7 +593,7 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
     {
         // Calibration runs against the controller's applied screens, so a screen selection that
         // differs from it must be tested first or the user must back out.
-        if (!SameScreens(((WiiMouseSketchPenController)currentController).gks(), screenListView.Screens))
+        if (!SameScreens(((WiiMouseSketchPenController)currentController).GetButtonMap(), screenListView.Screens))
         {
             if (MessageBox.Show(StringDecoder.Decode(-1375323905), StringDecoder.Decode(-1375323735), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No)
             {
@@ -610,8 +610,8 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
 
     private void OnSimpleCalibrateClick(object sender, EventArgs e)
     {
-        // gkc(false) is the simple calibration; a false result means it could not start.
-        if (ConfirmScreens() && !((WiiMouseSketchPenController)GetController()).gkc(false))
+        // SetActive(false) is the simple calibration; a false result means it could not start.
+        if (ConfirmScreens() && !((WiiMouseSketchPenController)GetController()).SetActive(false))
         {
             MessageBox.Show(StringDecoder.Decode(-1375322535), StringDecoder.Decode(-1375322462), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }

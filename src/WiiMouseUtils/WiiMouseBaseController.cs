@@ -591,7 +591,7 @@ namespace WiiMouseUtils
                 // non-null whenever wiimote is non-null, which the setup below keeps.
                 filter.Dispose();
                 wiimote.RemoveExtensionChanged(this.OnExtensionChanged);
-                wiimote.AddStateChanged(this.OnWiimoteStateChanged);
+                wiimote.RemoveStateChanged(this.OnWiimoteStateChanged);
             }
             // set and start up on this Wiimote, if any
             wiimote = value;

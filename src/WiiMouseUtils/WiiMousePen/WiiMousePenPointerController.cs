@@ -111,7 +111,7 @@ namespace WiiMouseUtils.WiiMousePen
         #region Settings Methods
         internal override void ShowSettings2(String title)
         {
-            using(PenSettingsDialog dialog = new PenSettingsDialog())
+            using(SettingsForm dialog = new SettingsForm())
             {
                 dialog.SetController(this);
                 if(title.Length > 0)

@@ -299,7 +299,7 @@ namespace WiiMouseUtils.WiiMousePointer
         #region Settings Methods
         internal override void ShowSettings2(String title)
         {
-            using(PointerSettingsDialog dialog = new PointerSettingsDialog())
+            using(SettingsForm dialog = new SettingsForm())
             {
                 dialog.SetController(this);
                 if(title.Length > 0)
@@ -336,7 +336,7 @@ namespace WiiMouseUtils.WiiMousePointer
         {
             base.ReadSettings(reader);
             this.SetScreen(reader.Read(SettingNames.Screen, this.GetScreen()));
-            this.overlay.SetCursorSize(reader.Read(SettingNames.CursorSize, this.overlay.GetCursorSize()));
+            this.overlay.SetScale(reader.Read(SettingNames.CursorSize, this.overlay.GetScale()));
             this.overlay.SetOpacity(reader.Read(SettingNames.Opacity, this.overlay.GetOpacity()));
             this.SetScrollEnabled(reader.Read(SettingNames.EasyDoubleClick, this.IsScrollEnabled()));
             this.SetDoubleButtonDrag(reader.Read(SettingNames.DoubleButtonDrag, this.IsDoubleButtonDragEnabled()));
@@ -355,7 +355,7 @@ namespace WiiMouseUtils.WiiMousePointer
         {
             base.WriteSettings(writer);
             writer.Write(SettingNames.Screen, this.GetScreen());
-            writer.Write(SettingNames.CursorSize, this.overlay.GetCursorSize());
+            writer.Write(SettingNames.CursorSize, this.overlay.GetScale());
             writer.Write(SettingNames.Opacity, this.overlay.GetOpacity());
             writer.Write(SettingNames.EasyDoubleClick, this.IsScrollEnabled());
             writer.Write(SettingNames.DoubleButtonDrag, this.IsDoubleButtonDragEnabled());
