@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using WiimoteLib;
 using PointF = System.Drawing.PointF;
 using WiiMouseUtils.Processing;
-using WiimoteInterop;
+using static WiimoteInterop;
 
 /// <summary>
 /// This base class is extended by all of the WiiMote manipulator classes.

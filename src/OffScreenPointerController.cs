@@ -3,7 +3,7 @@ using System.Drawing;
 using WiimoteLib;
 using PointF = System.Drawing.PointF;
 using WiiMouseUtils.Processing;
-using WiimoteInterop;
+using static WiimoteInterop;
 
 /// <summary>
 /// Pointer controller that smooths the pointer position and handles the pointer leaving the screen.
