@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using WiiMouseUtils.WiiMouseFingers;
+using WiiMouseUtils;
 
 /// <summary>
 /// Borderless, click-through, always-on-top layered window that draws a scaled pointer image
@@ -10,7 +10,7 @@ using WiiMouseUtils.WiiMouseFingers;
 /// </summary>
 internal sealed class OverlayForm2 : Form
 {
-	protected WiiMouseFingersController Controller;
+	protected WiiMousePointerBaseController Controller;
 
 	protected Image OverlayImage;
 
@@ -26,7 +26,7 @@ internal sealed class OverlayForm2 : Form
 
 	protected byte OverlayOpacity = 192;
 
-	internal OverlayForm2(WiiMouseFingersController controller)
+	internal OverlayForm2(WiiMousePointerBaseController controller)
 	{
 		this.Controller = controller;
 		this.InitializeComponent();

@@ -1,0 +1,299 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using WiiMouseUtils;
+using WiiMouseUtils.WiiMouseFingers;
+using WiiMouseUtils.WiiMouseGlasses;
+using WiiMouseUtils.WiiMouseGlassesSingleLED;
+using WiiMouseUtils.WiiMouseMPPointer;
+using WiiMouseUtils.WiiMousePen;
+using WiiMouseUtils.WiiMousePointer;
+using WiiMouseUtils.WiiMouseSketchPen;
+using Xunit;
+
+// The controllers as ControllerManager makes them (constructor with the remote and the main form),
+// driven by the stand-in remote's reports; the pointer is read from the X display.
+public class ControllerTests : IDisposable
+{
+  const int ButtonPress = 4, ButtonRelease = 5;
+  readonly string dir = Path.Combine(Path.GetTempPath(), "controller-tests-" + Guid.NewGuid().ToString("N"));
+  readonly string reports;
+  readonly Form owner = new Form();
+  WiimoteHandle remote;
+  readonly Rectangle screen = Screen.PrimaryScreen.Bounds;
+  WiiMouseBaseController controller;
+
+  public ControllerTests()
+  {
+    Directory.CreateDirectory(dir);
+    reports = Path.Combine(dir, "reports.txt");
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", Path.Combine(dir, "remote.state"));
+    owner.Show();
+    // As the main form's screen list does first, so the settings dialogs' screen lists find the
+    // screens counted.
+    ScreenManager.MakeIndex(0);
+    // As the scan's InitializeDevice sets up each remote it finds.
+    WiimoteHandle.EnumerateDevices(path => { remote = new WiimoteHandle(path); return false; });
+    remote.beg();
+    while (!remote.bef(100, 100)) { }
+    remote.SetReportType(WiimoteLib.InputReport.IRExtensionAccel, ReportPriority.Maximum, true);
+  }
+
+  public void Dispose()
+  {
+    controller.Dispose();
+    controller.SetWiimote(null);
+    WiimoteHandle.ReleaseAll();
+    owner.Dispose();
+    try { Directory.Delete(dir, true); } catch (IOException) { }
+  }
+
+  static Bitmap Image() => new Bitmap(146, 70, PixelFormat.Format32bppArgb);
+
+  T Make<T>(T made) where T : WiiMouseBaseController { controller = made; return made; }
+
+  // Plays the lines; the remote then repeats the last state.
+  void Play(params string[] lines) => File.WriteAllLines(reports, lines);
+
+  static bool Pump(Func<bool> condition, int ms = 3000)
+  {
+    DateTime end = DateTime.Now.AddMilliseconds(ms);
+    while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
+    return condition();
+  }
+
+  static void Settle(int ms = 400) => Pump(() => false, ms);
+
+  // Camera pixels of the stand-in (1024 x 768) for a point given 0..1.
+  static string Dot(float x, float y) => $"{(int)(x * 1024)} {(int)(y * 768)} 2";
+
+  Point Pointer(InputTests.XWindow window) { Settle(); return window.Pointer(); }
+
+  // Opens the controller's settings dialog as the tray menu does, lets change act on it, and Applies.
+  static void ApplyInDialog<TForm>(WiiMouseBaseController c, Action<TForm> change) where TForm : ControllerDialog
+  {
+    bool done = false;
+    var timer = new System.Windows.Forms.Timer { Interval = 50 };
+    timer.Tick += (s, e) =>
+    {
+      TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault();
+      if (form == null || !form.Visible) return;
+      timer.Stop();
+      change(form);
+      Field<Button>(form, "applyButton").PerformClick();
+      done = true;
+    };
+    timer.Start();
+    c.ShowSettings2(string.Empty);
+    timer.Dispose();
+    Assert.True(done);
+  }
+
+  static T Field<T>(object o, string name)
+  {
+    for (Type t = o.GetType(); t != null; t = t.BaseType)
+    {
+      FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+      if (f != null) return (T)f.GetValue(o);
+    }
+    throw new MissingFieldException(name);
+  }
+
+  [Fact]
+  public void PointerFollowsTheDotsAndAClicksBScrollsWithTheDpad()
+  {
+    var c = Make(new WiiMousePointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));
+    // The standard cursor (no overlay cursor), so the X window gets the clicks.
+    c.SetOverlaySuppressed(true);
+    c.SetVerticalScroll(true);
+    using (var window = new InputTests.XWindow(screen))
+    {
+      Play("ir " + Dot(0.4f, 0.5f) + ", " + Dot(0.6f, 0.5f));
+      Point centre = Pointer(window);
+      Assert.InRange(centre.X, screen.Width / 2 - 20, screen.Width / 2 + 20);
+      Play("ir " + Dot(0.2f, 0.5f) + ", " + Dot(0.4f, 0.5f));
+      Point moved = Pointer(window);
+      Assert.True(Math.Abs(moved.X - centre.X) > screen.Width / 10, $"{centre} -> {moved}");
+      Assert.InRange(moved.Y, centre.Y - 20, centre.Y + 20);
+
+      Play("buttons A", "buttons none", "buttons B", "buttons none", "buttons Down", "buttons none");
+      Settle();
+      Assert.Equal(1, window.Next(ButtonPress));
+      Assert.Equal(1, window.Next(ButtonRelease));
+      Assert.Equal(3, window.Next(ButtonPress));
+      Assert.Equal(3, window.Next(ButtonRelease));
+      Assert.Equal(5, window.Next(ButtonPress));
+      Assert.Equal(moved, window.Pointer());
+    }
+  }
+
+  [Fact]
+  public void PenHomeShowsItsScreenAnnotatorAndTheNextTapHidesIt()
+  {
+    Make(new WiiMousePenPointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));
+    Play("buttons Home", "buttons none");
+    Assert.True(Pump(() => Application.OpenForms.OfType<ScreenAnnotator>().Any()));
+    Play("buttons Home", "buttons none");
+    Assert.True(Pump(() => !Application.OpenForms.OfType<ScreenAnnotator>().Any()));
+  }
+
+  [Fact]
+  public void SetWiimoteNullLeavesNoHandlerOnTheRemote()
+  {
+    var c = Make(new WiiMousePointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));
+    c.SetWiimote(null);
+    var handlers = (Delegate)typeof(WiimoteHandle).GetField("WiimoteChanged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(remote);
+    Assert.True(handlers == null || handlers.GetInvocationList().All(d => d.Target != c));
+  }
+
+  [Fact]
+  public void SettingsFormAppliesToEachPointerType()
+  {
+    var pointer = Make(new WiiMousePointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));
+    ApplyInDialog<SettingsForm>(pointer, f =>
+    {
+      Assert.False(Field<TrackBar>(f, "ScaleTrack").Visible);
+      Field<TrackBar>(f, "SmoothingTrack").Value = 1500;
+      Field<CheckBox>(f, "HoldToAimCheck").Checked = true;
+    });
+    Assert.Equal(15f, pointer.GetTrackerScale());
+    Assert.True(pointer.IsOverlaySuppressed());
+    pointer.Dispose();
+    pointer.SetWiimote(null);
+
+    var motionPlus = Make(new WiiMouseMPPointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));
+    ApplyInDialog<SettingsForm>(motionPlus, f =>
+    {
+      Field<TrackBar>(f, "HorizontalSensitivityTrack").Value = 120;
+      Field<TrackBar>(f, "DeadzoneTrack").Value = 40;
+    });
+    Assert.Equal(120f, motionPlus.GetScreenWidthCMs());
+    Assert.Equal(0.04f, motionPlus.GetAverageScale(), 3);
+  }
+
+  [Fact]
+  public void FingersMoveThePointerAPinchClicksAndCalibrationSetsTheCentre()
+  {
+    var c = Make(new WiiMouseFingersController(remote, owner, Image(), Image(), Image(), Image(), 1));
+    c.SetOverlaySuppressed(true);
+    using (var window = new InputTests.XWindow(screen))
+    {
+      Play("ir " + Dot(0.2f, 0.3f) + ", " + Dot(0.5f, 0.3f));
+      Settle();
+      // The dialog's calibration takes the dots' middle as the centre; Apply hands it over.
+      ApplyInDialog<FingersSettingsForm>(c, f =>
+      {
+        PointF before = Field<PointF>(f, "CenterPoint");
+        Field<Button>(f, "CalibrateButton").PerformClick();
+        Assert.True(Pump(() => Field<PointF>(f, "CenterPoint") != before));
+      });
+      Assert.Equal(0.35f, c.GetCenterCalibration().X, 2);
+      Assert.Equal(0.3f, c.GetCenterCalibration().Y, 2);
+      Point centre = Pointer(window);
+      Assert.InRange(centre.X, screen.Width / 2 - 20, screen.Width / 2 + 20);
+      Assert.InRange(centre.Y, screen.Height / 2 - 20, screen.Height / 2 + 20);
+
+      Play("ir " + Dot(0.33f, 0.3f) + ", " + Dot(0.37f, 0.3f));
+      Settle();
+      Assert.Equal(1, window.Next(ButtonPress));
+      Play("ir " + Dot(0.2f, 0.3f) + ", " + Dot(0.5f, 0.3f));
+      Settle();
+      Assert.Equal(1, window.Next(ButtonRelease));
+    }
+  }
+
+  [Fact]
+  public void GlassesDotsMoveThePointer()
+  {
+    var c = Make(new WiiMouseGlassesController(remote, owner, Image(), Image(), Image(), Image(), 1));
+    using (var window = new InputTests.XWindow(screen))
+    {
+      Play("ir " + Dot(0.45f, 0.5f) + ", " + Dot(0.55f, 0.5f));
+      Point first = Pointer(window);
+      Play("ir " + Dot(0.25f, 0.5f) + ", " + Dot(0.35f, 0.5f));
+      Point moved = Pointer(window);
+      Assert.NotEqual(first.X, moved.X);
+      // The overlay dot shows where the pointer is.
+      Assert.True(c.GetOverlay().IsShowing());
+      Assert.True(c.GetOverlay().Bounds.Contains(moved), $"{c.GetOverlay().Bounds} {moved}");
+    }
+  }
+
+  [Fact]
+  public void SingleLedHeldStillRightClicks()
+  {
+    var c = Make(new WiiMouseGlassesSingleLEDController(remote, owner, Image(), Image(), Image(), Image(), 1));
+    c.SetOverlaySuppressed(true);
+    ApplyInDialog<SingleLedSettingsPanel>(c, f =>
+    {
+      Field<RadioButton>(f, "holdRadioButton").Checked = true;
+      Field<TrackBar>(f, "holdTimeTrackBar").Value = 3;
+    });
+    Assert.Equal(TiltHoldGesture.GestureMode.Hold, c.GetRightClickMode());
+    Assert.Equal(0.3f, c.GetHoldSeconds(), 3);
+    using (var window = new InputTests.XWindow(screen))
+    {
+      Play("ir " + Dot(0.45f, 0.5f) + ", " + Dot(0.55f, 0.5f));
+      Settle(800);
+      Assert.Equal(3, window.Next(ButtonPress));
+      Play("ir none");
+      Settle();
+      Assert.Equal(3, window.Next(ButtonRelease));
+    }
+  }
+
+  [Fact]
+  public void GlassesDialogAppliesItsSettings()
+  {
+    var c = Make(new WiiMouseGlassesController(remote, owner, Image(), Image(), Image(), Image(), 1));
+    ApplyInDialog<MainForm>(c, f => Field<TrackBar>(f, "ThresholdTrackBar").Value = 50);
+    Assert.Equal(0.05f, c.GetJitterStop(), 3);
+  }
+
+  [Fact]
+  public void SketchPenCalibrationThenThePenDotPutsThePointerThereAndItIsSaved()
+  {
+    var c = Make(new WiiMouseSketchPenController(remote, owner, 1));
+    PointF[] corners = { new PointF(0.2f, 0.2f), new PointF(0.8f, 0.2f), new PointF(0.8f, 0.8f), new PointF(0.2f, 0.8f) };
+    Play("buttons A", "buttons none");
+    Assert.True(Pump(() => c.IsPenDown()));
+    foreach (PointF corner in corners)
+    {
+      Play("ir " + Dot(corner.X, corner.Y));
+      Settle(200);
+      Play("ir none");
+      Settle(200);
+    }
+    Assert.True(Pump(() => !c.IsPenDown()));
+    Assert.False(c.IsOutOfRange());
+    using (var window = new InputTests.XWindow(screen))
+    {
+      // The first corner was the target 10% in from the top left.
+      Play("ir " + Dot(0.2f, 0.2f));
+      Point p = Pointer(window);
+      Assert.InRange(p.X, screen.Width / 10 - 50, screen.Width / 10 + 50);
+      Assert.InRange(p.Y, screen.Height / 10 - 50, screen.Height / 10 + 50);
+      // The pen's dot presses the left button there; the pen leaving the camera's view releases it.
+      Assert.Equal(1, window.Next(ButtonPress));
+      Play("ir none");
+      Settle();
+      Assert.Equal(1, window.Next(ButtonRelease));
+    }
+    ApplyInDialog<SketchPenSettingsForm>(c, f => Field<TrackBar>(f, "thresholdTrackBar").Value = 30);
+    Assert.Equal(0.03f, c.GetJitterStop(), 3);
+
+    string saved = c.SerializeSettings();
+    var again = new WiiMouseSketchPenController(remote, owner, 1);
+    again.DeserializeSettings(saved);
+    Assert.False(again.IsOutOfRange());
+    Assert.Equal(saved, again.SerializeSettings());
+    again.Dispose();
+    again.SetWiimote(null);
+  }
+}
