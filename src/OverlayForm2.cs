@@ -10,7 +10,7 @@ using WiiMouseUtils;
 /// </summary>
 internal sealed class OverlayForm2 : Form
 {
-	protected WiiMousePointerBaseController Controller;
+	protected WiiMouseBaseController Controller;
 
 	protected Image OverlayImage;
 
@@ -26,7 +26,7 @@ internal sealed class OverlayForm2 : Form
 
 	protected byte OverlayOpacity = 192;
 
-	internal OverlayForm2(WiiMousePointerBaseController controller)
+	internal OverlayForm2(WiiMouseBaseController controller)
 	{
 		this.Controller = controller;
 		this.InitializeComponent();

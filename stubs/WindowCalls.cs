@@ -1,8 +1,10 @@
 // Stand-in for the Windows API's window placement and layered-window calls under Mono: the native
 // stand-in (stubs/native/input.c) turns SetWindowPos and UpdateLayeredWindow into the private
 // messages below, which are carried out here on the Mono window: placed, shown or hidden without
-// activation, kept on top; a layered window shows the bitmap as its background, shaped to the
-// bitmap's non-transparent pixels (X has no per-pixel alpha without a compositor).
+// activation, kept on top; a layered window shows the bitmap as its background (X has no
+// per-pixel alpha without a compositor, so transparent pixels show the window's back colour).
+// Messages that other processes send to this one's windows are taken by a background thread
+// started here.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -31,6 +33,34 @@ internal static partial class WindowMessages
     internal int Alpha;
   }
 
+  private delegate void ListenerStarter();
+
+  [DllImport("user32.dll")]
+  private static extern void WinApiSetListenerStarter(ListenerStarter starter);
+
+  [DllImport("user32.dll")]
+  private static extern int WinApiServeNext();
+
+  private static ListenerStarter listenerStarter;
+
+  /// <summary>
+  /// Messages from other processes (stubs/native/windows.c) are taken by a background thread, so
+  /// the program can end while it waits.
+  /// </summary>
+  [System.Runtime.CompilerServices.ModuleInitializer]
+  internal static void RegisterListener()
+  {
+    try
+    {
+      listenerStarter = () => new System.Threading.Thread(() => { while (WinApiServeNext() != 0) { } }) { IsBackground = true }.Start();
+      WinApiSetListenerStarter(listenerStarter);
+    }
+    catch (Exception)
+    {
+      // Without the native stand-in (as on Windows) the real user32 answers.
+    }
+  }
+
   private static readonly Dictionary<IntPtr, Image> layeredImages = new Dictionary<IntPtr, Image>();
 
   private static void Xplat(string name, params object[] args)
@@ -44,6 +74,16 @@ internal static partial class WindowMessages
         return;
       }
     }
+  }
+
+  /// <summary>
+  /// The control that owns the window, or null; under Mono, Control.FromHandle throws for a window
+  /// of a plain NativeWindow (such as the program's hidden command window).
+  /// </summary>
+  private static Control ControlOf(IntPtr hwnd)
+  {
+    NativeWindow window = NativeWindow.FromHandle(hwnd);
+    return window != null && window.GetType().DeclaringType != typeof(Control) ? null : Control.FromHandle(hwnd);
   }
 
   internal static bool TryWindowCalls(Control c, int msg, IntPtr wParam, IntPtr lParam, out IntPtr result)
@@ -72,15 +112,14 @@ internal static partial class WindowMessages
       {
         Xplat("SetTopmost", c.Handle, pos.After == (IntPtr)(-1));
       }
-      if ((pos.Flags & 0x40) != 0)
+      if ((pos.Flags & 0xC0) != 0)
       {
-        Xplat("SetVisible", c.Handle, true, (pos.Flags & 0x10) == 0);
+        // The control then sees its window as shown or hidden, as Windows' own window state would.
+        bool show = (pos.Flags & 0x40) != 0;
+        Xplat("SetVisible", c.Handle, show, show && (pos.Flags & 0x10) == 0);
+        typeof(Control).GetField("is_visible", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(c, show);
       }
-      if ((pos.Flags & 0x80) != 0)
-      {
-        Xplat("SetVisible", c.Handle, false, false);
-      }
-      else if ((pos.Flags & 0x4) == 0 && pos.After != (IntPtr)1)
+      if ((pos.Flags & 0x80) == 0 && (pos.Flags & 0x4) == 0 && pos.After != (IntPtr)1)
       {
         Xplat("SetZOrder", c.Handle, IntPtr.Zero, true, false);
       }
@@ -89,25 +128,8 @@ internal static partial class WindowMessages
     }
     LayeredUpdate update = (LayeredUpdate)Marshal.PtrToStructure(lParam, typeof(LayeredUpdate));
     Bitmap image = Image.FromHbitmap(update.Bitmap);
-    Region shape = new Region(Rectangle.Empty);
-    for (int y = 0; y < image.Height; y++)
-    {
-      for (int x = 0; x < image.Width; x++)
-      {
-        int start = x;
-        while (x < image.Width && image.GetPixel(x, y).A != 0)
-        {
-          x++;
-        }
-        if (x > start)
-        {
-          shape.Union(new Rectangle(start, y, x - start, 1));
-        }
-      }
-    }
     c.Bounds = new Rectangle(update.X, update.Y, update.Width, update.Height);
     c.BackgroundImage = image;
-    c.Region = shape;
     Image old;
     if (layeredImages.TryGetValue(c.Handle, out old))
     {
