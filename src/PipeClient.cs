@@ -6,7 +6,7 @@ using System.Threading;
 using Microsoft.Win32.SafeHandles;
 
 /// <summary>
-/// Client of a Windows mailslot with one background reader thread; handlers are raised on that
+/// Client of a Windows named pipe with one background reader thread; handlers are raised on that
 /// thread, or marshalled to syncTarget when one is given.
 /// </summary>
 internal class PipeClient
@@ -31,7 +31,7 @@ internal class PipeClient
     {
         // Four bytes more than the largest message the caller asked for.
         bufferSize   = maxLength + 4;
-        // GetPipePath adds the mailslot prefix unless the name already starts with a backslash.
+        // GetPipePath adds the pipe prefix unless the name already starts with a backslash.
         pipeName = tagName;  // Name should not yet be qualified with the system prefix!
         syncTarget = messengerControl;
     }
@@ -253,6 +253,6 @@ internal class PipeClient
         // An empty name throws here, because Substring(0, 1) needs at least one character.
         if(this.pipeName.Substring(0, 1) == @"\")
             return pipeName;
-        return @"\\.\mailslot\" + pipeName;
+        return @"\\.\Pipe\" + pipeName;
     }
 }

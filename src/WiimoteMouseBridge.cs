@@ -123,7 +123,7 @@ internal sealed partial class WiimoteMouseBridge : IDisposable
         }
 
         if ( type == typeof(WiimoteInterop.ConnectionRequest) ) {
-            WiimoteInterop.AccelerometerReport  request   = (WiimoteInterop.AccelerometerReport)message;
+            WiimoteInterop.ConnectionRequest  request   = (WiimoteInterop.ConnectionRequest)message;
             DeviceEntry   device;
             if ( Devices.TryGetValue(request.DeviceId, out device) ) {
                 this.StopReporting(device);

@@ -370,7 +370,7 @@ namespace WiiMouseUtils.WiiMouseNamedPipe
         /// </summary>
         internal static int GetConnectionCount()
         {
-            if(WiiMouseNamedPipeController.SharedPipeHub != null && WiiMouseNamedPipeController.SharedPipeHub.GetConnection().IsOpen())
+            if(WiiMouseNamedPipeController.SharedPipeHub != null && WiiMouseNamedPipeController.SharedPipeHub.GetConnection().IsListening())
             {
                 return WiiMouseNamedPipeController.SharedPipeHub.GetConnection().GetClients().Count;
             }
