@@ -7,6 +7,8 @@ using WiiMouseUtils.WiiMousePPJoy;
 using WiiMouseUtils.Processing;
 using System.Runtime.CompilerServices;
 using Math3D;
+using PointF = System.Drawing.PointF;
+using ButtonState = WiimoteLib.ButtonState;
 
 namespace WiiMouseUtils.WiiMousePPJoy
 {
