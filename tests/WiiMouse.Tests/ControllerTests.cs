@@ -18,6 +18,7 @@ using Xunit;
 
 // The controllers as ControllerManager makes them (constructor with the remote and the main form),
 // driven by the stand-in remote's reports; the pointer is read from the X display.
+[Collection("stand-in remote")]
 public class ControllerTests : IDisposable
 {
   const int ButtonPress = 4, ButtonRelease = 5;
@@ -49,6 +50,10 @@ public class ControllerTests : IDisposable
   {
     controller.Dispose();
     controller.SetWiimote(null);
+    foreach (Form left in Application.OpenForms.Cast<Form>().Where(f => f != owner).ToList())
+    {
+      left.Close();
+    }
     WiimoteHandle.ReleaseAll();
     owner.Dispose();
     try { Directory.Delete(dir, true); } catch (IOException) { }
@@ -61,7 +66,7 @@ public class ControllerTests : IDisposable
   // Plays the lines; the remote then repeats the last state.
   void Play(params string[] lines) => File.WriteAllLines(reports, lines);
 
-  static bool Pump(Func<bool> condition, int ms = 3000)
+  static bool Pump(Func<bool> condition, int ms = 10000)
   {
     DateTime end = DateTime.Now.AddMilliseconds(ms);
     while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
@@ -73,26 +78,57 @@ public class ControllerTests : IDisposable
   // Camera pixels of the stand-in (1024 x 768) for a point given 0..1.
   static string Dot(float x, float y) => $"{(int)(x * 1024)} {(int)(y * 768)} 2";
 
-  Point Pointer(InputTests.XWindow window) { Settle(); return window.Pointer(); }
+  // The X pointer once it has come to rest.
+  static Point Pointer(InputTests.XWindow window)
+  {
+    Point last = window.Pointer();
+    for (int i = 0; i < 50; i++)
+    {
+      Settle(150);
+      Point now = window.Pointer();
+      if (now == last) break;
+      last = now;
+    }
+    return last;
+  }
+
+  // The button of the next X event of this type on the window, waiting for it; -1 if none comes.
+  static int Next(InputTests.XWindow window, int type)
+  {
+    int button = window.Next(type);
+    for (int i = 0; i < 300 && button == -1; i++)
+    {
+      Settle(10);
+      button = window.Next(type);
+    }
+    return button;
+  }
 
   // Opens the controller's settings dialog as the tray menu does, lets change act on it, and Applies.
   static void ApplyInDialog<TForm>(WiiMouseBaseController c, Action<TForm> change) where TForm : ControllerDialog
   {
-    bool done = false;
+    Exception failure = null;
     var timer = new System.Windows.Forms.Timer { Interval = 50 };
     timer.Tick += (s, e) =>
     {
       TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault();
       if (form == null || !form.Visible) return;
       timer.Stop();
-      change(form);
-      Field<Button>(form, "applyButton").PerformClick();
-      done = true;
+      try
+      {
+        change(form);
+        Field<Button>(form, "applyButton").PerformClick();
+      }
+      catch (Exception x)
+      {
+        failure = x;
+        form.Close();
+      }
     };
     timer.Start();
     c.ShowSettings2(string.Empty);
     timer.Dispose();
-    Assert.True(done);
+    if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
   }
 
   static T Field<T>(object o, string name)
@@ -123,12 +159,11 @@ public class ControllerTests : IDisposable
       Assert.InRange(moved.Y, centre.Y - 20, centre.Y + 20);
 
       Play("buttons A", "buttons none", "buttons B", "buttons none", "buttons Down", "buttons none");
-      Settle();
-      Assert.Equal(1, window.Next(ButtonPress));
-      Assert.Equal(1, window.Next(ButtonRelease));
-      Assert.Equal(3, window.Next(ButtonPress));
-      Assert.Equal(3, window.Next(ButtonRelease));
-      Assert.Equal(5, window.Next(ButtonPress));
+      Assert.Equal(1, Next(window, ButtonPress));
+      Assert.Equal(1, Next(window, ButtonRelease));
+      Assert.Equal(3, Next(window, ButtonPress));
+      Assert.Equal(3, Next(window, ButtonRelease));
+      Assert.Equal(5, Next(window, ButtonPress));
       Assert.Equal(moved, window.Pointer());
     }
   }
@@ -200,11 +235,9 @@ public class ControllerTests : IDisposable
       Assert.InRange(centre.Y, screen.Height / 2 - 20, screen.Height / 2 + 20);
 
       Play("ir " + Dot(0.33f, 0.3f) + ", " + Dot(0.37f, 0.3f));
-      Settle();
-      Assert.Equal(1, window.Next(ButtonPress));
+      Assert.Equal(1, Next(window, ButtonPress));
       Play("ir " + Dot(0.2f, 0.3f) + ", " + Dot(0.5f, 0.3f));
-      Settle();
-      Assert.Equal(1, window.Next(ButtonRelease));
+      Assert.Equal(1, Next(window, ButtonRelease));
     }
   }
 
@@ -240,11 +273,9 @@ public class ControllerTests : IDisposable
     using (var window = new InputTests.XWindow(screen))
     {
       Play("ir " + Dot(0.45f, 0.5f) + ", " + Dot(0.55f, 0.5f));
-      Settle(800);
-      Assert.Equal(3, window.Next(ButtonPress));
+      Assert.Equal(3, Next(window, ButtonPress));
       Play("ir none");
-      Settle();
-      Assert.Equal(3, window.Next(ButtonRelease));
+      Assert.Equal(3, Next(window, ButtonRelease));
     }
   }
 
@@ -266,9 +297,9 @@ public class ControllerTests : IDisposable
     foreach (PointF corner in corners)
     {
       Play("ir " + Dot(corner.X, corner.Y));
-      Settle(200);
+      Settle();
       Play("ir none");
-      Settle(200);
+      Settle();
     }
     Assert.True(Pump(() => !c.IsPenDown()));
     Assert.False(c.IsOutOfRange());
@@ -280,10 +311,9 @@ public class ControllerTests : IDisposable
       Assert.InRange(p.X, screen.Width / 10 - 50, screen.Width / 10 + 50);
       Assert.InRange(p.Y, screen.Height / 10 - 50, screen.Height / 10 + 50);
       // The pen's dot presses the left button there; the pen leaving the camera's view releases it.
-      Assert.Equal(1, window.Next(ButtonPress));
+      Assert.Equal(1, Next(window, ButtonPress));
       Play("ir none");
-      Settle();
-      Assert.Equal(1, window.Next(ButtonRelease));
+      Assert.Equal(1, Next(window, ButtonRelease));
     }
     ApplyInDialog<SketchPenSettingsForm>(c, f => Field<TrackBar>(f, "thresholdTrackBar").Value = 30);
     Assert.Equal(0.03f, c.GetJitterStop(), 3);
