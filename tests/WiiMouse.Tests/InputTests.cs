@@ -1,11 +1,17 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
 
+// The pointer, the keyboard focus and Mono's windows are shared: these tests run on their own.
+[CollectionDefinition("X display", DisableParallelization = true)]
+public class XDisplayCollection { }
+
 // Injected input reaches the X display (Xvfb) through the Windows API stand-in: checked by a plain
 // X client window of the test's own, as another program would see it.
+[Collection("X display")]
 public class InputTests
 {
   internal sealed class XWindow : IDisposable
@@ -119,5 +125,75 @@ public class InputTests
     // Only the window holding the property gets it, once. The sender:message text is built with a
     // hidden format string, so its stand-in token arrives.
     Assert.Equal(new[] { StringDecoder.Decode(-1375307478) }, received);
+  }
+
+  static void Pump(int milliseconds)
+  {
+    DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+    while (DateTime.Now < end)
+    {
+      Application.DoEvents();
+      System.Threading.Thread.Sleep(10);
+    }
+  }
+
+  [Fact]
+  public void AKeyClickedOnTheOnScreenKeyboardGoesToTheFocusedWindow()
+  {
+    using (var window = new XWindow(new Rectangle(200, 700, 300, 100)))
+    {
+      OverlayController.ShowOverlay();
+      try
+      {
+        Pump(300);
+        OverlayForm overlay = OverlayController.GetOverlay();
+        // Placed next to the focused window, which has no caret.
+        Assert.Equal(700 - overlay.Height - 10, overlay.Top);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var keyboard = (SceneControl)typeof(OverlayForm).GetField("overlayControl", flags).GetValue(overlay);
+        var scene = (ElementList)typeof(SceneControl).GetField("scene", flags).GetValue(keyboard);
+        RectangleF key = ((KeyButton)scene.FindByKey((InputSimulator.VirtualKey2)'F')).GetBounds();
+        Point centre = keyboard.PointToScreen(new Point((int)(key.X + key.Width / 2), (int)(key.Y + key.Height / 2)));
+        InputSimulator.MoveMouseToAbsolute(centre.X, centre.Y);
+        Pump(100);
+        InputSimulator.SendKey(InputSimulator.VirtualKey2.LBUTTON, true, false);
+        Pump(100);
+        InputSimulator.SendKey(InputSimulator.VirtualKey2.LBUTTON, false, false);
+        Pump(100);
+        Assert.Equal(window.Keycode('f'), window.Next(KeyPress));
+      }
+      finally
+      {
+        OverlayController.HideOverlay();
+      }
+    }
+  }
+
+  [Fact]
+  public void OnlyTheCallerThatShowedTheDrawingFormHidesIt()
+  {
+    object pen = new object(), other = new object();
+    int shown = 0, closed = 0;
+    FormSingleton.StateChangedHandler onShown = () => shown++, onClosed = () => closed++;
+    FormSingleton.AddShownHandler(onShown);
+    FormSingleton.AddClosedHandler(onClosed);
+    try
+    {
+      Assert.True(FormSingleton.TryShow(pen));
+      Pump(200);
+      Assert.False(FormSingleton.TryShow(other));
+      FormSingleton.TryHide(other);
+      Pump(100);
+      Assert.Equal(1, Application.OpenForms.OfType<ScreenAnnotator>().Count());
+      FormSingleton.TryHide(pen);
+      Pump(100);
+      Assert.Empty(Application.OpenForms.OfType<ScreenAnnotator>());
+      Assert.Equal((1, 1), (shown, closed));
+    }
+    finally
+    {
+      FormSingleton.RemoveShownHandler(onShown);
+      FormSingleton.RemoveClosedHandler(onClosed);
+    }
   }
 }
