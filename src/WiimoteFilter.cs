@@ -2,9 +2,8 @@ using System;
 using WiimoteLib;
 
 /// <summary>
-/// Decides which of a remote's states reach its controller: while the controller may not be
-/// enabled it is in power save, and the states it gets are filtered to rest (no buttons, no IR
-/// dots).
+/// The power-saving filter of a remote's states: while it is enabled the remote is in power save,
+/// and the states its controller gets are filtered to rest (no buttons, no IR dots).
 /// </summary>
 internal sealed class WiimoteFilter : IDisposable
 {
@@ -23,7 +22,7 @@ internal sealed class WiimoteFilter : IDisposable
 
     internal bool PowerSave
     {
-        get { return this.wiimote != null && !this.enabled; }
+        get { return this.wiimote != null && this.enabled; }
     }
 
     /// <summary>
