@@ -21,6 +21,38 @@ internal sealed class MappingGrid : DataGridView
 		}
 	}
 
+	/// <summary>
+	/// Raises CellValueChanged only when a cell's value really changed, as .NET does; Mono raises it
+	/// on every set, and the mapping table sets cells from its own handler.
+	/// </summary>
+	protected override void OnCellValueChanged(DataGridViewCellEventArgs e)
+	{
+		if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
+		{
+			DataGridViewCell cell = this[e.ColumnIndex, e.RowIndex];
+			RaisedValue raised = cell.Tag as RaisedValue;
+			if (raised != null && object.Equals(raised.Value, cell.Value))
+			{
+				return;
+			}
+			cell.Tag = new RaisedValue(cell.Value);
+		}
+		base.OnCellValueChanged(e);
+	}
+
+	/// <summary>
+	/// The value a cell last raised CellValueChanged with.
+	/// </summary>
+	private sealed class RaisedValue
+	{
+		internal readonly object Value;
+
+		internal RaisedValue(object value)
+		{
+			Value = value;
+		}
+	}
+
 	protected override void OnCellClick(DataGridViewCellEventArgs e)
 	{
 		base.OnCellClick(e);

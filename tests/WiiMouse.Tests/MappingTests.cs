@@ -5,11 +5,13 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using PPJoyInterface;
+using WiiMouseUtils.WiiMousePPJoy;
 using Xunit;
 
 // Remote inputs mapped to joystick buttons and axes, keys and mouse buttons: the mapping table
 // (MapperSettings / ProfileIndex / ControlBinding), its saved hex text, Detect, and the mapping pump
 // that sends the joystick state to the virtual joystick stand-in (stubs/native/joystick.c).
+[Collection("stand-in remote")]
 public class MappingTests
 {
   internal enum Inputs
@@ -26,7 +28,7 @@ public class MappingTests
 
   static readonly string JoystickDir = Path.Combine(Path.GetTempPath(), "mapping-tests-joystick");
 
-  static MappingTests()
+  public MappingTests()
   {
     Environment.SetEnvironmentVariable("WIIMOUSE_JOYSTICK_DIR", JoystickDir);
   }
@@ -164,5 +166,160 @@ public class MappingTests
     Assert.Equal(new SizeF(0.1f, 0.2f), r.ReadSizeF());
     Assert.Equal(MappingDestinationTypeEnum.MouseWheelUp, r.ReadEnum<MappingDestinationTypeEnum>());
     Assert.Equal(0, r.BytesLeft);
+  }
+}
+
+// The PP Joystick controller with the stand-in remote: mappings made in its grid are saved and read
+// back, and the remote's reports drive the joystick, a key and a mouse click.
+[Collection("stand-in remote")]
+public class MappingControllerTests : IDisposable
+{
+  readonly string dir = Path.Combine(Path.GetTempPath(), "mapping-tests-" + Guid.NewGuid().ToString("N"));
+  readonly string reports;
+
+  public MappingControllerTests()
+  {
+    Directory.CreateDirectory(dir);
+    reports = Path.Combine(dir, "reports.txt");
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", Path.Combine(dir, "remote.state"));
+    Environment.SetEnvironmentVariable("WIIMOUSE_JOYSTICK_DIR", dir);
+    // The script mapper clears its debug folder under the temporary folder the environment names
+    // (TEMP on Windows; a hidden name here, the StringDecoder stand-in's token).
+    Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
+    Environment.SetEnvironmentVariable(StringDecoder.Decode(-1375310191), Path.GetTempPath());
+  }
+
+  readonly List<WiiMousePPJoyController> controllers = new List<WiiMousePPJoyController>();
+
+  public void Dispose()
+  {
+    foreach (var controller in controllers)
+      MappingRegistry.UnregisterMappings(controller.GetMappings());
+    WiimoteHandle.ReleaseAll();
+    try { Directory.Delete(dir, true); } catch (IOException) { }
+  }
+
+  // The controller as ControllerManager makes it. Its base sets the power-saving filter's Enabled
+  // to false (CanEnable), which WiimoteFilter reads as power save on, blanking every button; the
+  // filter is switched the way the base means it so the states pass.
+  WiiMousePPJoyController NewController(WiimoteHandle remote, Control sink)
+  {
+    var controller = new WiiMousePPJoyController(remote, sink, 0, 0);
+    controllers.Add(controller);
+    Field<WiimoteFilter>(controller, "filter").Enabled = true;
+    return controller;
+  }
+
+  static WiimoteHandle Scan()
+  {
+    var inputs = new List<WiimoteHandle>();
+    var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
+    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { }, s => { }, s => { }, s => { }, null);
+    return Assert.Single(inputs);
+  }
+
+  static T Field<T>(object o, string name)
+  {
+    for (Type t = o.GetType(); t != null; t = t.BaseType)
+    {
+      var field = t.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+      if (field != null)
+        return (T)field.GetValue(o);
+    }
+    return default(T);
+  }
+
+  // A row typed into the grid as a user does: input, then output, then joystick.
+  static void AddRow(DataGridView grid, string input, string output, string joystick)
+  {
+    int row = grid.Rows.Add();
+    grid.Rows[row].Cells[2].Value = input;
+    grid.Rows[row].Cells[4].Value = output;
+    if (joystick != null)
+      grid.Rows[row].Cells[5].Value = joystick;
+  }
+
+  static string WaitFor(Func<string> read, Func<string, bool> done)
+  {
+    string value = null;
+    for (int i = 0; i < 300; i++)
+    {
+      value = read();
+      if (value != null && done(value))
+        break;
+      // The controller filters each state on the UI thread (this one), as the program's message
+      // loop does.
+      Application.DoEvents();
+      Thread.Sleep(10);
+    }
+    return value;
+  }
+
+  [Fact]
+  public void GridMappingsAreSavedAndReportsDriveJoystickKeyAndClick()
+  {
+    WiimoteHandle remote = Scan();
+    using (var sink = new Control())
+    using (var window = new InputTests.XWindow(new Rectangle(300, 300, 100, 100)))
+    {
+      _ = sink.Handle;
+      var controller = NewController(remote, sink);
+      var editor = new MappingGridControl();
+      editor.SetMappings(controller.GetMappings());
+      var grid = Field<DataGridView>(editor, "grid");
+      AddRow(grid, "Home", "Button 1", "1");
+      AddRow(grid, "Tip Forward or Backward", "Axis 3", "1");
+      AddRow(grid, "B", "Key K", null);
+      AddRow(grid, "1", "Key LButton", null);
+      Assert.True(editor.ValidateMappings());
+      editor.SaveMappings();
+
+      string saved = controller.GetMappingsText();
+      controller.SetMappingsText("");
+      Assert.Empty(controller.GetMappings().GetEncoder()["B"].GetSamples());
+      controller.SetMappingsText(saved);
+      Assert.Equal(saved, controller.GetMappingsText());
+      ControlBinding key = controller.GetMappings().GetEncoder()["B"].GetSamples().Find(b => b.IsKeyClass());
+      Assert.Equal(Keys.K, key.GetVirtualKey());
+      Assert.Equal(-1, key.GetIndex());
+
+      InputSimulator.MoveMouseToAbsolute(350, 350);
+      string joystick1 = Path.Combine(dir, "joystick1");
+      File.WriteAllLines(reports, new[] { "pace 10", "buttons Home B 1; accel 0 0.5 1", "wait 300" });
+      // Axis 3 follows the forward tilt of about 0.5 g: 0x4000 + 0.5 * 0x3fff is 24575.
+      Func<string, int> axis3Of = s => int.Parse(s.Split(' ')[4]);
+      string state = WaitFor(() => File.Exists(joystick1) ? File.ReadAllText(joystick1) : null, s => s.Contains("buttons 32 1 ") && axis3Of(s) > 20000);
+      Assert.Contains("buttons 32 1 ", state);
+      int axis3 = axis3Of(state);
+      Assert.InRange(axis3, 24575 - 400, 24575 + 400);
+      Assert.Equal(window.Keycode(0x6b), window.Next(2)); // XK_k pressed
+      Assert.Equal(1, window.Next(4)); // left button pressed
+
+      File.WriteAllLines(reports, new[] { "buttons none; accel 0 0 1", "wait 300" });
+      state = WaitFor(() => File.ReadAllText(joystick1), s => s.Contains("buttons 32 0 "));
+      Assert.Contains("buttons 32 0 ", state);
+      Assert.Equal("1", WaitFor(() => window.Next(5).ToString(), s => s != "-1")); // left button released
+    }
+  }
+
+  [Fact]
+  public void DetectFindsThePressedButton()
+  {
+    WiimoteHandle remote = Scan();
+    using (var sink = new Control())
+    {
+      _ = sink.Handle;
+      var controller = NewController(remote, sink);
+      var editor = new MappingGridControl();
+      editor.SetMappings(controller.GetMappings());
+      var grid = Field<DataGridView>(editor, "grid");
+      File.WriteAllLines(reports, new[] { "pace 10", "buttons 2; accel 0.1 0 1", "wait 300" });
+      WaitFor(() => controller.GetMappings().GetEncoder()["2"].IsPressed() ? "" : null, s => true);
+
+      // The Detect button of the grid's new row.
+      typeof(MappingGridControl).GetMethod("DetectInput", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(editor, new object[] { grid.Rows.Count - 1 });
+      Assert.Equal("2", grid.Rows[grid.Rows.Count - 2].Cells[2].Value);
+    }
   }
 }
