@@ -136,7 +136,9 @@ internal class KeyCaptureDialog : Form
         set
         {
             wheelDirection = value;
-            wheelComboBox.SelectedIndex = Array.IndexOf(WheelDirections, value);
+            // The list is filled when the dialog loads, which shows the direction then.
+            if (wheelComboBox.Items.Count == WheelDirections.Length)
+                wheelComboBox.SelectedIndex = Array.IndexOf(WheelDirections, value);
         }
     }
 

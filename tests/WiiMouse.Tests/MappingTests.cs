@@ -140,6 +140,46 @@ public class MappingTests
   }
 
   [Fact]
+  public void MappingAndKeyDialogsOpenAndApply()
+  {
+    // Setup: dead zone and sensitivity set on the sliders, then OK. The screen list is read once
+    // first, as the main window does before any dialog (its first change notice would reach the
+    // dialog's screen box before that has a window).
+    ScreenManager.Count = ScreenManager.Count;
+    var binding = new ControlBinding(0, MappingDestinationTypeEnum.Analog, 0, false);
+    using (var dialog = new MappingDialog())
+    {
+      dialog.Mapping = binding;
+      dialog.Input = new AnalogInput(-1f, 1f, "Tip");
+      dialog.ShowAnalogSettings = true;
+      dialog.Shown += (s, e) =>
+      {
+        MappingControllerTests.Field<TrackBar>(dialog, "negativeDeadZoneTrackBar").Value = 200;
+        MappingControllerTests.Field<TrackBar>(dialog, "sensitivityTrackBar").Value = 2000;
+        MappingControllerTests.Field<Button>(dialog, "okButton").PerformClick();
+      };
+      Assert.Equal(DialogResult.OK, dialog.ShowMappingDialog());
+    }
+    Assert.Equal(0.2f, binding.GetNegativeDeadZone());
+    Assert.Equal(2f, binding.GetSensitivity());
+    Assert.Equal(MappingDestinationTypeEnum.Analog, binding.GetDestinationType());
+
+    // Select: a key chosen in the key dialog makes the binding a key binding.
+    var keyBinding = new ControlBinding(0, MappingDestinationTypeEnum.Digital, 0, false);
+    using (var dialog = new KeyBindingDialog("B", keyBinding))
+    {
+      dialog.Shown += (s, e) =>
+      {
+        dialog.Key = Keys.J;
+        dialog.DialogResult = DialogResult.OK;
+      };
+      Assert.Equal(DialogResult.OK, dialog.ShowDialog(null));
+    }
+    Assert.Equal(Keys.J, keyBinding.GetVirtualKey());
+    Assert.True(keyBinding.IsKeyClass());
+  }
+
+  [Fact]
   public void HexEncodingReadsBack()
   {
     var w = new BinaryEncoder();
@@ -219,7 +259,7 @@ public class MappingControllerTests : IDisposable
     return Assert.Single(inputs);
   }
 
-  static T Field<T>(object o, string name)
+  internal static T Field<T>(object o, string name)
   {
     for (Type t = o.GetType(); t != null; t = t.BaseType)
     {
