@@ -4,6 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using WiimoteLib;
 using WiiMouseUtils;
+using PointF = System.Drawing.PointF;
 
 partial class WiimoteStatusControl
 {

@@ -1,10 +1,11 @@
 /* Stand-in for the Windows API (named pipes and cross-process memory). A pipe \\.\pipe\NAME lives
-   in the folder /tmp/winapi-pipe-NAME: each server instance (CreateNamedPipe) is a Unix domain
-   socket listening there, ConnectNamedPipe waits for a client on it, and CreateFile on the pipe
-   name connects to a listening instance. The handle stays one descriptor, which Mono's FileStream
-   reads and writes. Memory that one process allocates in another (VirtualAllocEx) is a POSIX
-   shared-memory object named from the target process and the address handed out; the Read/Write/
-   VirtualFree calls on that address go through it, so the bytes pass between the processes. */
+   in the folder winapi-pipe-NAME under $WINAPI_PIPE_ROOT (default /tmp): each server instance
+   (CreateNamedPipe) is a Unix domain socket listening there, ConnectNamedPipe waits for a client
+   on it, and CreateFile on the pipe name connects to a listening instance. The handle stays one
+   descriptor, which Mono's FileStream reads and writes. Memory that one process allocates in
+   another (VirtualAllocEx) is a POSIX shared-memory object named from the target process and the
+   address handed out; the Read/Write/VirtualFree calls on that address go through it, so the
+   bytes pass between the processes. */
 #include <ctype.h>
 #include <dirent.h>
 #include <errno.h>
@@ -42,9 +43,10 @@ int stub_mono_handle(int fd)
 /* The folder of a pipe name, or 0 when the path is not \\.\pipe\... */
 static int pipe_folder(const char *path, char *folder, size_t size)
 {
+  const char *root = getenv("WINAPI_PIPE_ROOT");
   if (!path || strncasecmp(path, "\\\\.\\pipe\\", 9) != 0) return 0;
-  int n = snprintf(folder, size, "/tmp/winapi-pipe-");
-  for (const char *p = path + 9; *p && n < 80; p++)
+  int n = snprintf(folder, size, "%s/winapi-pipe-", root ? root : "/tmp");
+  for (const char *p = path + 9; *p && n < 140; p++)
     folder[n++] = (isalnum((unsigned char)*p) || *p == '-' || *p == '.') ? *p : '_';
   folder[n] = 0;
   return 1;
@@ -55,7 +57,7 @@ intptr_t CreateNamedPipe(const char *name, unsigned open_mode, unsigned pipe_mod
 {
   static int instance;
   struct sockaddr_un address = { .sun_family = AF_UNIX };
-  char folder[100];
+  char folder[160];
   if (!pipe_folder(name, folder, sizeof folder)) return INVALID_HANDLE;
   mkdir(folder, 0777);
   int fd = socket(AF_UNIX, SOCK_STREAM, 0);
@@ -87,7 +89,7 @@ int ConnectNamedPipe(intptr_t pipe, void *overlapped)
    -2 when the path is not a pipe name. */
 int stub_open_pipe(const char *path, unsigned access)
 {
-  char folder[100];
+  char folder[160];
   if (!pipe_folder(path, folder, sizeof folder)) return -2;
   DIR *dir = opendir(folder);
   if (!dir) return -1;

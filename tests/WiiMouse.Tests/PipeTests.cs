@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using WiiMouseUtils.WiiMouseNamedPipe;
+using Xunit;
+
+// The Named Pipe controller on the stand-in remote serves it over the stand-in pipe to a
+// DeviceManager client; its live data view draws the remote; its settings dialog applies.
+public class PipeTests : IDisposable
+{
+  readonly string dir = Path.Combine(Path.GetTempPath(), "pipe-tests-" + Guid.NewGuid().ToString("N"));
+  readonly string reports, stateFile;
+  readonly Form owner = new Form();
+  readonly WiiMouseNamedPipeController controller;
+
+  public PipeTests()
+  {
+    Directory.CreateDirectory(dir);
+    reports = Path.Combine(dir, "reports.txt");
+    stateFile = Path.Combine(dir, "remote.state");
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", stateFile);
+    // The pipe names are this test's own, apart from other programs on the machine.
+    Environment.SetEnvironmentVariable("WINAPI_PIPE_ROOT", dir);
+    IntPtr handle = owner.Handle;
+    var inputs = new List<WiimoteHandle>();
+    var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
+    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { }, s => { }, s => { }, s => { }, null);
+    controller = new WiiMouseNamedPipeController(Assert.Single(inputs), owner, 1);
+  }
+
+  public void Dispose()
+  {
+    controller.Dispose();
+    WiimoteHandle.ReleaseAll();
+    owner.Dispose();
+    try { Directory.Delete(dir, true); } catch (IOException) { }
+  }
+
+  // The controller hands each report to the owner's thread, so the wait pumps its messages.
+  static bool Pump(Func<bool> condition)
+  {
+    DateTime end = DateTime.Now.AddSeconds(5);
+    while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(2); }
+    return condition();
+  }
+
+  string RemoteState() => File.Exists(stateFile) ? File.ReadAllText(stateFile) : "";
+
+  [Fact]
+  public void ClientFollowsTheRemoteAndDrivesItsRumbleAndLeds()
+  {
+    var manager = new DeviceManager(null);
+    WiimoteEntry entry = null;
+    bool started = false;
+    manager.AddDeviceAddedHandler((m, e) => entry = e);
+    try
+    {
+      Assert.True(Pump(() => started = started || manager.Start()));
+      Assert.True(Pump(() => entry != null));
+      Assert.Equal(typeof(WiimoteHandle).Assembly.GetName().Version, manager.GetFirmwareVersion());
+      Assert.True(entry.DeviceInfo.Available);
+
+      // Continuous reports follow the remote's IR dot (files of different sizes, so the stand-in
+      // remote sees the change).
+      manager.SendReportMode(entry.ID, true);
+      File.WriteAllLines(reports, new[] { "ir 256 192 2" });
+      Assert.True(Pump(() => entry.Data.WiimoteIRSensor1.Found && Math.Abs(entry.Data.WiimoteIRSensor1.Location.X - 0.25f) < 0.01f));
+      File.WriteAllLines(reports, new[] { "ir 768 576 2; accel 0 0 1" });
+      Assert.True(Pump(() => Math.Abs(entry.Data.WiimoteIRSensor1.Location.X - 0.75f) < 0.01f));
+
+      manager.SendRumble(entry.ID, true);
+      manager.SendFeatureFlags(entry.ID, false, true, false, true);
+      Assert.True(Pump(() => RemoteState().Contains("leds 0 1 0 1") && RemoteState().Contains("rumble 1")));
+    }
+    finally
+    {
+      manager.Stop();
+    }
+  }
+
+  [Fact]
+  public void LiveDataViewDrawsTheButtonsAndIrDots()
+  {
+    controller.ShowForm();
+    Control view = controller.GetControllerForm().Controls[0];
+    var picture = new Bitmap(view.Width, view.Height);
+    Func<Color, int> drawn = color =>
+    {
+      view.DrawToBitmap(picture, new Rectangle(Point.Empty, view.Size));
+      return Count(picture, color);
+    };
+    // The IR dot is drawn blue; a pressed button turns its label red (beside the lit LEDs).
+    File.WriteAllLines(reports, new[] { "buttons none; ir 512 384 2" });
+    Assert.True(Pump(() => drawn(Color.FromArgb(128, Color.Blue)) > 0));
+    int red = drawn(Color.Red);
+    File.WriteAllLines(reports, new[] { "buttons A; ir 512 384 2" });
+    Assert.True(Pump(() => drawn(Color.Red) > red));
+    controller.CloseForm();
+  }
+
+  [Fact]
+  public void SettingsDialogApplies()
+  {
+    bool applied = false;
+    var timer = new System.Windows.Forms.Timer { Interval = 50 };
+    timer.Tick += (s, e) =>
+    {
+      ControllerSettingsForm form = Application.OpenForms.OfType<ControllerSettingsForm>().FirstOrDefault();
+      if (form == null || !form.Visible) return;
+      timer.Stop();
+      Field<TrackBar>(form, "SmoothingTrackBar").Value = 1500;
+      Field<TrackBar>(form, "JitterStopTrackBar").Value = 40;
+      Field<CheckBox>(form, "OffScreenCheckBox").Checked = !controller.IsOffScreenAllowed();
+      Field<Button>(form, "applyButton").PerformClick();
+      applied = true;
+    };
+    bool offScreen = controller.IsOffScreenAllowed();
+    timer.Start();
+    controller.ShowSettings2(string.Empty);
+    timer.Dispose();
+    Assert.True(applied);
+    Assert.Equal(15f, controller.GetSmoothing());
+    Assert.Equal(0.04f, controller.GetJitterStop(), 4);
+    Assert.NotEqual(offScreen, controller.IsOffScreenAllowed());
+  }
+
+  static T Field<T>(object o, string name)
+  {
+    for (Type t = o.GetType(); t != null; t = t.BaseType)
+    {
+      var field = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+      if (field != null) return (T)field.GetValue(o);
+    }
+    throw new MissingFieldException(name);
+  }
+
+  static int Count(Bitmap picture, Color color)
+  {
+    int n = 0;
+    for (int x = 0; x < picture.Width; x++)
+      for (int y = 0; y < picture.Height; y++)
+        if (Near(picture.GetPixel(x, y), color)) n++;
+    return n;
+  }
+
+  // A half-transparent colour is compared as drawn over the black background.
+  static bool Near(Color a, Color b) => Math.Abs(a.R - b.R * b.A / 255) < 12 && Math.Abs(a.G - b.G * b.A / 255) < 12 && Math.Abs(a.B - b.B * b.A / 255) < 12;
+}
