@@ -240,14 +240,11 @@ public class MappingControllerTests : IDisposable
     try { Directory.Delete(dir, true); } catch (IOException) { }
   }
 
-  // The controller as ControllerManager makes it. Its base sets the power-saving filter's Enabled
-  // to false (CanEnable), which WiimoteFilter reads as power save on, blanking every button; the
-  // filter is switched the way the base means it so the states pass.
+  // The controller as ControllerManager makes it.
   WiiMousePPJoyController NewController(WiimoteHandle remote, Control sink)
   {
     var controller = new WiiMousePPJoyController(remote, sink, 0, 0);
     controllers.Add(controller);
-    Field<WiimoteFilter>(controller, "filter").Enabled = true;
     return controller;
   }
 
