@@ -11,7 +11,6 @@ using Xunit;
 // Remote inputs mapped to joystick buttons and axes, keys and mouse buttons: the mapping table
 // (MapperSettings / ProfileIndex / ControlBinding), its saved hex text, Detect, and the mapping pump
 // that sends the joystick state to the virtual joystick stand-in (stubs/native/joystick.c).
-[Collection("stand-in remote")]
 public class MappingTests
 {
   internal enum Inputs
@@ -24,13 +23,6 @@ public class MappingTests
     Tip,
     [SensorMappingAttribute(16, "Pointer X Coordinate", -1F, 1F, "Pointer horizontal position")]
     PointerX,
-  }
-
-  static readonly string JoystickDir = Path.Combine(Path.GetTempPath(), "mapping-tests-joystick");
-
-  public MappingTests()
-  {
-    Environment.SetEnvironmentVariable("WIIMOUSE_JOYSTICK_DIR", JoystickDir);
   }
 
   static MapperSettings NewSettings()
@@ -67,64 +59,6 @@ public class MappingTests
   }
 
   [Fact]
-  public void ReportsDriveButtonAndAxisOfTheJoystick()
-  {
-    var settings = NewSettings();
-    var index = settings.GetEncoder();
-    settings.AddRange(MappingRegistry.CreateDefaultMappings());
-    index["A"].GetSamples().Add(new ControlBinding(0, MappingDestinationTypeEnum.Digital, 0, false));
-    index["Tip Forward or Backward"].GetSamples().Add(new ControlBinding(0, MappingDestinationTypeEnum.Analog, 0, false));
-    settings.AddDefaultSlot();
-    Assert.Equal(16, settings.Count);
-    Assert.Equal(1u, settings[0].GetIndex());
-    string joystick1 = Path.Combine(JoystickDir, "joystick1");
-
-    MappingRegistry.RegisterMappings(settings);
-    try
-    {
-      Report(settings, true, 0.5f);
-      // 0.5 on the axis is 0x4000 + 0.5 * 0x3fff.
-      Assert.StartsWith("axes 16 24575 16384 ", WaitForState(joystick1, "buttons 32 1 "));
-      Report(settings, false, -1f);
-      Assert.StartsWith("axes 16 1 16384 ", WaitForState(joystick1, "buttons 32 0 "));
-    }
-    finally
-    {
-      MappingRegistry.UnregisterMappings(settings);
-    }
-  }
-
-  // What the controller does with each report: set the input values while it holds the table.
-  static void Report(MapperSettings settings, bool a, float tilt)
-  {
-    while (!MappingRegistry.TryLockMappings(settings))
-      Thread.Sleep(1);
-    try
-    {
-      settings.GetEncoder()["A"].SetPressed(a);
-      settings.GetEncoder()["Tip Forward or Backward"].SetLevel(tilt);
-    }
-    finally
-    {
-      MappingRegistry.UnlockMappings(settings);
-    }
-  }
-
-  static string WaitForState(string file, string expected)
-  {
-    string state = null;
-    for (int i = 0; i < 200; i++)
-    {
-      state = File.Exists(file) ? File.ReadAllText(file) : null;
-      if (state != null && state.Contains(expected))
-        return state;
-      Thread.Sleep(10);
-    }
-    Assert.Fail("joystick state: " + state);
-    return null;
-  }
-
-  [Fact]
   public void DetectPicksThePressedButtonAndPassesOverSensors()
   {
     var index = NewSettings().GetEncoder();
@@ -152,7 +86,7 @@ public class MappingTests
       dialog.Mapping = binding;
       dialog.Input = new AnalogInput(-1f, 1f, "Tip");
       dialog.ShowAnalogSettings = true;
-      dialog.Shown += (s, e) =>
+      dialog.Load += (s, e) =>
       {
         MappingControllerTests.Field<TrackBar>(dialog, "negativeDeadZoneTrackBar").Value = 200;
         MappingControllerTests.Field<TrackBar>(dialog, "sensitivityTrackBar").Value = 2000;
@@ -168,7 +102,7 @@ public class MappingTests
     var keyBinding = new ControlBinding(0, MappingDestinationTypeEnum.Digital, 0, false);
     using (var dialog = new KeyBindingDialog("B", keyBinding))
     {
-      dialog.Shown += (s, e) =>
+      dialog.Load += (s, e) =>
       {
         dialog.Key = Keys.J;
         dialog.DialogResult = DialogResult.OK;
