@@ -9,8 +9,8 @@ using WiiMouseUtils.WiiMousePPJoy;
 using Xunit;
 
 // Remote inputs mapped to joystick buttons and axes, keys and mouse buttons: the mapping table
-// (MapperSettings / ProfileIndex / ControlBinding), its saved hex text, Detect, and the mapping pump
-// that sends the joystick state to the virtual joystick stand-in (stubs/native/joystick.c).
+// (MapperSettings / ProfileIndex / ControlBinding), its saved hex text, Detect, and the Setup and
+// Select dialogs.
 public class MappingTests
 {
   internal enum Inputs
