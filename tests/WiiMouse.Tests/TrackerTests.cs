@@ -201,11 +201,12 @@ public class TrackerStandInTests : IDisposable
     map.Add(0, default(QuadrilateralMapper));
     pen.SetScreenMappings(map);
     pen.SetDropoutTimeout(100);
-    bool dotSeen = true;
+    bool dotSeen = true, penPlaced = false;
     remote.WiimoteChanged += (s, e) =>
     {
       pen.ProcessState(remote, e.state);
       dotSeen = e.state.IRState.IRSensors[0].Found;
+      penPlaced = e.state.IRState.IRSensors[1].Found;
     };
     Assert.False(pen.GetScreenMappingsValid());
     // The remote keeps what it last played: start from no dot.
@@ -238,7 +239,9 @@ public class TrackerStandInTests : IDisposable
     Assert.True(pen.GetScreenMappingsValid());
     Assert.False(pen.StartCalibration(false));
 
-    WaitFor(() => pen.IsPointerTracked());
+    // The last corner's dot may still be playing when the calibration ends: wait for the pen's.
+    WaitFor(() => penPlaced && pen.IsPointerTracked());
+    Thread.Sleep(100);
     Assert.Equal(0, pen.GetSelectedIndex());
     Assert.InRange(pen.GetSmoothedPoint().X, 0.24f, 0.26f);
     Assert.InRange(pen.GetSmoothedPoint().Y, 0.74f, 0.76f);
