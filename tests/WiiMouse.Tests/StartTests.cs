@@ -59,6 +59,8 @@ public class StartTests : IDisposable
     }
     foreach (Form left in Application.OpenForms.Cast<Form>().ToList()) left.Close();
     WiimoteHandle.ReleaseAll();
+    // Lets the closed windows' activation and focus changes settle before the next test.
+    Pump(() => false, 300);
     try { Directory.Delete(dir, true); } catch (IOException) { }
   }
 
@@ -200,8 +202,9 @@ public class StartTests : IDisposable
     {
       var read = Field<System.Collections.Generic.Dictionary<string, string>>(Field<ControllerManager>(next, "controllerManager"), "controllerSettings");
       Assert.Equal(value + "-137530622", read[key]);
-      next.Dispose();
     }
+    WiiMouse.Properties.Settings.Default.ControllerSettings = string.Empty;
+    WiiMouse.Properties.Settings.Default.Save();
   }
 
   [Fact]
