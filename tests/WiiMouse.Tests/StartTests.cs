@@ -57,8 +57,11 @@ public class StartTests : IDisposable
       Set(form, "disconnected", true);
       form.Dispose();
     }
+    manager.Dispose();
     foreach (Form left in Application.OpenForms.Cast<Form>().ToList()) left.Close();
     WiimoteHandle.ReleaseAll();
+    // Lets the closed windows' activation and focus changes settle before the next test.
+    Pump(() => false, 500);
     try { Directory.Delete(dir, true); } catch (IOException) { }
   }
 
@@ -200,8 +203,9 @@ public class StartTests : IDisposable
     {
       var read = Field<System.Collections.Generic.Dictionary<string, string>>(Field<ControllerManager>(next, "controllerManager"), "controllerSettings");
       Assert.Equal(value + "-137530622", read[key]);
-      next.Dispose();
     }
+    WiiMouse.Properties.Settings.Default.ControllerSettings = string.Empty;
+    WiiMouse.Properties.Settings.Default.Save();
   }
 
   [Fact]
