@@ -154,6 +154,9 @@ public class InputTests
         var scene = (ElementList)typeof(SceneControl).GetField("scene", flags).GetValue(keyboard);
         RectangleF key = ((KeyButton)scene.FindByKey((InputSimulator.VirtualKey2)'F')).GetBounds();
         Point centre = keyboard.PointToScreen(new Point((int)(key.X + key.Width / 2), (int)(key.Y + key.Height / 2)));
+        // Windows of earlier tests may still be settling: the pointer is placed again once they have.
+        InputSimulator.MoveMouseToAbsolute(centre.X, centre.Y);
+        Pump(300);
         InputSimulator.MoveMouseToAbsolute(centre.X, centre.Y);
         Pump(100);
         InputSimulator.SendKey(InputSimulator.VirtualKey2.LBUTTON, true, false);
