@@ -10,6 +10,7 @@ using Xunit;
 
 // The Named Pipe controller on the stand-in remote serves it over the stand-in pipe to a
 // DeviceManager client; its live data view draws the remote; its settings dialog applies.
+[Collection("stand-in remote")]
 public class PipeTests : IDisposable
 {
   readonly string dir = Path.Combine(Path.GetTempPath(), "pipe-tests-" + Guid.NewGuid().ToString("N"));
