@@ -57,11 +57,10 @@ public class StartTests : IDisposable
       Set(form, "disconnected", true);
       form.Dispose();
     }
-    manager.Dispose();
     foreach (Form left in Application.OpenForms.Cast<Form>().ToList()) left.Close();
     WiimoteHandle.ReleaseAll();
     // Lets the closed windows' activation and focus changes settle before the next test.
-    Pump(() => false, 500);
+    Pump(() => false, 300);
     try { Directory.Delete(dir, true); } catch (IOException) { }
   }
 
