@@ -199,6 +199,12 @@ public class ControllerTests : IDisposable
     });
     Assert.Equal(15f, pointer.GetTrackerScale());
     Assert.True(pointer.IsOverlaySuppressed());
+    // The applied settings come back as a new start reads them.
+    var again = Make(new WiiMousePointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));
+    again.DeserializeSettings(pointer.SerializeSettings());
+    Assert.Equal(15f, again.GetTrackerScale());
+    again.Dispose();
+    again.SetWiimote(null);
     pointer.Dispose();
     pointer.SetWiimote(null);
 

@@ -340,9 +340,9 @@ namespace WiiMouseUtils.WiiMousePointer
             this.overlay.SetOpacity(reader.Read(SettingNames.Opacity, this.overlay.GetOpacity()));
             this.SetScrollEnabled(reader.Read(SettingNames.EasyDoubleClick, this.IsScrollEnabled()));
             this.SetDoubleButtonDrag(reader.Read(SettingNames.DoubleButtonDrag, this.IsDoubleButtonDragEnabled()));
-            this.SetTrackerScale(reader.Read<float>(SettingNames.Smoothing, this.GetTrackerScale()));
-            this.SetUniformScale(reader.Read<float>(SettingNames.JitterStop, this.GetAverageScale()));
-            this.SetDeadZone(reader.Read<float>(SettingNames.DeadZone, this.GetDeadZone()));
+            this.SetTrackerScale(reader.Read(SettingNames.Smoothing, this.GetTrackerScale()));
+            this.SetUniformScale(reader.Read(SettingNames.JitterStop, this.GetAverageScale()));
+            this.SetDeadZone(reader.Read(SettingNames.DeadZone, this.GetDeadZone()));
             this.SetOverlaySuppressed(reader.Read(SettingNames.UseStandardCursor, this.IsOverlaySuppressed()));
             this.SetHorizontalScroll(reader.Read(SettingNames.LeftRightKeys, this.IsHorizontalScroll()));
             this.SetVerticalScroll(reader.Read(SettingNames.UpDownKeys, this.IsVerticalScroll()));
