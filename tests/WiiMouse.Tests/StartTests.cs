@@ -17,6 +17,7 @@ public class StartTests : IDisposable
   readonly string dir = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
   readonly MainForm2 form;
   readonly ControllerManager manager;
+  readonly string joystickDir = Environment.GetEnvironmentVariable("WIIMOUSE_JOYSTICK_DIR");
 
   public StartTests()
   {
@@ -61,6 +62,7 @@ public class StartTests : IDisposable
     WiimoteHandle.ReleaseAll();
     // Lets the closed windows' activation and focus changes settle before the next test.
     Pump(() => false, 300);
+    Environment.SetEnvironmentVariable("WIIMOUSE_JOYSTICK_DIR", joystickDir);
     try { Directory.Delete(dir, true); } catch (IOException) { }
   }
 
