@@ -398,16 +398,6 @@ internal class WiimoteHandle : IDisposable
 		this.WiimoteChanged -= handler;
 	}
 
-	internal void AddStateHandler(EventHandler<WiimoteReportArgs> handler)
-	{
-		this.WiimoteChanged += handler;
-	}
-
-	internal void RemoveStateHandler(EventHandler<WiimoteReportArgs> handler)
-	{
-		this.WiimoteChanged -= handler;
-	}
-
 	internal void AddExtensionHandler(EventHandler<ExtensionEventArgs> handler)
 	{
 		this.WiimoteExtensionChanged += handler;

@@ -117,14 +117,14 @@ namespace WiiMouseUtils
         {
             if (this.wiimote != null)
             {
-                this.wiimote.RemoveStateHandler(new EventHandler<WiimoteReportArgs>(this.OnWiimoteReport));
+                this.wiimote.RemoveStateChanged(new EventHandler<WiimoteReportArgs>(this.OnWiimoteReport));
                 WaitCursorManager.Unregister(this);
             }
             base.SetWiimote(value);
             if (this.wiimote != null)
             {
                 WaitCursorManager.Register(this);
-                this.wiimote.AddStateHandler(new EventHandler<WiimoteReportArgs>(this.OnWiimoteReport));
+                this.wiimote.AddStateChanged(new EventHandler<WiimoteReportArgs>(this.OnWiimoteReport));
             }
         }
 

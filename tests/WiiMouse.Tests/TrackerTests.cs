@@ -143,7 +143,7 @@ public class TrackerStandInTests : IDisposable
       changes.Add((changed.A ? "A" + (current.A ? "+" : "-") : "") + (changed.B ? "B" + (current.B ? "+" : "-") : "")));
     var data = new WiimoteInterop.WiimoteData();
     var info = new WiimoteInterop.WiimoteDeviceInfo();
-    remote.AddStateHandler((s, e) =>
+    remote.AddStateChanged((s, e) =>
     {
       lock (changes)
       {

@@ -123,13 +123,13 @@ namespace WiiMouseUtils.WiiMouseNamedPipe
             // equal, so removal matches.
             if(this.wiimote != null)
             {
-                this.wiimote.RemoveStateHandler(new EventHandler<WiimoteReportArgs>(this.OnWiimoteReport));
+                this.wiimote.RemoveStateChanged(new EventHandler<WiimoteReportArgs>(this.OnWiimoteReport));
                 this.wiimote.RemoveExtensionHandler(new EventHandler<ExtensionEventArgs>(this.OnAccelReport));
             }
             base.SetWiimote(source);
             if(this.wiimote != null)
             {
-                this.wiimote.AddStateHandler(new EventHandler<WiimoteReportArgs>(this.OnWiimoteReport));
+                this.wiimote.AddStateChanged(new EventHandler<WiimoteReportArgs>(this.OnWiimoteReport));
                 this.wiimote.AddExtensionHandler(new EventHandler<ExtensionEventArgs>(this.OnAccelReport));
             }
         }

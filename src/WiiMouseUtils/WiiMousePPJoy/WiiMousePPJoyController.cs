@@ -591,7 +591,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
         {
             if (wiimote != null)
             {
-                wiimote.RemoveStateHandler(new EventHandler<WiimoteReportArgs>(OnWiimoteState));
+                wiimote.RemoveStateChanged(new EventHandler<WiimoteReportArgs>(OnWiimoteState));
                 wiimote.RemoveExtensionHandler(new EventHandler<ExtensionEventArgs>(OnAccelReport));
                 WaitCursorManager.Unregister(this);
             }
@@ -604,7 +604,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
             if (wiimote != null)
             {
                 WaitCursorManager.Register(this);
-                wiimote.AddStateHandler(new EventHandler<WiimoteReportArgs>(OnWiimoteState));
+                wiimote.AddStateChanged(new EventHandler<WiimoteReportArgs>(OnWiimoteState));
                 wiimote.AddExtensionHandler(new EventHandler<ExtensionEventArgs>(OnAccelReport));
             }
         }
