@@ -244,8 +244,15 @@ internal class WiimoteHandle : IDisposable
 		this.RequestCalibration();
 	}
 
+	/// <summary>
+	/// The inactive Motion Plus is asked for first, so the remote is ready only once it is known.
+	/// </summary>
 	private void RequestCalibration()
 	{
+		this.ReadMemory(0xA600FA, 6, delegate (byte[] data)
+		{
+			this.state.MotionPlusState.Available = data != null && data[2] == 0xA6 && data[5] == 0x05;
+		});
 		this.ReadMemory(0x0016, 7, delegate (byte[] data)
 		{
 			if (data != null)
@@ -259,10 +266,6 @@ internal class WiimoteHandle : IDisposable
 				this.calibrated = true;
 				this.UpdateReady();
 			}
-		});
-		this.ReadMemory(0xA600FA, 6, delegate (byte[] data)
-		{
-			this.state.MotionPlusState.Available = data != null && data[2] == 0xA6 && data[5] == 0x05;
 		});
 	}
 
@@ -842,7 +845,8 @@ internal class WiimoteHandle : IDisposable
 
 	/// <summary>
 	/// A status report resets the remote's reporting, so the report type is sent again; an
-	/// extension that came is identified by reading 0xA400FA.
+	/// extension that came is identified by reading 0xA400FA. While the Motion Plus is asked to be
+	/// active it is that extension, and writing 0x55 to 0xA400F0 would turn it off.
 	/// </summary>
 	private void ParseStatus(byte[] report)
 	{
@@ -856,8 +860,11 @@ internal class WiimoteHandle : IDisposable
 		this.statusReceived = true;
 		if (extension && (first || !this.state.Extension))
 		{
-			this.WriteMemory(0xA400F0, 0x55);
-			this.WriteMemory(0xA400FB, 0x00);
+			if (!this.state.MotionPlusState.Available || !this.state.MotionPlusState.EnableIfAvailable)
+			{
+				this.WriteMemory(0xA400F0, 0x55);
+				this.WriteMemory(0xA400FB, 0x00);
+			}
 			this.ReadMemory(0xA400FA, 6, this.OnExtensionId);
 		}
 		else if (!extension && this.state.Extension)
@@ -902,6 +909,13 @@ internal class WiimoteHandle : IDisposable
 			case ExtensionId.MotionPlusClassicController: type = ExtensionType.MotionPlusClassicController; break;
 			case ExtensionId.PartiallyInserted: type = ExtensionType.PartiallyInserted; break;
 			default: type = ExtensionType.UnknownExtension; break;
+		}
+		if (IsMotionPlus(type) && this.state.MotionPlusState.CalibrationInfo.GyroCalibration.Yaw0 == 0)
+		{
+			// The zero point stays 8192 until CalculateMotionPlusBias takes one.
+			GyroCalibrationInfo zero = this.state.MotionPlusState.CalibrationInfo.GyroCalibration;
+			zero.Yaw0 = zero.Roll0 = zero.Pitch0 = 0x2000;
+			this.state.MotionPlusState.CalibrationInfo.GyroCalibration = zero;
 		}
 		if (type == ExtensionType.Nunchuk)
 		{
@@ -1027,8 +1041,43 @@ internal class WiimoteHandle : IDisposable
 		}
 	}
 
+	/// <summary>
+	/// Motion Plus data (bit 1 of its sixth byte set) holds yaw, roll and pitch as 14-bit values
+	/// around the zero point, 20 per degree per second in slow mode and 4.4 in fast mode.
+	/// </summary>
+	private void ParseMotionPlus(byte[] report, int offset)
+	{
+		GyroCalibrationInfo zero = this.state.MotionPlusState.CalibrationInfo.GyroCalibration;
+		Gyro3 raw;
+		raw.Yaw = report[offset] | (report[offset + 3] >> 2) << 8;
+		raw.Roll = report[offset + 1] | (report[offset + 4] >> 2) << 8;
+		raw.Pitch = report[offset + 2] | (report[offset + 5] >> 2) << 8;
+		if (this.motionPlusCalibrating)
+		{
+			zero.Yaw0 = (uint)raw.Yaw;
+			zero.Roll0 = (uint)raw.Roll;
+			zero.Pitch0 = (uint)raw.Pitch;
+			this.state.MotionPlusState.CalibrationInfo.GyroCalibration = zero;
+		}
+		GyroState gyro = this.state.MotionPlusState.GyroState;
+		gyro.RawValues = raw;
+		gyro.YawFast = (report[offset + 3] & 0x02) == 0;
+		gyro.RollFast = (report[offset + 4] & 0x02) == 0;
+		gyro.PitchFast = (report[offset + 3] & 0x01) == 0;
+		gyro.Values.Yaw = (raw.Yaw - (float)zero.Yaw0) / (gyro.YawFast ? 4.4f : 20.0f);
+		gyro.Values.Roll = (raw.Roll - (float)zero.Roll0) / (gyro.RollFast ? 4.4f : 20.0f);
+		gyro.Values.Pitch = (raw.Pitch - (float)zero.Pitch0) / (gyro.PitchFast ? 4.4f : 20.0f);
+		this.state.MotionPlusState.GyroState = gyro;
+		this.state.MotionPlusState.ExtensionConnected = (report[offset + 4] & 0x01) != 0;
+	}
+
 	private void ParseExtension(byte[] report, int offset)
 	{
+		if (this.state.Extension && IsMotionPlus(this.state.ExtensionType) && (report[offset + 5] & 0x02) != 0)
+		{
+			this.ParseMotionPlus(report, offset);
+			return;
+		}
 		if (!this.state.Extension || this.state.ExtensionType != ExtensionType.Nunchuk)
 		{
 			return;

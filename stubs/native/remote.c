@@ -15,7 +15,13 @@
                             report mode the remote repeats its state at this pace between plays
      wait MS                pause once, sends nothing
      extension nunchuk | classic | none   plugs or pulls an extension (the remote sends a status)
-     battery N              battery level byte of the status report (0-200) */
+     battery N              battery level byte of the status report (0-200)
+     motionplus YAW PITCH ROLL   Motion Plus rates in degrees per second (slow mode up to 400)
+   With WIIMOTE_STANDIN_MOTIONPLUS set (not 0) when the program opens it, the remote has a Motion
+   Plus: inactive, it answers at 0xA600FA; writing 0x04 to 0xA600FE activates it (it then stands at
+   0xA400FA as the extension and sends its rates as the extension bytes), 0x55 to 0xA400F0 turns it
+   off again. Rates are 14-bit values around 8192, 20 per degree per second in slow mode and 4.4 in
+   fast mode. */
 #include <ctype.h>
 #include <pthread.h>
 #include <stdio.h>
@@ -41,15 +47,19 @@ static int buttons, battery = 0xc0, extension;
 static long pace = 10;
 static double accel[3] = { 0, 0, 1 };
 static int dots, dot_x[4], dot_y[4], dot_size[4];
+static int motion_plus, motion_plus_active;
+static double rates[3];  /* yaw, roll, pitch */
 
 static unsigned char eeprom[0x1700];
-static unsigned char registers_a2[256], registers_a4[256], registers_b0[256];
+static unsigned char registers_a2[256], registers_a4[256], registers_a6[256], registers_b0[256];
 
 static const unsigned char extension_ids[][6] = {
   { 0, 0, 0, 0, 0, 0 },
   { 0x00, 0x00, 0xa4, 0x20, 0x00, 0x00 },  /* nunchuk */
   { 0x00, 0x00, 0xa4, 0x20, 0x01, 0x01 },  /* classic controller */
+  { 0x00, 0x00, 0xa4, 0x20, 0x04, 0x05 },  /* active Motion Plus */
 };
+static const unsigned char motion_plus_id[6] = { 0x00, 0x00, 0xa6, 0x20, 0x00, 0x05 };
 
 typedef struct { int fd; volatile int alive, mode_set; } session;
 
@@ -85,7 +95,7 @@ static void send_status(session *s)
   unsigned char report[REPORT] = { 0x20 };
   pthread_mutex_lock(&lock);
   put_buttons(report);
-  report[3] = (battery < 0x20 ? 0x01 : 0) | (extension ? 0x02 : 0) | (speaker_enabled ? 0x04 : 0)
+  report[3] = (battery < 0x20 ? 0x01 : 0) | (extension || motion_plus_active ? 0x02 : 0) | (speaker_enabled ? 0x04 : 0)
             | (ir_enabled ? 0x08 : 0) | leds << 4;
   report[6] = battery;
   pthread_mutex_unlock(&lock);
@@ -104,14 +114,16 @@ static void send_ack(session *s, int acknowledged, int error)
 }
 
 /* The memory a read or write reaches: the EEPROM, or a register block (0xA2 speaker,
-   0xA4 extension while one is plugged, 0xB0 IR camera). NULL when nothing answers there. */
+   0xA4 extension while one is plugged or the Motion Plus is active, 0xA6 the inactive Motion Plus,
+   0xB0 IR camera). NULL when nothing answers there. */
 static unsigned char *memory(int registers, long address, int size)
 {
   if (!registers) return address + size <= (long)sizeof eeprom ? eeprom + address : NULL;
   if ((address & 0xff) + size > 256) return NULL;
   switch (address >> 16 & 0xfe) {
     case 0xa2: return registers_a2 + (address & 0xff);
-    case 0xa4: return extension ? registers_a4 + (address & 0xff) : NULL;
+    case 0xa4: return extension || motion_plus_active ? registers_a4 + (address & 0xff) : NULL;
+    case 0xa6: return motion_plus && !motion_plus_active ? registers_a6 + (address & 0xff) : NULL;
     case 0xb0: return registers_b0 + (address & 0xff);
   }
   return NULL;
@@ -147,8 +159,14 @@ static void write_memory(session *s, int registers, long address, int size, cons
   pthread_mutex_lock(&lock);
   unsigned char *at = memory(registers, address, size);
   if (at) memcpy(at, data, size);
+  int was_active = motion_plus_active;
+  if (at && address == 0xa600fe && data[0] == 0x04) motion_plus_active = 1;
+  if (at && address == 0xa400f0 && data[0] == 0x55) motion_plus_active = 0;
+  if (motion_plus_active != was_active)
+    memcpy(registers_a4 + 0xfa, extension_ids[motion_plus_active ? 3 : extension], 6);
   pthread_mutex_unlock(&lock);
   send_ack(s, 0x16, at ? 0 : 0x04);
+  if (motion_plus_active != was_active) send_status(s);
 }
 
 static int accel_byte(double g)
@@ -167,7 +185,20 @@ static void send_input(session *s)
   report[0] = format;
   put_buttons(report);
   memset(extension_bytes, 0, sizeof extension_bytes);
-  if (extension == 1) {
+  if (motion_plus_active) {
+    int raw[3], slow[3];
+    for (int i = 0; i < 3; i++) {
+      slow[i] = rates[i] > -400 && rates[i] < 400;
+      raw[i] = 8192 + (int)(rates[i] * (slow[i] ? 20 : 4.4));
+      raw[i] = raw[i] < 0 ? 0 : raw[i] > 16383 ? 16383 : raw[i];
+    }
+    extension_bytes[0] = raw[0];
+    extension_bytes[1] = raw[1];
+    extension_bytes[2] = raw[2];
+    extension_bytes[3] = (raw[0] >> 8) << 2 | slow[0] << 1 | slow[2];
+    extension_bytes[4] = (raw[1] >> 8) << 2 | slow[1] << 1 | (extension != 0);
+    extension_bytes[5] = (raw[2] >> 8) << 2 | 0x02;
+  } else if (extension == 1) {
     static const unsigned char neutral[6] = { 0x80, 0x80, 0x80, 0x80, 0x9a, 0x03 };
     memcpy(extension_bytes, neutral, sizeof neutral);
   }
@@ -254,6 +285,9 @@ static int play_line(session *s, char *line)
     } else if (strcasecmp(word, "accel") == 0) {
       sscanf(rest, "%lf %lf %lf", &accel[0], &accel[1], &accel[2]);
       changed = 1;
+    } else if (strcasecmp(word, "motionplus") == 0) {
+      sscanf(rest, "%lf %lf %lf", &rates[0], &rates[2], &rates[1]);
+      changed = 1;
     } else if (strcasecmp(word, "ir") == 0) {
       dots = 0;
       for (char *dot = rest; dot && dots < 4; dot = strchr(dot, ',') ? strchr(dot, ',') + 1 : NULL) {
@@ -267,7 +301,7 @@ static int play_line(session *s, char *line)
       char name[16] = "none";
       sscanf(rest, "%15s", name);
       extension = strncasecmp(name, "nunchuk", 7) == 0 ? 1 : strncasecmp(name, "classic", 7) == 0 ? 2 : 0;
-      memcpy(registers_a4 + 0xfa, extension_ids[extension], 6);
+      if (!motion_plus_active) memcpy(registers_a4 + 0xfa, extension_ids[extension], 6);
       status = 1;
     }
     pthread_mutex_unlock(&lock);
@@ -360,6 +394,12 @@ int remote_open(void)
   pthread_mutex_lock(&lock);
   memcpy(eeprom + 0x16, calibration, sizeof calibration);
   memcpy(registers_a4 + 0x20, nunchuk_calibration, sizeof nunchuk_calibration);
+  /* A remote that connects anew has its Motion Plus off. */
+  const char *plus = getenv("WIIMOTE_STANDIN_MOTIONPLUS");
+  motion_plus = plus && *plus && strcmp(plus, "0") != 0;
+  motion_plus_active = 0;
+  memcpy(registers_a6 + 0xfa, motion_plus_id, 6);
+  memcpy(registers_a4 + 0xfa, extension_ids[extension], 6);
   pthread_mutex_unlock(&lock);
   session *s = calloc(1, sizeof *s);
   s->fd = pair[1];

@@ -169,6 +169,43 @@ public class ControllerTests : IDisposable
   }
 
   [Fact]
+  public void MotionPlusRatesMoveTheMotionPlusPointer()
+  {
+    // A remote with a Motion Plus, connected anew; the controller turns its Motion Plus on.
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_MOTIONPLUS", "1");
+    remote.Reconnect();
+    while (!remote.bef(100, 100)) { }
+    var c = Make(new WiiMouseMPPointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_MOTIONPLUS", null);
+    c.SetOverlaySuppressed(true);
+    Assert.True(Pump(() => remote.GetState().ExtensionType == WiimoteLib.ExtensionType.MotionPlus));
+    using (var window = new InputTests.XWindow(screen))
+    {
+      // Held still in the tracker's resting pose, with no dots to re-zero it from, the
+      // orientation is calibrated: the remote then points at the screen's centre.
+      Play("accel 0 0 -1; motionplus 0 0 0; ir none");
+      var tracker = Field<MotionPlusTracker>(c, "tracker");
+      Assert.True(Pump(() => tracker.GetCalibrationStage() == MotionPlusTracker.CalibrationStage.WaitingForUse));
+      Point centre = Pointer(window);
+      Assert.InRange(centre.X, screen.Width / 2 - 20, screen.Width / 2 + 20);
+      Assert.InRange(centre.Y, screen.Height / 2 - 20, screen.Height / 2 + 20);
+
+      // Turning by roll moves the pointer sideways, by pitch up or down.
+      Play("motionplus 0 0 30");
+      Point turned = Pointer(window);
+      Assert.True(Math.Abs(turned.X - centre.X) > screen.Width / 4, $"{centre} -> {turned}");
+      Assert.InRange(turned.Y, centre.Y - 20, centre.Y + 20);
+      // Still again, the heading is realigned to the centre.
+      Play("motionplus 0 0 0");
+      Assert.Equal(centre, Pointer(window));
+      Play("motionplus 0 30 0");
+      Point pitched = Pointer(window);
+      Assert.True(Math.Abs(pitched.Y - centre.Y) > screen.Height / 4, $"{centre} -> {pitched}");
+      Assert.InRange(pitched.X, centre.X - 20, centre.X + 20);
+    }
+  }
+
+  [Fact]
   public void PenHomeShowsItsScreenAnnotatorAndTheNextTapHidesIt()
   {
     Make(new WiiMousePenPointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));

@@ -23,6 +23,7 @@ public class DeviceTests : IDisposable
 
   public void Dispose()
   {
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_MOTIONPLUS", null);
     WiimoteHandle.ReleaseAll();
     try { Directory.Delete(dir, true); } catch (IOException) { } // the remote may still be writing its state
 
@@ -115,6 +116,37 @@ public class DeviceTests : IDisposable
     File.WriteAllLines(reports, new[] { "extension nunchuk", "wait 300", "extension none" });
     WaitFor(() => { lock (plugged) return plugged.Count >= 2; });
     Assert.Equal(new[] { ExtensionType.Nunchuk, ExtensionType.None }, plugged.ToArray());
+    Assert.False(remote.GetState().Extension);
+  }
+
+  [Fact]
+  public void MotionPlusTurnsOnAndItsRatesArriveInDegreesPerSecond()
+  {
+    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_MOTIONPLUS", "1");
+    WiimoteHandle remote = Scan();
+    Assert.True(remote.HasMotionPlus());
+    remote.EnableMotionPlus(true);
+    WaitFor(() => remote.GetState().ExtensionType == ExtensionType.MotionPlus);
+    Assert.Equal(ExtensionType.MotionPlus, remote.GetState().ExtensionType);
+
+    // Yaw and pitch in slow mode, roll past it in fast mode.
+    File.WriteAllLines(reports, new[] { "motionplus 30 -60 1000" });
+    WaitFor(() => remote.GetState().MotionPlusState.GyroState.Values.Yaw > 1);
+    GyroState gyro = remote.GetState().MotionPlusState.GyroState;
+    Assert.Equal(30f, gyro.Values.Yaw, 1);
+    Assert.Equal(-60f, gyro.Values.Pitch, 1);
+    Assert.InRange(gyro.Values.Roll, 999.5f, 1000.5f);
+    Assert.True(gyro.RollFast && !gyro.YawFast && !gyro.PitchFast);
+
+    // The next report's rates become the zero point.
+    remote.CalculateMotionPlusBias();
+    WaitFor(() => !remote.IsMotionPlusCalibrating());
+    Thread.Sleep(100);
+    Assert.Equal(0f, remote.GetState().MotionPlusState.GyroState.Values.Yaw);
+    Assert.Equal(0f, remote.GetState().MotionPlusState.GyroState.Values.Roll);
+
+    remote.EnableMotionPlus(false);
+    WaitFor(() => remote.GetState().ExtensionType == ExtensionType.None);
     Assert.False(remote.GetState().Extension);
   }
 

@@ -9,8 +9,8 @@ using Xunit;
 using Point = System.Drawing.Point;
 using PointF = System.Drawing.PointF;
 
-// The trackers each controller hands its remote's states to. The stand-in remote sends no Motion
-// Plus data, so that state is built here as the remote's parser fills it.
+// The trackers each controller hands its remote's states to. The Motion Plus state is built here
+// as the remote's parser fills it, so that only the tracker's integration is timed.
 public class TrackerTests
 {
   static void Near(float expected, float actual, float tolerance = 0.001f)
