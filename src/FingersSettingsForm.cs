@@ -49,13 +49,13 @@ internal partial class FingersSettingsForm : ControllerDialog
         WiiMouseFingersController controller = (WiiMouseFingersController)this.currentController;
 
         this.cmbScreens.Screen = this.currentController.GetScreen();
-        this.SpeedTrackBar.Value = (Int32)(controller.GetDotSize() * 100d);
+        this.SpeedTrackBar.Value = (Int32)Math.Round(controller.GetDotSize() * 100d);
         this.GripTrackBar.Value = (Int32)controller.GetDotOpacity();
         this.InvertedCheckBox.Checked = controller.GetEasyDoubleClick();
-        this.SmoothingTrackBar.Value = (Int32)(controller.GetSmoothing() * 100d);
-        this.ThresholdTrackBar.Value = (Int32)(controller.GetJitterStop() * 1000d);
-        this.ScaleTrackBar.Value = (Int32)(controller.GetDeadZone() * 100d);
-        this.RangeTrackBar.Value = (Int32)(controller.GetPinchBias() * 100d);
+        this.SmoothingTrackBar.Value = (Int32)Math.Round(controller.GetSmoothing() * 100d);
+        this.ThresholdTrackBar.Value = (Int32)Math.Round(controller.GetJitterStop() * 1000d);
+        this.ScaleTrackBar.Value = (Int32)Math.Round(controller.GetDeadZone() * 100d);
+        this.RangeTrackBar.Value = (Int32)Math.Round(controller.GetPinchBias() * 100d);
         // Loaded here rather than from a control, since the centre has no control of its own.
         CenterPoint = controller.GetCenterCalibration();
         this.CenteredCheckBox.Checked = controller.GetAutoCenter();

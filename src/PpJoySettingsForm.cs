@@ -778,11 +778,11 @@ internal sealed class PpJoySettingsForm : ControllerDialog
 		CursorOptionCheck.Checked=ppController.GetAllowOffScreen();
 		// TrackBar.Value throws when the value is outside Minimum..Maximum, so a stored value must
 		// map back into 100..2000.
-		SensitivityBar.Value=(int)(ppController.GetSmoothing()*100d);
+		SensitivityBar.Value=(int)Math.Round(ppController.GetSmoothing()*100d);
 		// The scaled value must land in 0..100 for this bar.
-		DeadZoneBar.Value=(int)(ppController.GetJitterStop()*1000d);
+		DeadZoneBar.Value=(int)Math.Round(ppController.GetJitterStop()*1000d);
 		// The scaled value must land in 100..300 for this bar.
-		ScaleBar.Value=(int)(ppController.GetDeadZone()*100d);
+		ScaleBar.Value=(int)Math.Round(ppController.GetDeadZone()*100d);
 		cbClicksEnhancePrecision.Checked=ppController.IsMotionPlusEnabled();
 		_combooffscreen.Value=ppController.GetOffScreenMode();
 		cbPointerInsideScreen.Checked=ppController.GetScrollLockDisabled();

@@ -11,7 +11,7 @@ using Microsoft.Win32;
 internal sealed class ScreenManager : ScreenInfo
 {
 	private static int count;
-	private static int lastLength = -1;
+	private static int lastLength = Screen.AllScreens.Length;
 
 	internal static event EventHandler Changed;
 
@@ -67,7 +67,7 @@ internal sealed class ScreenManager : ScreenInfo
 	private static void OnChanged()
 	{
 		int length = Math.Max(count, Screen.AllScreens.Length);
-		if (length != lastLength || lastLength < 0)
+		if (length != lastLength)
 		{
 			lastLength = length;
 			Changed?.Invoke(null, EventArgs.Empty);

@@ -572,7 +572,7 @@ internal sealed class SettingsForm : ControllerDialog
 	}
 
 	/// <summary>
-	/// Controller values are truncated and assigned straight to the tracks. A stored value outside
+	/// Controller values are rounded and assigned straight to the tracks. A stored value outside
 	/// a track's Minimum–Maximum throws ArgumentOutOfRangeException. Assigning Checked or the
 	/// screen raises CheckedChanged or SelectedIndexChanged, which runs OnSettingChanged during the
 	/// refresh.
@@ -580,11 +580,11 @@ internal sealed class SettingsForm : ControllerDialog
 	protected override void RefreshState()
 	{
 		screenCombo.Screen = currentController.GetScreen();
-		PointerSpeedTrack.Value = (int)(((WiiMousePointerBaseController)currentController).GetOverlay().GetScale() * 100.0);
+		PointerSpeedTrack.Value = (int)Math.Round(((WiiMousePointerBaseController)currentController).GetOverlay().GetScale() * 100.0);
 		SmoothingCheck.Checked = ((WiiMousePointerBaseController)currentController).IsScrollEnabled();
 		RelativeCheck.Checked = ((WiiMousePointerBaseController)currentController).IsTrackingEnabled();
-		SmoothingTrack.Value = (int)(((WiiMousePointerBaseController)currentController).GetTrackerScale() * 100.0);
-		DeadzoneTrack.Value = (int)(((WiiMousePointerBaseController)currentController).GetAverageScale() * 1000.0);
+		SmoothingTrack.Value = (int)Math.Round(((WiiMousePointerBaseController)currentController).GetTrackerScale() * 100.0);
+		DeadzoneTrack.Value = (int)Math.Round(((WiiMousePointerBaseController)currentController).GetAverageScale() * 1000.0);
 		SensorLevelTrack.Value = ((WiiMousePointerBaseController)currentController).GetOverlayOpacity();
 		HoldToAimCheck.Checked = ((WiiMousePointerBaseController)currentController).IsOverlaySuppressed();
 		horizontalScrollCheck.Checked = ((WiiMousePointerBaseController)currentController).IsHorizontalScroll();

@@ -579,14 +579,14 @@ internal sealed class SingleLedSettingsPanel : MainForm
         WiiMouseGlassesSingleLEDController controller = (WiiMouseGlassesSingleLEDController)currentController;
         SetMode(controller.GetRightClickMode());
         SetDirection(controller.GetRightClickTiltMode());
-        // Each bar holds the controller value scaled back up and truncated, and TrackBar.Value
-        // throws if the result lies outside the bar's Minimum..Maximum. A tilt of 5.07 degrees
+        // Each bar holds the controller value scaled back up and rounded, and TrackBar.Value
+        // throws if the result lies outside the bar's Minimum..Maximum. A tilt of 5.04 degrees
         // becomes 50; 95 degrees (950) would be past the 900 maximum.
-        tiltAngleTrackBar.Value = (int)(controller.GetTiltAngleDegrees() * 10f);
-        holdTimeTrackBar.Value = (int)(controller.GetHoldSeconds() * 10f);
-        cancelDistanceTrackBar.Value = (int)(controller.GetCancelDistance() * 1000f);
-        minClickDistanceTrackBar.Value = (int)(controller.GetMinDistClick() * 1000f);
-        maxClickDistanceTrackBar.Value = (int)(controller.GetMaxDistClick() * 1000f);
+        tiltAngleTrackBar.Value = (int)Math.Round(controller.GetTiltAngleDegrees() * 10f);
+        holdTimeTrackBar.Value = (int)Math.Round(controller.GetHoldSeconds() * 10f);
+        cancelDistanceTrackBar.Value = (int)Math.Round(controller.GetCancelDistance() * 1000f);
+        minClickDistanceTrackBar.Value = (int)Math.Round(controller.GetMinDistClick() * 1000f);
+        maxClickDistanceTrackBar.Value = (int)Math.Round(controller.GetMaxDistClick() * 1000f);
         // Labels are refreshed after the bars are set, because assigning Value from code raises no
         // Scroll and the text would otherwise stay stale.
         UpdateTiltDurationLabel();

@@ -565,15 +565,15 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
         // The trackbar holds percent 0..99 while the controller takes a 0..1 fraction; setting
         // Value outside 0..99 throws ArgumentOutOfRangeException, so a stored opacity of 1.0
         // (giving 100) fails here.
-        opacityTrackBar.Value = (int)(wiiMouseSketchPenController.GetSmoothing() * 100f);
+        opacityTrackBar.Value = (int)Math.Round(wiiMouseSketchPenController.GetSmoothing() * 100f);
         calibrationOptionCheckBox.Checked = wiiMouseSketchPenController.GetAutoCalibrate();
         scaleTrackBar.Value = wiiMouseSketchPenController.GetLedLostTimeout();
         // Threshold is stored as a fraction times 1000: 0.01 becomes 10, within the 0..100 range.
         // A stored value above 0.1 would exceed Maximum and throw.
-        thresholdTrackBar.Value = (int)(wiiMouseSketchPenController.GetJitterStop() * 1000.0);
+        thresholdTrackBar.Value = (int)Math.Round(wiiMouseSketchPenController.GetJitterStop() * 1000.0);
         // Drag time in seconds becomes milliseconds, e.g. 0.25 gives 250. Minimum is 1 and Maximum
         // 1000, so a stored zero or anything over one second throws.
-        dragTrackBar.Value = (int)(wiiMouseSketchPenController.GetDualLedRightClickMinDistance() * 1000f);
+        dragTrackBar.Value = (int)Math.Round(wiiMouseSketchPenController.GetDualLedRightClickMinDistance() * 1000f);
         pressAndHoldCheckBox.Checked = wiiMouseSketchPenController.GetDualLedRightClick();
         dragOptionCheckBox.Checked = wiiMouseSketchPenController.GetAllowRightToLeft();
         // Both radio buttons are set explicitly because a value matching neither would otherwise
