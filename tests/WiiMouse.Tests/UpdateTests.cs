@@ -15,8 +15,8 @@ public class UpdateTests
     using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
     {
       if (publishedVersion != null)
-        server.Publish("-1375331245", publishedVersion);
-      WiiMouse.Properties.Settings.Default.UpdateServerUrl = server.Url;
+        server.Publish("00000000000000000000002919636051", publishedVersion);
+      WiiMouse.Properties.Settings.Default["UpdateServerUrl"] = server.Url;
       string[] shown = null;
       timer.Interval = 20;
       timer.Tick += delegate
@@ -29,7 +29,7 @@ public class UpdateTests
           }
       };
       timer.Start();
-      UpdateDialog.ShowUpdateDialogForApp(typeof(UpdateDialog), UpdateDialog.UpdateDisplayMode.Manual, "-1375331245", false, true);
+      UpdateDialog.ShowUpdateDialogForApp(typeof(UpdateDialog), UpdateDialog.UpdateDisplayMode.Manual, "00000000000000000000002919636051", false, true);
       for (DateTime limit = DateTime.Now.AddSeconds(20); shown == null && DateTime.Now < limit; Thread.Sleep(10))
         Application.DoEvents();
       return shown;
@@ -48,6 +48,15 @@ public class UpdateTests
   public void TheSameVersionOnTheServerIsNoUpdate()
   {
     Assert.Equal(new[] { "No update", "Version 1.0.0.0 is the newest." }, ManualCheckShows("1.0.0.0"));
+  }
+
+  [Fact]
+  public void TheServerAddressOutlivesASaveOfTheSettings()
+  {
+    // As Close saves the user's settings before an exit and a new start reads them again.
+    WiiMouse.Properties.Settings.Default.Save();
+    WiiMouse.Properties.Settings.Default.Reload();
+    Assert.Equal("http://127.0.0.1:8731/", WiiMouse.Properties.Settings.Default.UpdateServerUrl);
   }
 
   [Fact]

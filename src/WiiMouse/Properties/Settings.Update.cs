@@ -2,15 +2,14 @@ namespace WiiMouse.Properties {
     internal sealed partial class Settings {
         /// <summary>
         /// Where the update check asks for the newest version (the stand-in server, stubs/UpdateServer.cs).
+        /// Application-scoped, so that saving the user's settings leaves it alone: it is set in the
+        /// program's config file.
         /// </summary>
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8731/")]
         public string UpdateServerUrl {
             get {
                 return ((string)(this["UpdateServerUrl"]));
-            }
-            set {
-                this["UpdateServerUrl"] = value;
             }
         }
     }
