@@ -1,6 +1,6 @@
 /* Stand-in for the virtual joystick driver (the PPJoy IOCTL device ControllerDevice opens): sixteen
    joysticks, numbered 1 to 16. CreateFile of the path ControllerDevice builds (its two hidden
-   strings, which the StringDecoder stand-in turns into their id texts, then the joystick number)
+   strings, which the StringDecoder stand-in turns into their tokens, then the joystick number)
    opens the file joystick<N> in $WIIMOUSE_JOYSTICK_DIR (default /tmp/wiimouse-joystick), and each
    state sent with DeviceIoControl(0x220000) replaces that file's text with the state as sent:
      axes <count> <value>...      (1..32767, centre 16384)
@@ -15,7 +15,7 @@
 #include <sys/stat.h>
 #include <unistd.h>
 
-#define JOYSTICK_PATH "-1375293919-1375293936"
+#define JOYSTICK_PATH "0000000000000000000000291967337700000000000000000000002919673360"
 #define JOYSTICK_COUNT 16
 #define SET_STATE_CODE 0x220000u
 #define STATE_SIGNATURE 0x53544143u

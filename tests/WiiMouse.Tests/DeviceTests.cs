@@ -30,13 +30,11 @@ public class DeviceTests : IDisposable
   }
 
   // As MainForm2.RunScan: phase -1 (not silent), finished callback, no control (runs here).
-  // DeviceScanner's constructor stops at its hidden service Guid (Decode(-1375326144) is no Guid
-  // under the StringDecoder stand-in), so the scanner is taken from past its field initialisers.
   WiimoteHandle Scan()
   {
     var inputs = new List<WiimoteHandle>();
     bool finished = false;
-    var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
+    var scanner = new DeviceScanner(new string[0]);
     scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { },
       s => finished = true, s => { }, s => { }, null);
     Assert.True(finished);

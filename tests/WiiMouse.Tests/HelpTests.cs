@@ -39,29 +39,29 @@ public class HelpTests
     {
       Button button = new Button();
       form.Controls.Add(button);
-      topics.SetTopicName(button, "-1375331983");
+      topics.SetTopicName(button, "00000000000000000000002919635313");
       form.Show();
       Raise(button, "OnKeyDown", new KeyEventArgs(Keys.F1));
       Application.DoEvents();
 
       HelpViewerForm viewer = (HelpViewerForm)HelpTopicProvider.GetViewer();
       Assert.True(viewer.Visible);
-      Assert.Equal("-1375331983", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
+      Assert.Equal("00000000000000000000002919635313", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
       TreeView outline = Field<TreeView>(viewer, "outlineTreeView");
       Assert.Equal("Help", outline.Nodes[0].Text);
       Assert.Equal("Main window", outline.Nodes[0].Nodes[0].Text);
 
       HighlightableTextBox topic = Field<HighlightableTextBox>(viewer, "topicTextBox");
-      Assert.Contains("[-1375318524:-1375331694|Controllers]", topic.Text);
-      Raise(topic, "OnLinkClicked", new LinkClickedEventArgs("[-1375318524:-1375331694|Controllers]"));
-      Assert.Equal("-1375331694", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
-      Assert.StartsWith("#0<-1375331694|Controllers", topic.Text);
+      Assert.Contains("[00000000000000000000002919648772:00000000000000000000002919635602|Controllers]", topic.Text);
+      Raise(topic, "OnLinkClicked", new LinkClickedEventArgs("[00000000000000000000002919648772:00000000000000000000002919635602|Controllers]"));
+      Assert.Equal("00000000000000000000002919635602", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
+      Assert.StartsWith("#0<00000000000000000000002919635602|Controllers", topic.Text);
 
       // An application link names what it is for (here the about box's key).
       string appLink = null;
       viewer.AppLinkClicked += (sender, args) => appLink = args.LinkText;
-      Raise(topic, "OnLinkClicked", new LinkClickedEventArgs("[@:-1375314016|About]"));
-      Assert.Equal("-1375314016", appLink);
+      Raise(topic, "OnLinkClicked", new LinkClickedEventArgs("[@:00000000000000000000002919653280|About]"));
+      Assert.Equal("00000000000000000000002919653280", appLink);
       HelpTopicProvider.SetViewerFactory(null);
     }
   }
@@ -74,7 +74,7 @@ public class HelpTests
     Assert.True(HelpTopicProvider.DisplayHelp());
     Application.DoEvents();
     HelpViewerForm viewer = (HelpViewerForm)HelpTopicProvider.GetViewer();
-    Assert.Equal("-1375294831", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
+    Assert.Equal("00000000000000000000002919672465", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
     HelpTopicProvider.SetViewerFactory(null);
   }
 

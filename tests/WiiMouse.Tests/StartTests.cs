@@ -8,9 +8,8 @@ using System.Windows.Forms;
 using WiiMouseUtils;
 using Xunit;
 
-// The start as Program.Main joins it: MainForm2 with its ControllerManager, the stand-in remote put
-// into the inputs as the scan's found callback does, then the scan-finished path. The scan itself
-// stops in DeviceScanner's constructor (its service Guid is a hidden string, Decode(-1375326144)).
+// The start as Program.Main joins it: MainForm2 with its ControllerManager, and its first scan, run
+// as the form's first show runs it, finding the stand-in remote.
 [Collection("stand-in remote")]
 public class StartTests : IDisposable
 {
@@ -31,22 +30,12 @@ public class StartTests : IDisposable
     WiiMouse.Properties.Settings.Default.ControllerSettings = string.Empty;
     form = new MainForm2();
     manager = Field<ControllerManager>(form, "controllerManager");
-    // The first show scans only while auto-hide is pending; off, so the window stays up.
+    // The first show scans only while auto-hide is pending; off, so the window stays up, and the
+    // scan runs as the first show runs it.
     Set(form, "pendingAutoHide", false);
     form.Show();
-    ScreenManager.MakeIndex(0);
-    // As the scan's InitializeDevice sets up each remote it finds and its found callback adds it.
-    WiimoteHandle remote = null;
-    WiimoteHandle.EnumerateDevices(path => { remote = new WiimoteHandle(path); return false; });
-    remote.beg();
-    while (!remote.bef(100, 100)) { }
-    remote.SetReportType(WiimoteLib.InputReport.IRExtensionAccel, ReportPriority.Maximum, true);
-    manager.GetInputs().Add(remote);
-    // The scan-finished callback.
-    Call(form, "ClearScanTask");
-    Call(form, "CreateControllerTabs");
-    Call(form, "ShowPlaceholder", false);
-    Call(form, "ShowTitleMessage");
+    Call(form, "PrepareScan", false, true);
+    Assert.True(Pump(() => Field<DeviceScanner>(form, "scanTask") == null));
   }
 
   public void Dispose()
@@ -119,6 +108,8 @@ public class StartTests : IDisposable
   static System.Collections.Generic.IEnumerable<Control> All(Control c) =>
     c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
+  static int[] Sliders(Form f) => All(f).OfType<TrackBar>().Select(t => t.Value).ToArray();
+
   [Fact]
   public void EachRemoteGetsATabWithItsLiveStatus()
   {
@@ -131,6 +122,9 @@ public class StartTests : IDisposable
     Assert.True(Pump(() => Field<ProgressBar>(status, "ExtensionProgressBar").Value == 255 && Field<PictureBox>(status, "VisualFilter").Image != null));
   }
 
+  // Each settings form is first opened in this process here (its screen combo box must not be
+  // told of a screen change before it has a handle); Apply and a new open leave its sliders as
+  // they were.
   [Fact]
   public void EachOfTheNineTypesInTheComboCreatesThatControllerAndTheTrayOpensItsSettings()
   {
@@ -152,7 +146,10 @@ public class StartTests : IDisposable
       Call(form, "RebuildTrayMenu");
       var item = tray.Items.OfType<ToolStripMenuItem>().Single(i => i.Tag == made);
       var settings = item.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == StringDecoder.Decode(-1375335260));
-      WhileOpen(f => f != form, f => f.Close(), () => { settings.PerformClick(); return 0; });
+      int[] sliders = null, reopened = null;
+      WhileOpen(f => f != form, f => { sliders = Sliders(f); Field<Button>(f, "applyButton").PerformClick(); }, () => { settings.PerformClick(); return 0; });
+      WhileOpen(f => f != form, f => { reopened = Sliders(f); f.Close(); }, () => { settings.PerformClick(); return 0; });
+      Assert.Equal(sliders, reopened);
     }
     answer.Dispose();
   }
@@ -171,17 +168,19 @@ public class StartTests : IDisposable
   }
 
   [Fact]
-  public void ResetShowsTheAboutBoxReconnectAndScanDisconnectThenStopAtTheScannersGuid()
+  public void ResetShowsTheAboutBoxReconnectAndScanDisconnectAndFindTheRemoteAgain()
   {
     WhileOpen(f => f is AboutForm, f => f.Close(), () => { Field<Button>(form, "buttonReset").PerformClick(); return 0; });
+    var tabs = Field<TabControl>(form, "tabControlControllers");
     foreach (string button in new[] { "buttonReconnect", "buttonScan" })
     {
-      Assert.Throws<FormatException>(() => Field<Button>(form, button).PerformClick());
-      Assert.Empty(manager.GetControllers());
-      Assert.Empty(manager.GetInputs());
-      Assert.Empty(Field<TabControl>(form, "tabControlControllers").TabPages);
-      Assert.False(Field<Button>(form, "buttonReconnect").Enabled);
-      Call(form, "CreateControllerTabs");
+      WiiMouseBaseController before = Assert.Single(manager.GetControllers());
+      Field<Button>(form, button).PerformClick();
+      Assert.True(Pump(() => Field<DeviceScanner>(form, "scanTask") == null));
+      Assert.Single(manager.GetInputs());
+      Assert.NotSame(before, Assert.Single(manager.GetControllers()));
+      Assert.Single(tabs.TabPages);
+      Assert.True(Field<Button>(form, "buttonReconnect").Enabled);
     }
   }
 
@@ -196,14 +195,14 @@ public class StartTests : IDisposable
     Assert.Empty(manager.GetControllers());
     // Entries are joined by Decode(-1375306222), whose last character is dropped as if it were one.
     string saved = WiiMouse.Properties.Settings.Default.ControllerSettings;
-    Assert.Equal(key + ":" + value + "-137530622", saved);
+    Assert.Equal(key + ":" + value + "0000000000000000000000291966107", saved);
     WiiMouse.Properties.Settings.Default.Reload();
     Assert.Equal(saved, WiiMouse.Properties.Settings.Default.ControllerSettings);
     // A new start splits on '|': the one entry comes back whole, the token's rest on its value.
     using (var next = new MainForm2())
     {
       var read = Field<System.Collections.Generic.Dictionary<string, string>>(Field<ControllerManager>(next, "controllerManager"), "controllerSettings");
-      Assert.Equal(value + "-137530622", read[key]);
+      Assert.Equal(value + "0000000000000000000000291966107", read[key]);
     }
     WiiMouse.Properties.Settings.Default.ControllerSettings = string.Empty;
     WiiMouse.Properties.Settings.Default.Save();
