@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 /// <summary>
 /// Fetches the update record of a product from the update server (the address is the
-/// UpdateServerUrl setting) on a worker thread, and hands the response or the error to the
+/// UpdateServerAddress setting) on a worker thread, and hands the response or the error to the
 /// completed handlers on the thread of the given control.
 /// </summary>
 internal sealed class UpdateDialog2 {
@@ -30,7 +30,7 @@ internal sealed class UpdateDialog2 {
     }
 
     internal void Start() {
-        string url = WiiMouse.Properties.Settings.Default.UpdateServerUrl;
+        string url = WiiMouse.Properties.Settings.Default.UpdateServerAddress;
         HttpClientHelper.FormParameters query = new HttpClientHelper.FormParameters();
         query.Add("product", productName);
         ThreadPool.QueueUserWorkItem(delegate {

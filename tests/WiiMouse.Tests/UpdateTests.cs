@@ -16,7 +16,7 @@ public class UpdateTests
     {
       if (publishedVersion != null)
         server.Publish("00000000000000000000002919636051", publishedVersion);
-      WiiMouse.Properties.Settings.Default["UpdateServerUrl"] = server.Url;
+      WiiMouse.Properties.Settings.Default["UpdateServerAddress"] = server.Url;
       string[] shown = null;
       timer.Interval = 20;
       timer.Tick += delegate
@@ -56,7 +56,7 @@ public class UpdateTests
     // As Close saves the user's settings before an exit and a new start reads them again.
     WiiMouse.Properties.Settings.Default.Save();
     WiiMouse.Properties.Settings.Default.Reload();
-    Assert.Equal("http://127.0.0.1:8731/", WiiMouse.Properties.Settings.Default.UpdateServerUrl);
+    Assert.Equal("http://127.0.0.1:8731/", WiiMouse.Properties.Settings.Default.UpdateServerAddress);
   }
 
   [Fact]
