@@ -129,7 +129,8 @@ public class DeviceTests : IDisposable
 
     // Yaw and pitch in slow mode, roll past it in fast mode.
     File.WriteAllLines(reports, new[] { "motionplus 30 -60 1000" });
-    WaitFor(() => remote.GetState().MotionPlusState.GyroState.Values.Yaw > 1);
+    // The remote may read the file while it is written: wait for the line's last value.
+    WaitFor(() => remote.GetState().MotionPlusState.GyroState.Values.Roll > 999);
     GyroState gyro = remote.GetState().MotionPlusState.GyroState;
     Assert.Equal(30f, gyro.Values.Yaw, 1);
     Assert.Equal(-60f, gyro.Values.Pitch, 1);
