@@ -401,12 +401,15 @@ public class LineAwareRichTextBox : RichTextBox
     public void SetRtfStream(System.IO.Stream stream)
     {
         // Calls the private RichTextBox.StreamIn through reflection; the 2 is passed as its format
-        // flag.
+        // flag. Where there is no StreamIn (Mono), the public LoadFile reads the RTF stream.
         MethodInfo m = typeof(RichTextBox).GetMethod("StreamIn", 
             BindingFlags.NonPublic | BindingFlags.Instance, 
             null, new Type[] { typeof(System.IO.Stream), typeof(int) }, null);
 
-        m.Invoke(this, new object[] { stream, 2 });
+        if (m == null)
+            LoadFile(stream, RichTextBoxStreamType.RichText);
+        else
+            m.Invoke(this, new object[] { stream, 2 });
     }
 
     /// <summary>

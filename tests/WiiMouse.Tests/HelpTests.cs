@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -31,9 +32,8 @@ public class HelpTests
   [Fact]
   public void F1OpensTheControlsTopicWithTheOutlineAndALinkMovesToAnotherTopic()
   {
-    // Mono's RichTextBox has no StreamIn, so the document is handed over as RTF text.
-    string rtf = Decompress(LocalizedResources.GetBinaryBytes());
-    HelpTopicProvider.SetViewerFactory(() => new HelpViewerForm(rtf, HelpViewerForm.ResourceImagesToDictionary(typeof(WiiMouse.HelpImages)), 500));
+    // The controller manager sets the program's own factory, which loads the resource bytes.
+    using (new ControllerManager((sender, args) => { }))
     using (Form form = new Form())
     using (HelpTopicProvider topics = new HelpTopicProvider())
     {
@@ -57,25 +57,30 @@ public class HelpTests
       Assert.Equal("00000000000000000000002919635602", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
       Assert.StartsWith("#0<00000000000000000000002919635602|Controllers", topic.Text);
 
-      // An application link names what it is for (here the about box's key).
-      string appLink = null;
-      viewer.AppLinkClicked += (sender, args) => appLink = args.LinkText;
+      // An application link names what it is for: the about box's key opens the about box.
+      bool aboutShown = false;
+      Timer close = new Timer { Interval = 200, Enabled = true };
+      close.Tick += (sender, args) =>
+      {
+        Form about = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open is AboutForm);
+        if (about != null) { aboutShown = true; about.Close(); }
+      };
       Raise(topic, "OnLinkClicked", new LinkClickedEventArgs("[@:00000000000000000000002919653280|About]"));
-      Assert.Equal("00000000000000000000002919653280", appLink);
-      HelpTopicProvider.SetViewerFactory(null);
+      close.Dispose();
+      Assert.True(aboutShown);
     }
   }
 
   [Fact]
   public void TheHelpLinkOpensTheFirstTopic()
   {
-    string rtf = Decompress(LocalizedResources.GetBinaryBytes());
-    HelpTopicProvider.SetViewerFactory(() => new HelpViewerForm(rtf, null, -1));
-    Assert.True(HelpTopicProvider.DisplayHelp());
-    Application.DoEvents();
-    HelpViewerForm viewer = (HelpViewerForm)HelpTopicProvider.GetViewer();
-    Assert.Equal("00000000000000000000002919672465", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
-    HelpTopicProvider.SetViewerFactory(null);
+    using (new ControllerManager((sender, args) => { }))
+    {
+      Assert.True(HelpTopicProvider.DisplayHelp());
+      Application.DoEvents();
+      HelpViewerForm viewer = (HelpViewerForm)HelpTopicProvider.GetViewer();
+      Assert.Equal("00000000000000000000002919672465", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
+    }
   }
 
   [Fact]
