@@ -71,13 +71,15 @@ intptr_t CreateNamedPipe(const char *name, unsigned open_mode, unsigned pipe_mod
   return stub_mono_handle(fd);
 }
 
-/* Waits for a client; the instance's handle then carries the connection. */
+/* Waits for a client; the instance's handle then carries the connection. As on Windows, a signal
+   (Mono's thread abort) doesn't end the wait: only a client does. */
 int ConnectNamedPipe(intptr_t pipe, void *overlapped)
 {
   struct sockaddr_un address;
   socklen_t length = sizeof address;
   if (getsockname((int)pipe, (struct sockaddr *)&address, &length) != 0) return 0;
-  int client = accept((int)pipe, 0, 0);
+  int client;
+  do client = accept((int)pipe, 0, 0); while (client < 0 && errno == EINTR);
   if (client < 0) return 0;
   unlink(address.sun_path);
   dup2(client, (int)pipe);

@@ -16,6 +16,7 @@ public class PipeTests : IDisposable
   readonly string dir = Path.Combine(Path.GetTempPath(), "pipe-tests-" + Guid.NewGuid().ToString("N"));
   readonly string reports, stateFile;
   readonly Form owner = new Form();
+  readonly WiimoteHandle remote;
   readonly WiiMouseNamedPipeController controller;
 
   public PipeTests()
@@ -31,7 +32,8 @@ public class PipeTests : IDisposable
     var inputs = new List<WiimoteHandle>();
     var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
     scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { }, s => { }, s => { }, s => { }, null);
-    controller = new WiiMouseNamedPipeController(Assert.Single(inputs), owner, 1);
+    remote = Assert.Single(inputs);
+    controller = new WiiMouseNamedPipeController(remote, owner, 1);
   }
 
   public void Dispose()
@@ -81,6 +83,33 @@ public class PipeTests : IDisposable
     finally
     {
       manager.Stop();
+    }
+  }
+
+  [Fact]
+  public void AfterASwitchAwayAndBackOnlyTheNewInstanceListensAndAClientGetsTheRemote()
+  {
+    // The type switch disposes the controller, which stops the pipe server, and creates a new one.
+    Func<string[]> instances = () => Directory.GetDirectories(dir, "winapi-pipe-*").SelectMany(Directory.GetFiles).ToArray();
+    Assert.True(Pump(() => instances().Length == 1));
+    string first = instances()[0];
+    controller.Dispose();
+    controller.SetWiimote(null);
+    var again = new WiiMouseNamedPipeController(remote, owner, 1);
+    var manager = new DeviceManager(null);
+    WiimoteEntry entry = null;
+    bool started = false;
+    manager.AddDeviceAddedHandler((m, e) => entry = e);
+    try
+    {
+      Assert.True(Pump(() => instances().Length == 1 && instances()[0] != first));
+      Assert.True(Pump(() => started = started || manager.Start()));
+      Assert.True(Pump(() => entry != null));
+    }
+    finally
+    {
+      manager.Stop();
+      again.Dispose();
     }
   }
 
