@@ -16,7 +16,8 @@ public class HighlightableRichTextBox : LineAwareRichTextBox {
 
     /// <summary>
     /// Returns the start offset of every match, in ascending order. The search resumes one
-    /// character past each hit, so overlapping matches are all reported.
+    /// character past each hit, so overlapping matches are all reported. An empty string finds
+    /// nothing, as the framework's Find answers it (Mono's Find throws on it).
     /// </summary>
     public List<int> SearchFor(string str, RichTextBoxFinds options) {
         BeginFormattingUpdate();
@@ -25,7 +26,7 @@ public class HighlightableRichTextBox : LineAwareRichTextBox {
             List<int> matches = new List<int>();
             int pos = 0;
 
-            while ((pos = this.Find(str, pos, RichTextBoxFinds.NoHighlight | options)) != -1) {
+            while (str.Length > 0 && (pos = this.Find(str, pos, RichTextBoxFinds.NoHighlight | options)) != -1) {
                 this.Select(pos, str.Length);
                 // A hit is kept only when selecting it yields exactly the search length of text.
                 if (this.SelectedText.Length == str.Length)

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Xunit;
 
 // The help viewer: the help document from the resources, F1 on a control with a topic, the
-// outline, and a link to another topic; the compressed-RTF reader it rests on.
+// outline, a link to another topic and the search; the compressed-RTF reader it rests on.
 public class HelpTests
 {
   static T Field<T>(object target, string name)
@@ -80,6 +80,22 @@ public class HelpTests
       Application.DoEvents();
       HelpViewerForm viewer = (HelpViewerForm)HelpTopicProvider.GetViewer();
       Assert.Equal("00000000000000000000002919672465", Field<HelpContent.HelpTopic>(viewer, "CurrentTopic").Name);
+    }
+  }
+
+  [Fact]
+  public void ASearchListsTheTopicsHoldingTheWordAndAnEmptySearchListsNone()
+  {
+    using (new ControllerManager((sender, args) => { }))
+    {
+      Assert.True(HelpTopicProvider.DisplayHelp());
+      HelpViewerForm viewer = (HelpViewerForm)HelpTopicProvider.GetViewer();
+      TextBox search = Field<TextBox>(viewer, "searchTextBox");
+      ListView results = Field<ListView>(viewer, "searchResultsListView");
+      search.Text = "server";
+      Assert.Equal(new[] { "Updates 1" }, results.Items.Cast<ListViewItem>().Select(item => item.Text + " " + item.SubItems[1].Text));
+      search.Text = "";
+      Assert.Empty(results.Items);
     }
   }
 
