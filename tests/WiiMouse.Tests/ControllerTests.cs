@@ -19,22 +19,16 @@ using Xunit;
 // The controllers as ControllerManager makes them (constructor with the remote and the main form),
 // driven by the stand-in remote's reports; the pointer is read from the X display.
 [Collection("stand-in remote")]
-public class ControllerTests : IDisposable
+public class ControllerTests : StandInRemoteTests
 {
   const int ButtonPress = 4, ButtonRelease = 5;
-  readonly string dir = Path.Combine(Path.GetTempPath(), "controller-tests-" + Guid.NewGuid().ToString("N"));
-  readonly string reports;
   readonly Form owner = new Form();
   WiimoteHandle remote;
   readonly Rectangle screen = Screen.PrimaryScreen.Bounds;
   WiiMouseBaseController controller;
 
-  public ControllerTests()
+  public ControllerTests() : base("controller")
   {
-    Directory.CreateDirectory(dir);
-    reports = Path.Combine(dir, "reports.txt");
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", Path.Combine(dir, "remote.state"));
     owner.Show();
     // As the main form's screen list does first, so the settings dialogs' screen lists find the
     // screens counted.
@@ -46,7 +40,7 @@ public class ControllerTests : IDisposable
     remote.SetReportType(WiimoteLib.InputReport.IRExtensionAccel, ReportPriority.Maximum, true);
   }
 
-  public void Dispose()
+  public override void Dispose()
   {
     controller.Dispose();
     controller.SetWiimote(null);
@@ -54,9 +48,8 @@ public class ControllerTests : IDisposable
     {
       left.Close();
     }
-    WiimoteHandle.ReleaseAll();
     owner.Dispose();
-    try { Directory.Delete(dir, true); } catch (IOException) { }
+    base.Dispose();
   }
 
   static Bitmap Image() => new Bitmap(146, 70, PixelFormat.Format32bppArgb);

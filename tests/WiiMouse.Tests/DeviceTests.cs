@@ -7,26 +7,16 @@ using WiimoteLib;
 using Xunit;
 
 // The scan MainForm2 runs (DeviceScanner through WiimoteHandle) against the stand-in remote.
-public class DeviceTests : IDisposable
+public class DeviceTests : StandInRemoteTests
 {
-  readonly string dir = Path.Combine(Path.GetTempPath(), "device-tests-" + Guid.NewGuid().ToString("N"));
-  readonly string reports, stateFile;
-
-  public DeviceTests()
+  public DeviceTests() : base("device")
   {
-    Directory.CreateDirectory(dir);
-    reports = Path.Combine(dir, "reports.txt");
-    stateFile = Path.Combine(dir, "remote.state");
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", stateFile);
   }
 
-  public void Dispose()
+  public override void Dispose()
   {
     Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_MOTIONPLUS", null);
-    WiimoteHandle.ReleaseAll();
-    try { Directory.Delete(dir, true); } catch (IOException) { } // the remote may still be writing its state
-
+    base.Dispose();
   }
 
   // As MainForm2.RunScan: phase -1 (not silent), finished callback, no control (runs here).

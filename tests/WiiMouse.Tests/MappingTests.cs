@@ -146,17 +146,10 @@ public class MappingTests
 // The PP Joystick controller with the stand-in remote: mappings made in its grid are saved and read
 // back, and the remote's reports drive the joystick, a key and a mouse click.
 [Collection("stand-in remote")]
-public class MappingControllerTests : IDisposable
+public class MappingControllerTests : StandInRemoteTests
 {
-  readonly string dir = Path.Combine(Path.GetTempPath(), "mapping-tests-" + Guid.NewGuid().ToString("N"));
-  readonly string reports;
-
-  public MappingControllerTests()
+  public MappingControllerTests() : base("mapping")
   {
-    Directory.CreateDirectory(dir);
-    reports = Path.Combine(dir, "reports.txt");
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", Path.Combine(dir, "remote.state"));
     Environment.SetEnvironmentVariable("WIIMOUSE_JOYSTICK_DIR", dir);
     // The script mapper clears its debug folder under the temporary folder the environment names
     // (TEMP on Windows; a hidden name here, the StringDecoder stand-in's token).
@@ -166,12 +159,11 @@ public class MappingControllerTests : IDisposable
 
   readonly List<WiiMousePPJoyController> controllers = new List<WiiMousePPJoyController>();
 
-  public void Dispose()
+  public override void Dispose()
   {
     foreach (var controller in controllers)
       MappingRegistry.UnregisterMappings(controller.GetMappings());
-    WiimoteHandle.ReleaseAll();
-    try { Directory.Delete(dir, true); } catch (IOException) { }
+    base.Dispose();
   }
 
   // The controller as ControllerManager makes it.

@@ -11,21 +11,14 @@ using Xunit;
 // The Named Pipe controller on the stand-in remote serves it over the stand-in pipe to a
 // DeviceManager client; its live data view draws the remote; its settings dialog applies.
 [Collection("stand-in remote")]
-public class PipeTests : IDisposable
+public class PipeTests : StandInRemoteTests
 {
-  readonly string dir = Path.Combine(Path.GetTempPath(), "pipe-tests-" + Guid.NewGuid().ToString("N"));
-  readonly string reports, stateFile;
   readonly Form owner = new Form();
   readonly WiimoteHandle remote;
   readonly WiiMouseNamedPipeController controller;
 
-  public PipeTests()
+  public PipeTests() : base("pipe")
   {
-    Directory.CreateDirectory(dir);
-    reports = Path.Combine(dir, "reports.txt");
-    stateFile = Path.Combine(dir, "remote.state");
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", stateFile);
     // The pipe names are this test's own, apart from other programs on the machine.
     Environment.SetEnvironmentVariable("WINAPI_PIPE_ROOT", dir);
     IntPtr handle = owner.Handle;
@@ -36,12 +29,11 @@ public class PipeTests : IDisposable
     controller = new WiiMouseNamedPipeController(remote, owner, 1);
   }
 
-  public void Dispose()
+  public override void Dispose()
   {
     controller.Dispose();
-    WiimoteHandle.ReleaseAll();
     owner.Dispose();
-    try { Directory.Delete(dir, true); } catch (IOException) { }
+    base.Dispose();
   }
 
   // The controller hands each report to the owner's thread, so the wait pumps its messages.

@@ -95,23 +95,10 @@ public class StandInRemoteCollection { }
 // The stand-in remote plays a report file; its reports reach the trackers as the controllers
 // join them, on the remote's report thread.
 [Collection("stand-in remote")]
-public class TrackerStandInTests : IDisposable
+public class TrackerStandInTests : StandInRemoteTests
 {
-  readonly string dir = Path.Combine(Path.GetTempPath(), "tracker-tests-" + Guid.NewGuid().ToString("N"));
-  readonly string reports;
-
-  public TrackerStandInTests()
+  public TrackerStandInTests() : base("tracker")
   {
-    Directory.CreateDirectory(dir);
-    reports = Path.Combine(dir, "reports.txt");
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", Path.Combine(dir, "remote.state"));
-  }
-
-  public void Dispose()
-  {
-    WiimoteHandle.ReleaseAll();
-    try { Directory.Delete(dir, true); } catch (IOException) { }
   }
 
   // MainForm2's scan (DeviceScanner, taken from past its hidden-Guid field initialisers).
