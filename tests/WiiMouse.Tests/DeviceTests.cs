@@ -19,18 +19,6 @@ public class DeviceTests : StandInRemoteTests
     base.Dispose();
   }
 
-  // As MainForm2.RunScan: phase -1 (not silent), finished callback, no control (runs here).
-  WiimoteHandle Scan()
-  {
-    var inputs = new List<WiimoteHandle>();
-    bool finished = false;
-    var scanner = new DeviceScanner(new string[0]);
-    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { },
-      s => finished = true, s => { }, s => { }, null);
-    Assert.True(finished);
-    return Assert.Single(inputs);
-  }
-
   string RemoteState()
   {
     for (int i = 0; i < 100 && !File.Exists(stateFile); i++) Thread.Sleep(20);

@@ -174,14 +174,6 @@ public class MappingControllerTests : StandInRemoteTests
     return controller;
   }
 
-  static WiimoteHandle Scan()
-  {
-    var inputs = new List<WiimoteHandle>();
-    var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
-    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { }, s => { }, s => { }, s => { }, null);
-    return Assert.Single(inputs);
-  }
-
   internal static T Field<T>(object o, string name)
   {
     for (Type t = o.GetType(); t != null; t = t.BaseType)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -22,10 +21,7 @@ public class PipeTests : StandInRemoteTests
     // The pipe names are this test's own, apart from other programs on the machine.
     Environment.SetEnvironmentVariable("WINAPI_PIPE_ROOT", dir);
     IntPtr handle = owner.Handle;
-    var inputs = new List<WiimoteHandle>();
-    var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
-    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { }, s => { }, s => { }, s => { }, null);
-    remote = Assert.Single(inputs);
+    remote = Scan();
     controller = new WiiMouseNamedPipeController(remote, owner, 1);
   }
 

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using Xunit;
 
 // Each test class's stand-in remote plays a reports file and writes its state file in a folder of
-// the class's own; Dispose closes the remotes and removes the folder.
+// the class's own; Scan finds it; Dispose closes the remotes and removes the folder.
 public abstract class StandInRemoteTests : IDisposable
 {
   protected readonly string dir, reports, stateFile;
@@ -15,6 +17,18 @@ public abstract class StandInRemoteTests : IDisposable
     stateFile = Path.Combine(dir, "remote.state");
     Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", reports);
     Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", stateFile);
+  }
+
+  // As MainForm2.RunScan: phase -1 (not silent), finished callback, no control (runs here).
+  internal static WiimoteHandle Scan()
+  {
+    var inputs = new List<WiimoteHandle>();
+    bool finished = false;
+    var scanner = new DeviceScanner(new string[0]);
+    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { },
+      s => finished = true, s => { }, s => { }, null);
+    Assert.True(finished);
+    return Assert.Single(inputs);
   }
 
   public virtual void Dispose()

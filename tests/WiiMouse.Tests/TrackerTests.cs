@@ -101,15 +101,6 @@ public class TrackerStandInTests : StandInRemoteTests
   {
   }
 
-  // MainForm2's scan (DeviceScanner, taken from past its hidden-Guid field initialisers).
-  static WiimoteHandle Scan()
-  {
-    var inputs = new List<WiimoteHandle>();
-    var scanner = (DeviceScanner)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DeviceScanner));
-    scanner.Configure(inputs, false, false, -1, (s, t) => { }, (s, t) => { }, s => { }, s => { }, s => { }, null);
-    return Assert.Single(inputs);
-  }
-
   static void WaitFor(Func<bool> condition)
   {
     for (int i = 0; i < 300 && !condition(); i++) Thread.Sleep(10);
