@@ -59,13 +59,6 @@ public class ControllerTests : StandInRemoteTests
   // Plays the lines; the remote then repeats the last state.
   void Play(params string[] lines) => File.WriteAllLines(reports, lines);
 
-  static bool Pump(Func<bool> condition, int ms = 10000)
-  {
-    DateTime end = DateTime.Now.AddMilliseconds(ms);
-    while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
-    return condition();
-  }
-
   static void Settle(int ms = 400) => Pump(() => false, ms);
 
   // Camera pixels of the stand-in (1024 x 768) for a point given 0..1.

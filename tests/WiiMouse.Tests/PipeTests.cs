@@ -32,14 +32,6 @@ public class PipeTests : StandInRemoteTests
     base.Dispose();
   }
 
-  // The controller hands each report to the owner's thread, so the wait pumps its messages.
-  static bool Pump(Func<bool> condition)
-  {
-    DateTime end = DateTime.Now.AddSeconds(5);
-    while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(2); }
-    return condition();
-  }
-
   string RemoteState() => File.Exists(stateFile) ? File.ReadAllText(stateFile) : "";
 
   [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 // Each test class's stand-in remote plays a reports file and writes its state file in a folder of
@@ -29,6 +31,14 @@ public abstract class StandInRemoteTests : IDisposable
       s => finished = true, s => { }, s => { }, null);
     Assert.True(finished);
     return Assert.Single(inputs);
+  }
+
+  // The controllers hand each report to the UI thread, so a wait pumps its messages.
+  internal static bool Pump(Func<bool> condition, int ms = 10000)
+  {
+    DateTime end = DateTime.Now.AddMilliseconds(ms);
+    while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
+    return condition();
   }
 
   public virtual void Dispose()

@@ -11,18 +11,14 @@ using Xunit;
 // The start as Program.Main joins it: MainForm2 with its ControllerManager, and its first scan, run
 // as the form's first show runs it, finding the stand-in remote.
 [Collection("stand-in remote")]
-public class StartTests : IDisposable
+public class StartTests : StandInRemoteTests
 {
-  readonly string dir = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
   readonly MainForm2 form;
   readonly ControllerManager manager;
   readonly string joystickDir = Environment.GetEnvironmentVariable("WIIMOUSE_JOYSTICK_DIR");
 
-  public StartTests()
+  public StartTests() : base("start")
   {
-    Directory.CreateDirectory(dir);
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_REPORTS", Path.Combine(dir, "reports.txt"));
-    Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_STATE", Path.Combine(dir, "remote.state"));
     // As ScriptTests: the joystick type's script folder sits under the folder named by the hidden
     // environment variable Decode(-1375310191); its stand-in joystick writes to WIIMOUSE_JOYSTICK_DIR.
     Environment.SetEnvironmentVariable(StringDecoder.Decode(-1375310191), Path.GetTempPath());
@@ -38,7 +34,7 @@ public class StartTests : IDisposable
     Assert.True(Pump(() => Field<DeviceScanner>(form, "scanTask") == null));
   }
 
-  public void Dispose()
+  public override void Dispose()
   {
     if (!form.IsDisposed)
     {
@@ -48,11 +44,10 @@ public class StartTests : IDisposable
       form.Dispose();
     }
     foreach (Form left in Application.OpenForms.Cast<Form>().ToList()) left.Close();
-    WiimoteHandle.ReleaseAll();
     // Lets the closed windows' activation and focus changes settle before the next test.
     Pump(() => false, 300);
     Environment.SetEnvironmentVariable("WIIMOUSE_JOYSTICK_DIR", joystickDir);
-    try { Directory.Delete(dir, true); } catch (IOException) { }
+    base.Dispose();
   }
 
   internal static T Field<T>(object o, string name) =>
@@ -72,13 +67,6 @@ public class StartTests : IDisposable
       System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(x.InnerException).Throw();
       throw;
     }
-  }
-
-  static bool Pump(Func<bool> condition, int ms = 10000)
-  {
-    DateTime end = DateTime.Now.AddMilliseconds(ms);
-    while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
-    return condition();
   }
 
   // Runs show (which opens a modal form) and acts on the first new visible form matching it.
