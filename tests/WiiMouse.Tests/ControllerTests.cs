@@ -90,43 +90,6 @@ public class ControllerTests : StandInRemoteTests
     return button;
   }
 
-  // Opens the controller's settings dialog as the tray menu does, lets change act on it, and Applies.
-  static void ApplyInDialog<TForm>(WiiMouseBaseController c, Action<TForm> change) where TForm : ControllerDialog
-  {
-    Exception failure = null;
-    var timer = new System.Windows.Forms.Timer { Interval = 50 };
-    timer.Tick += (s, e) =>
-    {
-      TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault();
-      if (form == null || !form.Visible) return;
-      timer.Stop();
-      try
-      {
-        change(form);
-        Field<Button>(form, "applyButton").PerformClick();
-      }
-      catch (Exception x)
-      {
-        failure = x;
-        form.Close();
-      }
-    };
-    timer.Start();
-    c.ShowSettings2(string.Empty);
-    timer.Dispose();
-    if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
-  }
-
-  static T Field<T>(object o, string name)
-  {
-    for (Type t = o.GetType(); t != null; t = t.BaseType)
-    {
-      FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-      if (f != null) return (T)f.GetValue(o);
-    }
-    throw new MissingFieldException(name);
-  }
-
   [Fact]
   public void PointerFollowsTheDotsAndAClicksBScrollsWithTheDpad()
   {

@@ -88,9 +88,9 @@ public class MappingTests
       dialog.ShowAnalogSettings = true;
       dialog.Load += (s, e) =>
       {
-        MappingControllerTests.Field<TrackBar>(dialog, "negativeDeadZoneTrackBar").Value = 200;
-        MappingControllerTests.Field<TrackBar>(dialog, "sensitivityTrackBar").Value = 2000;
-        MappingControllerTests.Field<Button>(dialog, "okButton").PerformClick();
+        StandInRemoteTests.Field<TrackBar>(dialog, "negativeDeadZoneTrackBar").Value = 200;
+        StandInRemoteTests.Field<TrackBar>(dialog, "sensitivityTrackBar").Value = 2000;
+        StandInRemoteTests.Field<Button>(dialog, "okButton").PerformClick();
       };
       Assert.Equal(DialogResult.OK, dialog.ShowMappingDialog());
     }
@@ -172,17 +172,6 @@ public class MappingControllerTests : StandInRemoteTests
     var controller = new WiiMousePPJoyController(remote, sink, 0, 0);
     controllers.Add(controller);
     return controller;
-  }
-
-  internal static T Field<T>(object o, string name)
-  {
-    for (Type t = o.GetType(); t != null; t = t.BaseType)
-    {
-      var field = t.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-      if (field != null)
-        return (T)field.GetValue(o);
-    }
-    return default(T);
   }
 
   // A row typed into the grid as a user does: input, then output, then joystick.

@@ -117,36 +117,18 @@ public class PipeTests : StandInRemoteTests
   public void SettingsDialogApplies()
   {
     bool applied = false;
-    var timer = new System.Windows.Forms.Timer { Interval = 50 };
-    timer.Tick += (s, e) =>
+    bool offScreen = controller.IsOffScreenAllowed();
+    ApplyInDialog<ControllerSettingsForm>(controller, form =>
     {
-      ControllerSettingsForm form = Application.OpenForms.OfType<ControllerSettingsForm>().FirstOrDefault();
-      if (form == null || !form.Visible) return;
-      timer.Stop();
       Field<TrackBar>(form, "SmoothingTrackBar").Value = 1500;
       Field<TrackBar>(form, "JitterStopTrackBar").Value = 40;
       Field<CheckBox>(form, "OffScreenCheckBox").Checked = !controller.IsOffScreenAllowed();
-      Field<Button>(form, "applyButton").PerformClick();
       applied = true;
-    };
-    bool offScreen = controller.IsOffScreenAllowed();
-    timer.Start();
-    controller.ShowSettings2(string.Empty);
-    timer.Dispose();
+    });
     Assert.True(applied);
     Assert.Equal(15f, controller.GetSmoothing());
     Assert.Equal(0.04f, controller.GetJitterStop(), 4);
     Assert.NotEqual(offScreen, controller.IsOffScreenAllowed());
-  }
-
-  static T Field<T>(object o, string name)
-  {
-    for (Type t = o.GetType(); t != null; t = t.BaseType)
-    {
-      var field = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-      if (field != null) return (T)field.GetValue(o);
-    }
-    throw new MissingFieldException(name);
   }
 
   static int Count(Bitmap picture, Color color)

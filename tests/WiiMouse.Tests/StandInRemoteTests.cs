@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using WiiMouseUtils;
 using Xunit;
 
 // Each test class's stand-in remote plays a reports file and writes its state file in a folder of
@@ -39,6 +42,44 @@ public abstract class StandInRemoteTests : IDisposable
     DateTime end = DateTime.Now.AddMilliseconds(ms);
     while (!condition() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
     return condition();
+  }
+
+  // Opens the controller's settings dialog as the tray menu does, lets change act on it, and Applies.
+  internal static void ApplyInDialog<TForm>(WiiMouseBaseController c, Action<TForm> change) where TForm : ControllerDialog
+  {
+    Exception failure = null;
+    var timer = new System.Windows.Forms.Timer { Interval = 50 };
+    timer.Tick += (s, e) =>
+    {
+      TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault();
+      if (form == null || !form.Visible) return;
+      timer.Stop();
+      try
+      {
+        change(form);
+        Field<Button>(form, "applyButton").PerformClick();
+      }
+      catch (Exception x)
+      {
+        failure = x;
+        form.Close();
+      }
+    };
+    timer.Start();
+    c.ShowSettings2(string.Empty);
+    timer.Dispose();
+    if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+  }
+
+  // A field of the object's class or of a class it derives from.
+  internal static T Field<T>(object o, string name)
+  {
+    for (Type t = o.GetType(); t != null; t = t.BaseType)
+    {
+      FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+      if (f != null) return (T)f.GetValue(o);
+    }
+    throw new MissingFieldException(name);
   }
 
   public virtual void Dispose()

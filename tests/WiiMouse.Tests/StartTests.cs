@@ -50,9 +50,6 @@ public class StartTests : StandInRemoteTests
     base.Dispose();
   }
 
-  internal static T Field<T>(object o, string name) =>
-    (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-
   static void Set(object o, string name, object value) =>
     o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
 
