@@ -15,8 +15,8 @@ sealed class CSharpHighlighter : SyntaxHighlighterBase
     protected static readonly char[] openingBrackets = new char[] { '{', '[', '(' };
     protected static readonly char[] closingBrackets = new char[] { '}', ']', ')' };
 
-    protected static readonly string[] blockCommentStarts = new string[] { "(" };
-    protected static readonly string[] blockCommentEnds = new string[] { ")" };
+    protected static readonly string[] blockCommentStarts = new string[] { "/*" };
+    protected static readonly string[] blockCommentEnds = new string[] { "*/" };
 
     static protected readonly string[] controlWords =
         new string[]
@@ -165,7 +165,7 @@ sealed class CSharpHighlighter : SyntaxHighlighterBase
 
     protected override string SeparatorCharacters
     {
-        get { return "ht"; }
+        get { return " \t"; }
     }
 
     protected override char[] OpeningBrackets
@@ -226,6 +226,11 @@ sealed class CSharpHighlighter : SyntaxHighlighterBase
         textBox.Select(span.Start, span.Length);
         textBox.SetSelFormat(0x00209F20, false, false, uint.MaxValue);
         textBox.CharsFormatted(true, span.Start, span.Start + span.Length);
+    }
+
+    private static bool IsWordChar(char c)
+    {
+        return char.IsLetterOrDigit(c) || c == '_' || c == '#';
     }
 
     /// <summary>
@@ -304,7 +309,7 @@ sealed class CSharpHighlighter : SyntaxHighlighterBase
                         analysis.CurrentWord += (char)b;
                         return;
                     }
-                    else if (openingBrackets[0].ToString().IndexOf((char)start) == -1)
+                    else if (!IsWordChar((char)start))
                     {
                         // Highlight the characters before EXCLUDING the current character
                         if (analysis.CurrentWord.StartsWith("#"))
@@ -351,7 +356,7 @@ sealed class CSharpHighlighter : SyntaxHighlighterBase
                 }
                 else
                 {
-                    if (openingBrackets[0].ToString().IndexOf((char)start) != -1) // If first delim matches
+                    if (IsWordChar((char)start)) // If first delim matches
                     {
                         ResetTokenStart(analysis);
                         analysis.InWord = true;

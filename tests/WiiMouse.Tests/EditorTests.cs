@@ -21,6 +21,7 @@ public class EditorTests
 
   static readonly Color Comment = ColorTranslator.FromWin32(0x00209F20);
   static readonly Color StringText = ColorTranslator.FromWin32(0x002020A0);
+  static readonly Color Keyword = ColorTranslator.FromWin32(0x00C00000);
 
   const string Template = "public class WiimoteScriptClass\n{\n\t// ENTER MAPPING CODE HERE\n\tstatic string s = \"text\";\n}\n";
 
@@ -39,7 +40,7 @@ public class EditorTests
       var box = Field<HighlightingTextBox>(Field<ScriptEditorControl>(form, "editor"), "edtOutput");
       Assert.Equal(Comment, ColorAt(box, Template.IndexOf("ENTER")));
       Assert.Equal(StringText, ColorAt(box, Template.IndexOf("text")));
-      Assert.Equal(box.ForeColor.ToArgb(), ColorAt(box, Template.IndexOf("class")).ToArgb());
+      Assert.Equal(Keyword, ColorAt(box, Template.IndexOf("class")));
 
       var outline = Field<TreeView>(Field<ScriptEditorControl>(form, "editor"), "tvwErrList");
       Assert.Equal(new[] { "Debug" }, new[] { outline.Nodes[0].Text });
@@ -88,14 +89,14 @@ public class EditorTests
       var box = new HighlightingTextBox { Dock = DockStyle.Fill };
       form.Controls.Add(box);
       form.Show();
-      box.Text = "a x\nb y)\nc z\n";
+      box.Text = "a x\nb y*/\nc z\n";
       box.SyntaxHighlighter = new CSharpHighlighter();
       Assert.NotEqual(Comment, ColorAt(box, 6));
       box.Select(2, 0);
-      Type(box, "(");
+      Type(box, "/*");
       Application.DoEvents();
-      Assert.Equal(Comment, ColorAt(box, 7));
-      Assert.NotEqual(Comment, ColorAt(box, 12));
+      Assert.Equal(Comment, ColorAt(box, 8));
+      Assert.NotEqual(Comment, ColorAt(box, 14));
     }
   }
 
