@@ -78,7 +78,7 @@ public sealed class CodeEditorForm : Form
 	/// </summary>
 	private void OnCompileClicked(object sender, EventArgs e)
 	{
-		if (this.compileHandler != null)
+		if (this.compileHandler != null && sender != this.cancelButton)
 		{
 			string code = this.Code;
 			CompileResultEventArgs result = new CompileResultEventArgs(code);
