@@ -202,12 +202,12 @@ sealed class CodeHighlighter : SyntaxHighlighterBase {
         for (int i = 0; i < position; i++) {
             switch (text[i]) {
             case '"':
-                if (singleQuotes != 0) {
+                if (singleQuotes % 2 == 0) {
                     doubleQuotes++;
                 }
                 continue;
             case '\'':
-                if (doubleQuotes != 0) {
+                if (doubleQuotes % 2 == 0) {
                     singleQuotes++;
                 }
                 continue;
