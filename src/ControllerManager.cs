@@ -376,7 +376,10 @@ internal sealed class ControllerManager : IDisposable
 	{
 		for (int index = 0; index < targetControllers.Count; index++)
 		{
-			SaveControllerState(targetControllers[index], index);
+			if (targetControllers[index] != null)
+			{
+				SaveControllerState(targetControllers[index], index);
+			}
 		}
 
 		SaveControllerSettings();
@@ -574,6 +577,11 @@ internal sealed class ControllerManager : IDisposable
 	{
 		foreach (WiiMouseUtils.WiiMouseBaseController controller in GetControllers())
 		{
+			if (controller == null)
+			{
+				continue;
+			}
+
 			controller.Dispose();
 			controller.SetWiimote(null);
 		}

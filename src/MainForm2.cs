@@ -625,6 +625,10 @@ internal sealed class MainForm2 : global::System.Windows.Forms.Form {
         // order, so they end up ascending. With two controllers, 2 is inserted and then 1 above
         // it, giving 1, 2.
         for (int j = this.controllerManager.GetControllers().Count - 1; j >= 0; j--) {
+            if (this.controllerManager.GetControllers()[j] == null) {
+                continue;
+            }
+
             global::System.Windows.Forms.ToolStripMenuItem item = new System.Windows.Forms.ToolStripMenuItem((j + 1).ToString() + StringDecoder.Decode(-1375337940) + this.controllerManager.GetControllers()[j].GetDisplayName());
             item.Tag = this.controllerManager.GetControllers()[j];
             this.controllerManager.GetControllers()[j].BuildImportMenu(item, System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath));

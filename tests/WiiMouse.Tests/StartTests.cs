@@ -194,6 +194,18 @@ public class StartTests : StandInRemoteTests
   }
 
   [Fact]
+  public void AnEmptySlotLetsTheTrayMenuOpenAndCloseReleaseTheRemote()
+  {
+    // A type with no controller leaves its slot empty, as CreateController says.
+    Assert.Null(manager.CreateController(form, manager.GetInputs()[0], WiiMouse.ControllerType.Unknown, 0, null, null));
+    Call(form, "RebuildTrayMenu");
+    WhileOpen(f => f.GetType().Name == "MessageBoxForm", f => Press(f, "No"), () => { Field<Button>(form, "buttonClose").PerformClick(); return 0; });
+    Assert.True(form.IsDisposed);
+    Assert.Empty(manager.GetControllers());
+    Assert.Empty(manager.GetInputs());
+  }
+
+  [Fact]
   public void ASecondStartHandsItsCommandLineToTheFirst()
   {
     // This process holds the program's instance lock, as the first start does.
