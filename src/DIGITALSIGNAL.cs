@@ -48,7 +48,7 @@ internal class DigitalSignal : ControlBase
         {
             return 0f;
         }
-        return 2f;
+        return 1f;
     }
 
     /// <summary>
