@@ -690,9 +690,9 @@ internal sealed class DeviceManager
 			nextResourceId++;
 			resourceIds.Add(resourceKey, value);
 			dataStream.Position = 0L;
-			// Shared memory is used when it is forced or when the revision is still 0. Otherwise
+			// Shared memory is used when it is forced or when the revision is nonzero. Otherwise
 			// the data is sent in 512-byte chunks.
-			if (forceLargeBuffer || protocolRevision == 0u)
+			if (forceLargeBuffer || protocolRevision != 0u)
 			{
 				using (NativeMemory2 sharedMemory = new NativeMemory2(protocolRevision))
 				{
