@@ -435,7 +435,7 @@ internal sealed partial class HelpContent
                 TreeNode parentNode = null;
                 // lastEntryLevel holds the depth that the current appendNode collection receives.
                 // Each added node raises it by one for its children.
-                int lastEntryLevel = outlineEntries[ 0 ].Depth;
+                int lastEntryLevel = ( outlineEntries.Count > 0 ) ? outlineEntries[ 0 ].Depth : 0;
 
                 // Fill each node
                 foreach ( OutlineEntry entry in outlineEntries )
