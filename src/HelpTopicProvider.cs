@@ -11,7 +11,7 @@ using System.Windows.Forms;
 public sealed class HelpTopicProvider : Component, IExtenderProvider
 {
   /// <summary>
-  /// Shared by every provider instance and keyed by control; entries are never removed.
+  /// Shared by every provider instance and keyed by control; an entry is removed when its control is disposed.
   /// </summary>
   static Hashtable controlStates = new Hashtable();
   private static HelpViewer viewer = null;
@@ -237,6 +237,15 @@ public sealed class HelpTopicProvider : Component, IExtenderProvider
 
       control.MouseEnter += (object sender, EventArgs e) => { SetActiveControl((Control)sender); };
       control.MouseLeave += (object sender, EventArgs e) => { SetActiveControl(null); };
+      control.Disposed += (object sender, EventArgs e) =>
+      {
+        controlStates.Remove(sender);
+        if (activeControl == sender)
+        {
+          activeControl = null;
+          savedCursor = null;
+        }
+      };
     }
 
     return (ControlState)controlStates[control];
