@@ -1023,7 +1023,7 @@ internal sealed class HelpViewerForm : Form, IDisposable, HelpViewer {
         topicTextBox.ObjectMouseOff += new EventHandler( TopicTextBox_ObjectMouseOff );
         topicTextBox.MouseDown += new MouseEventHandler(
           delegate( object sender , MouseEventArgs e ) {
-              if( e.Button == MouseButtons.Left && hoveredLink.HasValue )
+              if( e.Button == MouseButtons.Left )
                   pressedLink = hoveredLink;
           } );
         topicTextBox.LinkClicked += new LinkClickedEventHandler( TextBox_LinkClicked );
