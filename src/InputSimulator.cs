@@ -891,9 +891,8 @@ internal sealed class InputSimulator
     /// <returns>Scan Code Mapped from VirtualKey.</returns>
     private static ushort MapKeytovsc(VirtualKey2 vkey, out bool extendedKey)
     {
-        // VK_TO_VSC_EX puts an E0 or E1 prefix in the high byte of the result, but the cast to
-        // ushort keeps only the low 16 bits. So the prefix test below can only match a value that
-        // comes from the fallback call.
+        // VK_TO_VSC_EX puts an E0 or E1 prefix in bits 8-15 of the result, which the cast to
+        // ushort keeps.
         uint ret = (ushort)MapVirtualKey((ushort)vkey, MapType.VK_TO_VSC_EX);
         if (ret == 0)
         {
@@ -901,14 +900,13 @@ internal sealed class InputSimulator
             // translation. If that also gives 0, the key is sent with scan code 0.
             ret = MapVirtualKey((ushort)vkey, MapType.VK_TO_VSC);
         }
-        // A high byte of E0 or E1 marks the scan code as extended. In that case the caller must
+        // A prefix byte of E0 or E1 marks the scan code as extended. In that case the caller must
         // set KEYEVENTF_EXTENDEDKEY rather than pass the prefix along in ScanCode.
-        if ((ret & 0xFF000000) == 0xE0000000 || (ret & 0xFF000000) == 0xE1000000)
+        if ((ret & 0xFF00) == 0xE000 || (ret & 0xFF00) == 0xE100)
         {
             extendedKey = true;
-            // This clears most of the prefix bits. Only the low 16 bits survive the return cast
-            // anyway, so for example 0xE0000048 is returned as 0x0048.
-            ret &= 0x1EFFFFFF;
+            // This clears the prefix byte, so for example 0xE048 is returned as 0x0048.
+            ret &= 0xFF;
         }
         else
         {
@@ -1080,11 +1078,14 @@ internal sealed class InputSimulator
         uint mouseDataAbs32Val = 0;
         if (NotButtonNorWheel)
         {
-            // 0x4001 is VIRTUALDESK | MOVE with no ABSOLUTE bit. That means orig.X and orig.Y are
-            // passed as if they were relative offsets.
-            mouseDataAbs32Val = 0x4001;
+            // 0xC001 is VIRTUALDESK | ABSOLUTE | MOVE. That means orig.X and orig.Y are
+            // normalized coordinates across the virtual desktop.
+            mouseDataAbs32Val = 0xC001;
             //Grab the current position so our cursor doesn't jump over to 0, 0.
             orig = CursorHelper2.GetCurrentPosition();
+            System.Drawing.Rectangle desk = SystemInformation.VirtualScreen;
+            orig.X = ((orig.X - desk.Left) * 65535) / desk.Width;
+            orig.Y = ((orig.Y - desk.Top) * 65535) / desk.Height;
         }
         switch (button)
         {
