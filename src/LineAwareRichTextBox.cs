@@ -84,7 +84,7 @@ public class LineAwareRichTextBox : RichTextBox
 		NativeMethods2.GetCursorPos(out cursor);
 		cursor.horz = cursor.horz + 1;
 		cursor.vert = cursor.vert + 1;
-		int index = GetCharIndexFromPosition(new Point(cursor.horz, cursor.vert));
+		int index = GetCharIndexFromPosition(PointToClient(new Point(cursor.horz, cursor.vert)));
 		int start, length;
 		GetSel(out start, out length);
 		if (length > 0 && index <= start)
@@ -347,7 +347,7 @@ public class LineAwareRichTextBox : RichTextBox
                 if (lParam.vert > point.vert)
                 {
 					// Subtract the difference
-                    point2.vert = point2.vert - ((lParam.vert - point.vert) / 2 - 1);
+                    point2.vert = point2.vert - ((lParam.vert - point.vert) / 2 + 1);
                 }
                 else if (lParam.vert < point.vert)
                 {
@@ -443,7 +443,7 @@ public class LineAwareRichTextBox : RichTextBox
         int prevLine = GetLineStartIndex(nLine);
         // Moves past the line break so the index is the line's first character; line 0 already
         // starts at 0.
-        if (prevLine != 0)
+        if (nLine != 0)
         {
             prevLine++; // Include it
         }
@@ -522,8 +522,8 @@ public class LineAwareRichTextBox : RichTextBox
                 nColOffset = GetLineLength(iLine);
             }
 
-            // The +1 skips the line break that GetLineStartIndex points at.
-            Select(linestart + nColOffset + 1, 0);
+            // The +1 skips the line break that GetLineStartIndex points at; line 0 has none.
+            Select(linestart + nColOffset + (iLine != 0 ? 1 : 0), 0);
             ScrollToCaret(); // Ensure
         }
     }
