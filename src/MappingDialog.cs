@@ -617,8 +617,11 @@ internal sealed class MappingDialog : Form
     {
         if (binding != null)
         {
-            // This needs a selected destination. A SelectedIndex of -1 would index outside Items.
-            binding.SetDestinationType((MappingDestinationTypeEnum) this.destinationComboBox.Items[this.destinationComboBox.SelectedIndex]);
+            // With no selected destination (SelectedIndex -1), the binding keeps its current type.
+            if (this.destinationComboBox.SelectedIndex >= 0)
+            {
+                binding.SetDestinationType((MappingDestinationTypeEnum) this.destinationComboBox.Items[this.destinationComboBox.SelectedIndex]);
+            }
             binding.SetScreenOffset(this.screenComboBox.Screen);
             binding.SetInverted(this.invertCheckBox.Checked);
             binding.SetNegativeSaturation(this.negativeSaturationTrackBar.Value / 1000.0f);
@@ -875,6 +878,7 @@ internal sealed class MappingDialog : Form
     }
     protected override void OnFormClosed(FormClosedEventArgs e)
     {
+        this.previewTimer.Enabled = false;
         base.OnFormClosed(e);
     }
 }
