@@ -119,7 +119,7 @@ public sealed class MappingGridControl : UserControl
 		});
 		this.grid.CellClick += new DataGridViewCellEventHandler(delegate(object sender, DataGridViewCellEventArgs e)
 		{
-			if (e.RowIndex != -1 && this.grid.Rows[e.RowIndex].Tag != null)
+			if (e.RowIndex != -1 && (this.grid.Rows[e.RowIndex].Tag != null || e.ColumnIndex == (int)MappingGridControl.MappingColumn.Detect))
 			{
 				MappingGridControl.MappingColumn column = (MappingGridControl.MappingColumn)e.ColumnIndex;
 				switch (column)

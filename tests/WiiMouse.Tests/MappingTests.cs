@@ -264,6 +264,12 @@ public class MappingControllerTests : StandInRemoteTests
       // The Detect button of the grid's new row.
       typeof(MappingGridControl).GetMethod("DetectInput", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(editor, new object[] { grid.Rows.Count - 1 });
       Assert.Equal("2", grid.Rows[grid.Rows.Count - 2].Cells[2].Value);
+
+      // Clicked in the grid, the new row's Detect button goes the same way.
+      int rows = grid.Rows.Count;
+      typeof(DataGridView).GetMethod("OnCellClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(1, rows - 1) });
+      Assert.Equal(rows + 1, grid.Rows.Count);
+      Assert.Equal("2", grid.Rows[rows - 1].Cells[2].Value);
     }
   }
 }
