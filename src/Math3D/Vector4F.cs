@@ -79,7 +79,7 @@ namespace Math3D
                 // using the current format of the vector.
                 if (v_lttDestinationType == typeof(string) && v_lfValue is Vector4F)
                 {
-                    // The text comes from ToString, so it is formatted with the current culture's
+                    // The text comes from ToString, so it is formatted with the invariant culture's
                     // number format.
                     return ((Vector4F)v_lfValue).ToString();
                 }
@@ -347,9 +347,9 @@ namespace Math3D
             if (lfStrMatch.Success == true)
             {
                 // Convert the strings to floats and store them in the Vector4
-                return new Vector4F(float.Parse(lfStrMatch.Result("${X}")),
-                    float.Parse(lfStrMatch.Result("${Y}")), float.Parse(lfStrMatch.Result("${Z}")),
-                    float.Parse(lfStrMatch.Result("${W}")));
+                return new Vector4F(float.Parse(lfStrMatch.Result("${X}"), System.Globalization.CultureInfo.InvariantCulture),
+                    float.Parse(lfStrMatch.Result("${Y}"), System.Globalization.CultureInfo.InvariantCulture), float.Parse(lfStrMatch.Result("${Z}"), System.Globalization.CultureInfo.InvariantCulture),
+                    float.Parse(lfStrMatch.Result("${W}"), System.Globalization.CultureInfo.InvariantCulture));
             }
             else
             {
@@ -862,8 +862,9 @@ namespace Math3D
         /// <returns>String representation of a Vector4F object</returns>
         public override string ToString()
         {
-            // Formatting follows the current thread culture, including its decimal separator.
-            return string.Format("X:{0} Y:{1} Z:{2} W:{3}", mfX, mfY, mfZ, mfW);
+            // Formatting uses the invariant culture and always writes a '.' and a fraction digit.
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                "X:{0:0.0#########} Y:{1:0.0#########} Z:{2:0.0#########} W:{3:0.0#########}", mfX, mfY, mfZ, mfW);
         }
 
         #endregion
