@@ -127,13 +127,18 @@
             throw new System.Exception(StringDecoder.Decode(-1375306126));
         }
         /// <summary>
-        /// Sends the 4-byte id from BitConverter, in machine byte order, followed by data; length
-        /// is not used, so the whole data array is sent.
+        /// Sends the 4-byte id from BitConverter, in machine byte order, followed by the first
+        /// length bytes of data.
         /// </summary>
         internal bool SendRaw(uint typeId, byte[] data, int length) {
             if (this.IsConnected()) {
                 byte[] buffer = System.BitConverter.GetBytes(typeId);
-                return this.pipeReader.TrySend(new byte[][] {buffer, data});
+                byte[] payload = data;
+                if (data != null && length < data.Length) {
+                    payload = new byte[length];
+                    System.Array.Copy(data, payload, length);
+                }
+                return this.pipeReader.TrySend(new byte[][] {buffer, payload});
             }
             return false;
         }
