@@ -186,6 +186,10 @@ sealed class MessageChannel2 : PipeServer
 			// The header uses BitConverter's machine byte order, 4 bytes, and is sent before the
 			// payload as a single request.
 			byte[] header = BitConverter.GetBytes(typeId);
+			if (count < data.Length)
+			{
+				Array.Resize(ref data, count);
+			}
 			channel.GetRequest().TrySend(new byte[][]
 			{
 				header,
