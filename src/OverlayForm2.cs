@@ -114,6 +114,10 @@ internal sealed class OverlayForm2 : Form
 			// rescale.
 			this.ImageScale = float.MaxValue;
 			this.UpdateImage(this.LastPosition, oldPointerZoom);
+			if (this.ImageScale == float.MaxValue)
+			{
+				this.ImageScale = oldPointerZoom;
+			}
 		}
 	}
 
