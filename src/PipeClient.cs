@@ -120,10 +120,12 @@ internal class PipeClient
     /// </summary>
     protected void ReadLoop()
     {
+        SafeFileHandle handle = pipeHandle;
+        BackgroundFileChannel reader = null;
         try
         {
             // and we enter a read loop from the handle to which we can attach at most one reader.
-            pipeReader = new BackgroundFileChannel(pipeHandle, bufferSize, true);
+            pipeReader = reader = new BackgroundFileChannel(handle, bufferSize, true);
             OnConnected();
             try
             {
@@ -152,14 +154,14 @@ internal class PipeClient
         }
         finally
         {
-            pipeReader.Stop();
-            pipeReader.Dispose();
-            pipeReader = null;
-            pipeHandle.Close();
-            pipeHandle.Dispose();
-            pipeHandle = null;
+            reader.Stop();
+            reader.Dispose();
+            Interlocked.CompareExchange(ref pipeReader, null, reader);
+            handle.Close();
+            handle.Dispose();
+            Interlocked.CompareExchange(ref pipeHandle, null, handle);
             // Clearing these makes IsConnected false, which also ends the wait loop in Connect.
-            readerThread = null;
+            Interlocked.CompareExchange(ref readerThread, null, Thread.CurrentThread);
         }
     }
 
@@ -218,7 +220,13 @@ internal class PipeClient
             {
                 throw new PipeCommFailureException();
             }
-            return pipeReader.TrySend(new byte[][] { bytes });
+            byte[] message = bytes;
+            if (nBytes < bytes.Length)
+            {
+                message = new byte[nBytes];
+                Array.Copy(bytes, message, nBytes);
+            }
+            return pipeReader.TrySend(new byte[][] { message });
         }
         return false;
     }
