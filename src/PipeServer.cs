@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -256,9 +257,10 @@ internal class PipeServer
                                                       try
                                                       {
                                                           int Result = NativeMemory.ConnectNamedPipe(Handle, IntPtr.Zero);
-                                                          // A zero result means the connect failed; the handle
-                                                          // is dropped and the loop waits with a new instance.
-                                                          if (Result == 0)
+                                                          // A zero result without an already-connected client means
+                                                          // the connect failed; the handle is dropped and the loop
+                                                          // waits with a new instance.
+                                                          if (Result == 0 && Marshal.GetLastWin32Error() != 535 /* ERROR_PIPE_CONNECTED */)
                                                           {
                                                               Handle.Close();
                                                               Handle.Dispose();
@@ -270,6 +272,7 @@ internal class PipeServer
                                                               // which closes it when its worker ends.
                                                               Handle = null;
                                                               nextId = nextId + 1;
+                                                              NewPipe.SetRequest(new BackgroundFileChannel(NewPipe.GetFileHandle(), BufferSize, true));
                                                               lock (Clients)
                                                               {
                                                                   // Clients is locked because worker threads remove
@@ -446,7 +449,6 @@ internal class PipeServer
         OnClientConnected(StoreReaderThreadParam);
         try
         {
-            StoreReaderThreadParam.SetRequest(new BackgroundFileChannel(StoreReaderThreadParam.GetFileHandle(), BufferSize, true));
             while (true)
             {
                 byte[] receivedCommand;
