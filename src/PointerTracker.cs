@@ -123,7 +123,7 @@ class PointerTracker : OffScreenPointerController
 				while (orientation < (float)(Math.PI / 2))
 					orientation += (float)Math.PI;
 
-				while (orientation > (float)(Math.PI * 3 / 4))
+				while (orientation > (float)(Math.PI * 3 / 2))
 					orientation -= (float)Math.PI;
 
 				if (X < 0)
