@@ -76,7 +76,10 @@ public sealed class ScreenComboBox : ComboBox
 		finally
 		{
 			base.EndUpdate();
-			ScreenManager.Changed += new EventHandler(this.OnScreensChanged);
+			if (base.IsHandleCreated)
+			{
+				ScreenManager.Changed += new EventHandler(this.OnScreensChanged);
+			}
 		}
 	}
 

@@ -97,6 +97,8 @@ public class MappingTests
     Assert.Equal(0.2f, binding.GetNegativeDeadZone());
     Assert.Equal(2f, binding.GetSensitivity());
     Assert.Equal(MappingDestinationTypeEnum.Analog, binding.GetDestinationType());
+    // A monitor asked for once the dialog is gone reaches none of its screen boxes.
+    ScreenManager.Count = ScreenManager.AllScreens.Length + 1;
 
     // Select: a key chosen in the key dialog makes the binding a key binding.
     var keyBinding = new ControlBinding(0, MappingDestinationTypeEnum.Digital, 0, false);
