@@ -12,9 +12,9 @@ internal static class ScreenGeometry
 			ScreenManager.MakeIndex(screen);
 		}
 		ScreenInfo[] allScreens = ScreenManager.AllScreens;
-		// Any index that is negative, out of range or not a real monitor falls back to -2, the
-		// whole virtual desktop; -1 therefore also becomes -2 here.
-		if (screen < 0 || screen >= allScreens.Length || !allScreens[screen].Real)
+		// Any index other than -1 (the primary screen) that is negative, out of range or not a
+		// real monitor falls back to -2, the whole virtual desktop.
+		if (screen != -1 && (screen < 0 || screen >= allScreens.Length || !allScreens[screen].Real))
 		{
 			screen = -2;
 		}
