@@ -116,7 +116,8 @@ public sealed class ScreenListView : ListView
 		finally
 		{
 			this.EndUpdate();
-			ScreenManager.Changed += this.HandleScreenChanged;
+			if (this.IsHandleCreated)
+				ScreenManager.Changed += this.HandleScreenChanged;
 		}
 	}
 
