@@ -259,7 +259,7 @@ public sealed class ScriptEditorControl : UserControl
 			EvaluationArgs immArgs = new EvaluationArgs(lineText, edtOutput.Text);
 			// The full script text is passed along so the handler can evaluate the line against
 			// it. The result is written on the line after the input.
-			ExecuteImmediateEvent(this, immArgs);
+			RaiseImmediate(immArgs);
 
 			edtLog.SelectedText = immArgs.Result + "\r\n";
 		}
