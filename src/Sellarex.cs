@@ -33,6 +33,11 @@ internal sealed class BackgroundFileChannel : IDisposable
 
 	public void Dispose()
 	{
+		if (this.ReaderThread != null)
+		{
+			this.StopRequested = true;
+			this.ReaderThread.Abort();
+		}
 		if (this.DataStream != null)
 		{
 			this.DataStream.Dispose();
@@ -41,7 +46,7 @@ internal sealed class BackgroundFileChannel : IDisposable
 	}
 
 	/// <summary>
-	/// The finalizer only disposes the stream. It does not stop the background thread.
+	/// The finalizer runs Dispose, which stops the background thread and disposes the stream.
 	/// </summary>
 	~BackgroundFileChannel()
 	{
@@ -388,7 +393,7 @@ internal sealed class BackgroundFileChannel : IDisposable
 		}
 
 		/// <summary>
-		/// Ids wrap from uint.MaxValue back to 0. Only the counter is guarded by the lock.
+		/// Ids wrap from uint.MaxValue back to 0. The counter and the new entry are guarded by the lock.
 		/// </summary>
 		protected uint Allocate(int length)
 		{
@@ -405,12 +410,12 @@ internal sealed class BackgroundFileChannel : IDisposable
 				{
 					this.NextId += 1U;
 				}
+				this.Add(num, new BackgroundFileChannel.MessageFrame(num, length));
 			}
 			finally
 			{
 				Monitor.Exit(this);
 			}
-			this.Add(num, new BackgroundFileChannel.MessageFrame(num, length));
 			return num;
 		}
 
@@ -434,7 +439,12 @@ internal sealed class BackgroundFileChannel : IDisposable
 		protected void Commit(uint id)
 		{
 			BackgroundFileChannel.MessageFrame frame;
-			if (this.TryGetValue(id, out frame))
+			bool found;
+			lock (this)
+			{
+				found = this.TryGetValue(id, out frame);
+			}
+			if (found)
 			{
 				BackgroundFileChannel.WriteQueue queue = this.WriteQueue;
 				lock (queue)
@@ -460,7 +470,12 @@ internal sealed class BackgroundFileChannel : IDisposable
 		protected void AppendTo(uint id, byte[] source, int offset, int count)
 		{
 			BackgroundFileChannel.MessageFrame frame;
-			if (this.TryGetValue(id, out frame))
+			bool found;
+			lock (this)
+			{
+				found = this.TryGetValue(id, out frame);
+			}
+			if (found)
 			{
 				frame.Append(source, offset, count);
 				return;
