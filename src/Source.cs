@@ -206,7 +206,7 @@ internal sealed class SyntaxHighlighter : AutoIndentHandler
 			}
 			// Only a character from the delimiter set ends the current word; anything else is
 			// appended below.
-			if (GetWhitespaceCharacters().IndexOf((char)c) == -1)
+			if (GetWhitespaceCharacters().IndexOf((char)c) != -1)
 			{
 				// A ':' ending a word while exactly one counted character sits on the line colours
 				// the word as a label.
@@ -233,7 +233,7 @@ internal sealed class SyntaxHighlighter : AutoIndentHandler
 					else
 						ScanTokenRange(state, 0x5f7030, false, false, -1, 0); // numbers
 				}
-				else if (keywordSet.Contains(s.CurrentWord.ToUpper()))
+				else if (keywordSet.Contains(s.CurrentWord))
 					ScanTokenWithMask(state, 0xc00000, false, false, -1, 0, uint.MaxValue);
 				else if (typeKeywordSet.Contains(s.CurrentWord.ToUpper()))
 					ScanTokenWithMask(state, 0x6060a0, false, false, -1, 0, uint.MaxValue);
@@ -279,17 +279,17 @@ internal sealed class SyntaxHighlighter : AutoIndentHandler
 				s.InString = true;
 				return;
 			}
-			else if (GetWhitespaceCharacters().IndexOf((char)c) != -1)
+			else if (GetWhitespaceCharacters().IndexOf((char)c) == -1)
 			{
-				// A delimiter character opens a new word seeded with that character, so the word
-				// that just ended is replaced, not extended.
+				// A character outside the delimiter set opens a new word seeded with that character,
+				// so the word that just ended is replaced, not extended.
 				ResetTokenStart(state);
 				s.InWord = true;
 				s.CurrentWord = ((char)character).ToString();
 			}
 			else if ("()[]{}:".IndexOf((char)c) != -1)
 			{
-				// Bracket and colon characters not caught by the delimiter branch are coloured at
+				// Bracket and colon characters not caught by the word branch are coloured at
 				// once as single tokens.
 				ResetTokenStart(state);
 				ScanTokenBasic(state, 0x808080);
