@@ -107,7 +107,7 @@ namespace WiimoteLib
         /// <summary>ToString returns an invariant culture (proper decimal format) version of the data in this object</summary>
         internal string ToFormattedString()
         {
-            return String.Format( System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", Position, Size, Found );
+            return String.Format( System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", Position.ToFormattedString(), Size, Found );
         }
     }
 
