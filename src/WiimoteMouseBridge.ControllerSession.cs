@@ -34,7 +34,12 @@ internal sealed partial class WiimoteMouseBridge : IDisposable
             lock (Host.GetDevices()) {
                 int   id   = Host.GetDevices().FindId(controller);
                 if ( id != -1 ) {
-                    SendStates[id].ForceSend = forceSend;
+                    SendState   state;
+                    if ( !SendStates.TryGetValue(id, out state) ) {
+                        state   = new SendState();
+                        SendStates.Add(id, state);
+                    }
+                    state.ForceSend = forceSend;
                     return true;
                 }
                 else {
