@@ -672,8 +672,8 @@ internal static class WiimoteRenderer
 					new bool[] { data.WiimoteButtonA, data.WiimoteButtonB,
 						data.WiimoteButton1, data.WiimoteButton2,
 						data.WiimoteButtonMinus, data.WiimoteButtonPlus, data.WiimoteButtonHome,
-						data.WiimoteDPadUp, data.WiimoteDPadDown,
-						data.WiimoteDPadLeft, data.WiimoteDPadRight });
+						data.WiimoteDPadLeft, data.WiimoteDPadRight,
+						data.WiimoteDPadUp, data.WiimoteDPadDown });
 				end = WiimoteRenderer.DrawAccelerometer(g, FontInfo,
 					end, "ACC:", indicatorbox,
 					data.WiimoteAccelX, data.WiimoteAccelY, data.WiimoteAccelZ);
@@ -737,10 +737,10 @@ internal static class WiimoteRenderer
 						data.ClassicControllerButtonMinus,
 						data.ClassicControllerButtonPlus,
 						data.ClassicControllerButtonHome,
-						data.ClassicControllerDPadUp,
-						data.ClassicControllerDPadDown,
 						data.ClassicControllerDPadLeft,
 						data.ClassicControllerDPadRight,
+						data.ClassicControllerDPadUp,
+						data.ClassicControllerDPadDown,
 						data.ClassicControllerButtonL,
 						data.ClassicControllerButtonR,
 						data.ClassicControllerButtonZl,
