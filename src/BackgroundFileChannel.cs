@@ -807,30 +807,30 @@ internal class DeviceScanner
 	protected IntPtr OpenRadioHandle()
 	{
 		NativeBluetooth.NativeFindState findParams = default(NativeBluetooth.NativeFindState);
-		findParams.cpg();
+		findParams.Initialize();
 		IntPtr radio = IntPtr.Zero;
-		IntPtr find = NativeBluetooth.cnh(ref findParams, out radio);
-		NativeBluetooth.cnj(find);
+		IntPtr find = NativeBluetooth.BluetoothFindFirstRadio(ref findParams, out radio);
+		NativeBluetooth.BluetoothFindRadioClose(find);
 		return radio;
 	}
 
 	protected void ForEachRadio(NativeBluetooth.NativeRadioInfo radio)
 	{
 		this.UpdatingRadio = true;
-		NativeBluetooth.cng(IntPtr.Zero, ref radio);
+		NativeBluetooth.BluetoothGetDeviceInfo(IntPtr.Zero, ref radio);
 		this.UpdatingRadio = false;
 	}
 
 	protected bool EnableRadioService(IntPtr radio, NativeBluetooth.NativeRadioInfo device)
 	{
 		Guid service = this.ServiceGuid;
-		return NativeBluetooth.cnc(radio, ref device, ref service, NativeBluetooth.NativeServiceAction.BLUETOOTH_SERVICE_ENABLE) == 0U;
+		return NativeBluetooth.BluetoothSetServiceState(radio, ref device, ref service, NativeBluetooth.NativeServiceAction.BLUETOOTH_SERVICE_ENABLE) == 0U;
 	}
 
 	protected bool DisableRadioService(IntPtr radio, NativeBluetooth.NativeRadioInfo device)
 	{
 		Guid service = this.ServiceGuid;
-		return NativeBluetooth.cnc(radio, ref device, ref service, NativeBluetooth.NativeServiceAction.BLUETOOTH_SERVICE_DISABLE) == 0U;
+		return NativeBluetooth.BluetoothSetServiceState(radio, ref device, ref service, NativeBluetooth.NativeServiceAction.BLUETOOTH_SERVICE_DISABLE) == 0U;
 	}
 
 	/// <summary>
@@ -845,22 +845,22 @@ internal class DeviceScanner
 		if (radio != IntPtr.Zero)
 		{
 			radio = IntPtr.Zero;
-			NativeBluetooth.cnl(radio, !removeDevices);
-			NativeBluetooth.cnm(radio, !removeDevices);
+			NativeBluetooth.BluetoothEnableDiscovery(radio, !removeDevices);
+			NativeBluetooth.BluetoothEnableIncomingConnections(radio, !removeDevices);
 			NativeBluetooth.NativeSearchOptions search = default(NativeBluetooth.NativeSearchOptions);
-			search.cnw();
+			search.Initialize();
 			// Inquiry is never issued while removing; in that mode only devices the system already
 			// knows are listed.
-			search.cnp = removeDevices ? false : issueInquiry;
-			search.cns = removeDevices ? false : issueInquiry;
-			search.cnq = true;
-			search.cnr = true;
-			search.cnt = true;
-			search.cnu = timeoutMultiplier;
-			search.cnv = IntPtr.Zero;
+			search.ReturnUnknown = removeDevices ? false : issueInquiry;
+			search.IssueInquiry = removeDevices ? false : issueInquiry;
+			search.ReturnAuthenticated = true;
+			search.ReturnRemembered = true;
+			search.ReturnConnected = true;
+			search.TimeoutMultiplier = timeoutMultiplier;
+			search.Radio = IntPtr.Zero;
 			List<ulong> toRemove = new List<ulong>();
 			NativeBluetooth.NativeRadioInfo device = default(NativeBluetooth.NativeRadioInfo);
-			device.cpe();
+			device.Initialize();
 			// log grows through the whole search, and each RaiseDetailMessage sends the full text
 			// collected so far.
 			string log = string.Empty;
@@ -885,19 +885,19 @@ internal class DeviceScanner
 				log += StringDecoder.Decode(-1375325948);
 			}
 			this.RaiseDetailMessage(log);
-			IntPtr find = NativeBluetooth.cmx(ref search, ref device);
+			IntPtr find = NativeBluetooth.BluetoothFindFirstDevice(ref search, ref device);
 			bool more = find != IntPtr.Zero;
 			while (more)
 			{
-				// Entries with an empty name and this cox value get cnn before the name test, so
-				// they can be matched by name.
-				if (device.cpd.Length == 0 && device.cox == 9476U)
+				// Entries with an empty name and this class of device are updated before the name
+				// test, so they can be matched by name.
+				if (device.Name.Length == 0 && device.ClassOfDevice == 9476U)
 				{
-					NativeBluetooth.cnn(ref device);
+					NativeBluetooth.BluetoothUpdateDeviceRecord(ref device);
 				}
-				if (this.DeviceNames.Contains(device.cpd) || (includeUnnamed && device.cpd == string.Empty))
+				if (this.DeviceNames.Contains(device.Name) || (includeUnnamed && device.Name == string.Empty))
 				{
-					log = log + StringDecoder.Decode(-1375325825) + device.cpd + StringDecoder.Decode(-1375325816) + this.FormatAddress(device.cow) + StringDecoder.Decode(-1375325822);
+					log = log + StringDecoder.Decode(-1375325825) + device.Name + StringDecoder.Decode(-1375325816) + this.FormatAddress(device.Address) + StringDecoder.Decode(-1375325822);
 					this.RaiseDetailMessage(log);
 					if (!removeDevices && !enableService)
 					{
@@ -905,7 +905,7 @@ internal class DeviceScanner
 					}
 					else if (removeDevices)
 					{
-						toRemove.Add(device.cow);
+						toRemove.Add(device.Address);
 					}
 					else if (this.EnableRadioService(radio, device))
 					{
@@ -916,7 +916,7 @@ internal class DeviceScanner
 						// returns 0.
 						if (!this.WaitUnlessCancelled(2000))
 						{
-							NativeBluetooth.cmz(find);
+							NativeBluetooth.BluetoothFindDeviceClose(find);
 							return 0;
 						}
 						log += StringDecoder.Decode(-1375325763);
@@ -941,14 +941,14 @@ internal class DeviceScanner
 				}
 				else
 				{
-					log = log + StringDecoder.Decode(-1375324649) + device.cpd + StringDecoder.Decode(-1375325816) + this.FormatAddress(device.cow) + StringDecoder.Decode(-1375325822);
+					log = log + StringDecoder.Decode(-1375324649) + device.Name + StringDecoder.Decode(-1375325816) + this.FormatAddress(device.Address) + StringDecoder.Decode(-1375325822);
 					this.RaiseDetailMessage(log);
 				}
-				more = NativeBluetooth.cmy(find, ref device);
+				more = NativeBluetooth.BluetoothFindNextDevice(find, ref device);
 			}
 			if (find != IntPtr.Zero)
 			{
-				NativeBluetooth.cmz(find);
+				NativeBluetooth.BluetoothFindDeviceClose(find);
 			}
 			// Unpairing runs only after the walk has ended and its find handle is closed.
 			if (removeDevices && !enableService)
@@ -958,8 +958,8 @@ internal class DeviceScanner
 				foreach (ulong address in toRemove)
 				{
 					NativeBluetooth.NativeDeviceAddress target = default(NativeBluetooth.NativeDeviceAddress);
-					target.cph = address;
-					uint result = NativeBluetooth.cnb(ref target);
+					target.Value = address;
+					uint result = NativeBluetooth.BluetoothRemoveDevice(ref target);
 					log = log + StringDecoder.Decode(-1375325825) + this.FormatAddress(address);
 					if (result == 0U)
 					{
@@ -1209,8 +1209,8 @@ internal class DeviceScanner
 	/// </summary>
 	private bool InitializeDevice(WiimoteHandle device)
 	{
-		device.beg();
-		while (!device.bef(100, 100) && !this.IsCancelled())
+		device.Open();
+		while (!device.WaitUntilReady(100, 100) && !this.IsCancelled())
 		{
 		}
 		if (this.IsCancelled())

@@ -56,7 +56,7 @@ sealed class CommandHandler : NativeWindow, IDisposable {
             NativeMethods.CopyDataStruct data = payload.ToNative();
             PropertyWindowFinder finder = new PropertyWindowFinder(BuildMessageKey(className, sender));
             WindowEnumerator enumerator = new WindowEnumerator(new WindowEnumerator.WindowCallback(finder.CheckProperty));
-            var windows = enumerator.clt(NativeMethods.GetDesktopWindow());
+            var windows = enumerator.GetChildWindows(NativeMethods.GetDesktopWindow());
             IntPtr retval;
             foreach(IntPtr window in windows) {
                 retval = IntPtr.Zero;

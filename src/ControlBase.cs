@@ -35,12 +35,12 @@ internal abstract class ControlBase
 
   internal void ResetSamples()
   {
-    Samples.auh();
+    Samples.ReleaseAll();
   }
 
   internal int SampleCount()
   {
-    return GetSamples().auk();
+    return GetSamples().GetHighestIndex();
   }
 
   internal virtual float GetAnalogValue()

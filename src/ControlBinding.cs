@@ -491,7 +491,7 @@ internal sealed class ControlBinding : IDisposable {
 	protected void SendMouseEvent(ControlBase s, bool autoMode, float analogState, bool fromDigital) {
 		// The pointer controller gets this binding's modifier keys and destination traits on every
 		// event. Changing the destination type takes effect on the next call.
-		PointerController.SubmitAction(this, s, autoMode, analogState, fromDigital, GetModifierKeys(), DestinationHelper.eln(GetDestinationType()), DestinationHelper.elp(GetDestinationType()), DestinationHelper.elq(GetDestinationType()), DestinationHelper.elr(GetDestinationType()), DestinationHelper.els(GetDestinationType()));
+		PointerController.SubmitAction(this, s, autoMode, analogState, fromDigital, GetModifierKeys(), DestinationHelper.IsPositive(GetDestinationType()), DestinationHelper.IsRelative(GetDestinationType()), DestinationHelper.IsWheel(GetDestinationType()), DestinationHelper.IsHorizontal(GetDestinationType()), DestinationHelper.IsDirectInput(GetDestinationType()));
 	}
 
 	protected void DrawAxisScale(Graphics g, Font font, Rectangle r, float value) {
@@ -616,7 +616,7 @@ internal sealed class ControlBinding : IDisposable {
 		PointF pt = PointerController.GetNormalizedPosition(ScreenOffset);
 		// Only one pointer axis is shown. The other coordinate is zeroed, depending on which
 		// direction the destination reports.
-		if (DestinationHelper.elr(GetDestinationType())) {
+		if (DestinationHelper.IsHorizontal(GetDestinationType())) {
 			pt.Y = 0;
 		} else {
 			pt.X = 0;
@@ -704,7 +704,7 @@ internal sealed class ControlBinding : IDisposable {
 		
 		ProcessAnalog(ref analogState, out digitalPercent, out analogPercent);
 		
-		switch (DestinationHelper.elw(this.DestinationType).GetKind()) {
+		switch (DestinationHelper.GetMappingAttribute(this.DestinationType).GetKind()) {
 			case MappingAttribute.InputKind.TypeAnalog:
 				if (this.SubIndex < encoderStream.GetAxisCount()) {
 					// Several bindings can feed the same axis, so their values add up. Buttons are
@@ -748,7 +748,7 @@ internal sealed class ControlBinding : IDisposable {
 			return;
 		}
 		
-		switch (DestinationHelper.elw(this.DestinationType).GetKind()) {
+		switch (DestinationHelper.GetMappingAttribute(this.DestinationType).GetKind()) {
 			case MappingAttribute.InputKind.TypeAnalog:
 				if (this.SubIndex < encoderStream.GetAxisCount()) {
 					encoderStream.GetAxes()[this.SubIndex] += analogPercent;
@@ -927,27 +927,27 @@ internal sealed class ControlBinding : IDisposable {
 	}
 	
 	internal bool IsDigitalCapable() {
-		return DestinationHelper.eln(GetDestinationType());
+		return DestinationHelper.IsPositive(GetDestinationType());
 	}
 
 	internal bool IsPositiveOnly() {
-		return DestinationHelper.elq(GetDestinationType());
+		return DestinationHelper.IsWheel(GetDestinationType());
 	}
 
 	internal bool IsVertical() {
-		return DestinationHelper.elr(GetDestinationType());
+		return DestinationHelper.IsHorizontal(GetDestinationType());
 	}
 
 	internal bool IsHorizontal() {
-		return DestinationHelper.elp(GetDestinationType());
+		return DestinationHelper.IsRelative(GetDestinationType());
 	}
 
 	internal PPJoyInterface.MappingDestinationClassEnum GetDestinationClass() {
-		MappingAttribute result = DestinationHelper.elw(DestinationType);
+		MappingAttribute result = DestinationHelper.GetMappingAttribute(DestinationType);
 		// A destination type without mapping information reports as Unknown, so it is neither a
 		// mouse nor a key binding.
 		if (result != null) {
-			return DestinationHelper.elw(DestinationType).GetDestination();
+			return DestinationHelper.GetMappingAttribute(DestinationType).GetDestination();
 		} else {
 			return PPJoyInterface.MappingDestinationClassEnum.Unknown;
 		}
@@ -966,7 +966,7 @@ internal sealed class ControlBinding : IDisposable {
 	internal void SetModifierKeys(Keys[] value) { ModifierKeys = value; }
 	internal bool IsRepeatable() {
 		DeviceDescriptor info = MappingDestinationExtensions.GetInfo(GetDestinationClass());
-		return info != null && info.ejv();
+		return info != null && info.IsRepeatable();
 	}
 	internal float GetCenter() { return Center; }
 	internal void SetCenter(float value) { Center = value; }
@@ -990,7 +990,7 @@ internal sealed class ControlBinding : IDisposable {
 	internal void SetDestinationType(PPJoyInterface.MappingDestinationTypeEnum value) { DestinationType = value; }
 	internal bool IsToggleable() {
 		DeviceDescriptor info = MappingDestinationExtensions.GetInfo(GetDestinationClass());
-		return info != null && info.ejw();
+		return info != null && info.IsToggleable();
 	}
 	internal bool IsKeyClass() {
 		return GetDestinationClass() == PPJoyInterface.MappingDestinationClassEnum.Key;

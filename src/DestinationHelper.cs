@@ -11,7 +11,7 @@ internal static class DestinationHelper
   /// <summary>
   /// True for a mouse destination that moves or scrolls in the positive direction.
   /// </summary>
-  internal static bool eln(MappingDestinationTypeEnum type)
+  internal static bool IsPositive(MappingDestinationTypeEnum type)
   {
     return HasFlag(type, MappingAttribute.MouseFlags.MousePositive);
   }
@@ -19,7 +19,7 @@ internal static class DestinationHelper
   /// <summary>
   /// True for a relative mouse destination.
   /// </summary>
-  internal static bool elp(MappingDestinationTypeEnum type)
+  internal static bool IsRelative(MappingDestinationTypeEnum type)
   {
     return HasFlag(type, MappingAttribute.MouseFlags.MouseRelative);
   }
@@ -27,7 +27,7 @@ internal static class DestinationHelper
   /// <summary>
   /// True for a mouse wheel destination.
   /// </summary>
-  internal static bool elq(MappingDestinationTypeEnum type)
+  internal static bool IsWheel(MappingDestinationTypeEnum type)
   {
     return HasFlag(type, MappingAttribute.MouseFlags.MouseWheel);
   }
@@ -35,7 +35,7 @@ internal static class DestinationHelper
   /// <summary>
   /// True for a mouse destination on the horizontal axis.
   /// </summary>
-  internal static bool elr(MappingDestinationTypeEnum type)
+  internal static bool IsHorizontal(MappingDestinationTypeEnum type)
   {
     return HasFlag(type, MappingAttribute.MouseFlags.MouseX);
   }
@@ -43,7 +43,7 @@ internal static class DestinationHelper
   /// <summary>
   /// True for a DirectInput mouse destination, which sets the axis directly.
   /// </summary>
-  internal static bool els(MappingDestinationTypeEnum type)
+  internal static bool IsDirectInput(MappingDestinationTypeEnum type)
   {
     return HasFlag(type, MappingAttribute.MouseFlags.MouseDirectInput);
   }
@@ -51,7 +51,7 @@ internal static class DestinationHelper
   /// <summary>
   /// The type's mapping attribute, or null when it has none.
   /// </summary>
-  internal static MappingAttribute elw(MappingDestinationTypeEnum type)
+  internal static MappingAttribute GetMappingAttribute(MappingDestinationTypeEnum type)
   {
     return EnumExtensions.GetAttribute<MappingAttribute>(type);
   }
@@ -59,9 +59,9 @@ internal static class DestinationHelper
   /// <summary>
   /// The destination types of one class, in declaration order.
   /// </summary>
-  internal static IEnumerable<MappingDestinationTypeEnum> ell(MappingDestinationClassEnum destinationClass)
+  internal static IEnumerable<MappingDestinationTypeEnum> GetDestinationTypes(MappingDestinationClassEnum destinationClass)
   {
-    return Enum.GetValues(typeof(MappingDestinationTypeEnum)).Cast<MappingDestinationTypeEnum>().Where(type => elw(type) != null && elw(type).GetDestination() == destinationClass);
+    return Enum.GetValues(typeof(MappingDestinationTypeEnum)).Cast<MappingDestinationTypeEnum>().Where(type => GetMappingAttribute(type) != null && GetMappingAttribute(type).GetDestination() == destinationClass);
   }
 
   /// <summary>
@@ -70,9 +70,9 @@ internal static class DestinationHelper
   /// </summary>
   internal static MappingDestinationTypeEnum GetMouseDestinationType(string text)
   {
-    foreach (MappingDestinationTypeEnum type in ell(MappingDestinationClassEnum.Mouse))
+    foreach (MappingDestinationTypeEnum type in GetDestinationTypes(MappingDestinationClassEnum.Mouse))
     {
-      if (MappingDestinationExtensions.FormatMessage(MappingDestinationClassEnum.Mouse, new object[] { elw(type).GetDisplayText() }) == text)
+      if (MappingDestinationExtensions.FormatMessage(MappingDestinationClassEnum.Mouse, new object[] { GetMappingAttribute(type).GetDisplayText() }) == text)
       {
         return type;
       }
@@ -85,7 +85,7 @@ internal static class DestinationHelper
   /// </summary>
   internal static MappingAttribute GetMouseAttribute(MappingDestinationTypeEnum type)
   {
-    MappingAttribute attribute = elw(type);
+    MappingAttribute attribute = GetMappingAttribute(type);
     return attribute != null && attribute.GetDestination() == MappingDestinationClassEnum.Mouse ? attribute : null;
   }
 
@@ -94,7 +94,7 @@ internal static class DestinationHelper
   /// </summary>
   internal static IEnumerable<MappingAttribute> GetMouseAttributes()
   {
-    return ell(MappingDestinationClassEnum.Mouse).Select(type => elw(type));
+    return GetDestinationTypes(MappingDestinationClassEnum.Mouse).Select(type => GetMappingAttribute(type));
   }
 
   /// <summary>
@@ -102,12 +102,12 @@ internal static class DestinationHelper
   /// </summary>
   internal static string GetDestinationName(MappingDestinationTypeEnum type)
   {
-    return elw(type).GetDisplayText();
+    return GetMappingAttribute(type).GetDisplayText();
   }
 
   private static bool HasFlag(MappingDestinationTypeEnum type, MappingAttribute.MouseFlags flag)
   {
-    MappingAttribute attribute = elw(type);
+    MappingAttribute attribute = GetMappingAttribute(type);
     return attribute != null && (attribute.GetFlags() & flag) != 0;
   }
 }

@@ -46,12 +46,12 @@ internal sealed class DeviceDescriptor : Attribute
 		return flagged;
 	}
 
-	internal bool ejv()
+	internal bool IsRepeatable()
 	{
 		return repeatable;
 	}
 
-	internal bool ejw()
+	internal bool IsToggleable()
 	{
 		return toggleable;
 	}

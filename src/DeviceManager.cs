@@ -81,7 +81,7 @@ internal sealed class DeviceManager
 			entry.DeviceInfo = msgData;
 			// The added event is raised only after the message has been stored on the entry, so
 			// added handlers see populated data.
-			entry.ecs();
+			entry.RaiseDeviceInfoReceived();
 			if (!exists)
 			{
 				owner.OnDeviceAdded(entry);
@@ -103,7 +103,7 @@ internal sealed class DeviceManager
 			entry.Data = msgData;
 			// Same order as UpdateDeviceInfo: store the data, notify the entry, then raise the
 			// added event for first sight only.
-			entry.ect();
+			entry.RaiseDataReceived();
 			if (!exists)
 			{
 				owner.OnDeviceAdded(entry);
@@ -160,7 +160,7 @@ internal sealed class DeviceManager
 				data.Data.HasNunchuk = hasNunchuk;
 				data.Data.HasClassicController = hasClassicController;
 				data.Data.HasBalanceBoard = hasBalanceBoard;
-				data.ecr();
+				data.RaiseAttachmentsChanged();
 				owner.OnDeviceUpdated(data);
 			}
 		}
@@ -699,13 +699,13 @@ internal sealed class DeviceManager
 					byte[] array = new byte[dataStream.Length];
 					dataStream.Read(array, 0, (int)dataStream.Length);
 					// A zero pointer means the allocation failed, and the method returns false.
-					IntPtr intPtr = sharedMemory.cef((uint)dataStream.Length);
+					IntPtr intPtr = sharedMemory.Allocate((uint)dataStream.Length);
 					if (intPtr == IntPtr.Zero)
 					{
 						return false;
 					}
-					sharedMemory.cek(intPtr, array);
-					sharedMemory.ceg(intPtr);
+					sharedMemory.Write(intPtr, array);
+					sharedMemory.Release(intPtr);
 					SendChunkHeader(value, channelType, time, (int)dataStream.Length, intPtr);
 					return true;
 				}

@@ -86,14 +86,14 @@ sealed class MapperSettings : List<ControllerDevice> {
                 uint newIndex = idx[0];
                 idx.RemoveAt(0);
                 if(autoGenerate) {
-                    this.Add(MappingRegistry.cgn(newIndex));
+                    this.Add(MappingRegistry.CreateDefaultDevice(newIndex));
                 } else {
                     this.Add(new ControllerDevice(newIndex, firstIndex, colour));
                 }
             } else {
                 uint newIndex = MaxTertiaryIndex() + 1;
                 if (autoGenerate) {
-                    this.Add(MappingRegistry.cgn(newIndex));
+                    this.Add(MappingRegistry.CreateDefaultDevice(newIndex));
                 } else {
                     this.Add(new ControllerDevice(newIndex, firstIndex, colour));
                 }

@@ -662,7 +662,7 @@ internal sealed class MappingDialog : Form
     {
         this.previewGroupBox.Tag = -1;
         this.analogSettingsGroupBox.Tag = this.showAnalogSettings ? 1 : 0;
-        this.modifierKeysGroupBox.Tag = this.mapping.GetDestinationClass() == MappingDestinationClassEnum.Key || (this.mapping.GetDestinationClass() == MappingDestinationClassEnum.Mouse && DestinationHelper.elq(this.mapping.GetDestinationType())) ? 2 : 0;
+        this.modifierKeysGroupBox.Tag = this.mapping.GetDestinationClass() == MappingDestinationClassEnum.Key || (this.mapping.GetDestinationClass() == MappingDestinationClassEnum.Mouse && DestinationHelper.IsWheel(this.mapping.GetDestinationType())) ? 2 : 0;
         this.screenGroupBox.Tag = this.mapping.GetDestinationClass() == MappingDestinationClassEnum.Mouse && !this.mapping.IsPositiveOnly() ? 3 : 0;
         this.toleranceGroupBox.Tag = this.mapping.GetDestinationClass() == MappingDestinationClassEnum.Mouse && (this.input.GetKind() == ControlBase.ControlKind.Digital || this.mapping.IsHorizontal() || this.mapping.IsPositiveOnly())
             ? 4 : 0;
@@ -741,13 +741,13 @@ internal sealed class MappingDialog : Form
             MappingDestinationClassEnum md = this.mapping.GetDestinationClass();
             if (md != 0)
             {
-                foreach (MappingDestinationTypeEnum md2 in DestinationHelper.ell(md))
+                foreach (MappingDestinationTypeEnum md2 in DestinationHelper.GetDestinationTypes(md))
                 {
                     this.destinationComboBox.Items.Add(md2);
                 }
             }
 
-            if (md == MappingDestinationClassEnum.Key || (this.mapping.GetDestinationClass() == MappingDestinationClassEnum.Mouse && DestinationHelper.elq(this.mapping.GetDestinationType())))
+            if (md == MappingDestinationClassEnum.Key || (this.mapping.GetDestinationClass() == MappingDestinationClassEnum.Mouse && DestinationHelper.IsWheel(this.mapping.GetDestinationType())))
             {
                 // Clear also drops columns and any earlier items, so loading twice does not
                 // duplicate the four keys. Each Tag holds a Keys value that ApplyMappingSettings
@@ -866,10 +866,10 @@ internal sealed class MappingDialog : Form
     /// </summary>
     private void DestinationGetItemDrawText(object sender, DestinationComboBox.ItemDrawTextEventArgs e)
     {
-        MappingAttribute md = DestinationHelper.elw((MappingDestinationTypeEnum) e.TextObject);
+        MappingAttribute md = DestinationHelper.GetMappingAttribute((MappingDestinationTypeEnum) e.TextObject);
         if (md != null)
         {
-            string text = DestinationHelper.elw((MappingDestinationTypeEnum) e.TextObject).GetDisplayText();
+            string text = DestinationHelper.GetMappingAttribute((MappingDestinationTypeEnum) e.TextObject).GetDisplayText();
             if (text != null)
             {
                 e.TextObject = text;

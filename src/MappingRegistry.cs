@@ -95,14 +95,14 @@ internal static class MappingRegistry
   {
     foreach (uint index in ControllerDevice.FindDevices(MaxDevices + 1))
     {
-      yield return cgn(index);
+      yield return CreateDefaultDevice(index);
     }
   }
 
   /// <summary>
   /// A joystick with the default axis and button counts.
   /// </summary>
-  internal static ControllerDevice cgn(uint index)
+  internal static ControllerDevice CreateDefaultDevice(uint index)
   {
     return new ControllerDevice(index, DefaultAxes, DefaultButtons);
   }

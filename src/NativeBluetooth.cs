@@ -19,33 +19,31 @@ internal static class NativeBluetooth
 	{
 		internal uint Size;
 
-		internal void cpg()
+		internal void Initialize()
 		{
 			this.Size = (uint)Marshal.SizeOf(typeof(NativeFindState));
 		}
 	}
 
-	/// <summary>BLUETOOTH_DEVICE_SEARCH_PARAMS: cnq/cnr/cnp/cnt/cns return authenticated,
-	/// remembered, unknown, connected devices and issue an inquiry; cnu is the timeout
-	/// multiplier, cnv the radio.</summary>
+	/// <summary>BLUETOOTH_DEVICE_SEARCH_PARAMS</summary>
 	[StructLayout(LayoutKind.Sequential)]
 	internal struct NativeSearchOptions
 	{
 		internal uint Size;
 		[MarshalAs(UnmanagedType.Bool)]
-		internal bool cnq;
+		internal bool ReturnAuthenticated;
 		[MarshalAs(UnmanagedType.Bool)]
-		internal bool cnr;
+		internal bool ReturnRemembered;
 		[MarshalAs(UnmanagedType.Bool)]
-		internal bool cnp;
+		internal bool ReturnUnknown;
 		[MarshalAs(UnmanagedType.Bool)]
-		internal bool cnt;
+		internal bool ReturnConnected;
 		[MarshalAs(UnmanagedType.Bool)]
-		internal bool cns;
-		internal byte cnu;
-		internal IntPtr cnv;
+		internal bool IssueInquiry;
+		internal byte TimeoutMultiplier;
+		internal IntPtr Radio;
 
-		internal void cnw()
+		internal void Initialize()
 		{
 			this.Size = (uint)Marshal.SizeOf(typeof(NativeSearchOptions));
 		}
@@ -57,14 +55,13 @@ internal static class NativeBluetooth
 		internal ushort Year, Month, DayOfWeek, Day, Hour, Minute, Second, Milliseconds;
 	}
 
-	/// <summary>BLUETOOTH_DEVICE_INFO: cow is the address, cox the class of device, cpd the
-	/// name.</summary>
+	/// <summary>BLUETOOTH_DEVICE_INFO</summary>
 	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 	internal struct NativeRadioInfo
 	{
 		internal uint Size;
-		internal ulong cow;
-		internal uint cox;
+		internal ulong Address;
+		internal uint ClassOfDevice;
 		[MarshalAs(UnmanagedType.Bool)]
 		internal bool Connected;
 		[MarshalAs(UnmanagedType.Bool)]
@@ -74,9 +71,9 @@ internal static class NativeBluetooth
 		internal NativeSystemTime LastSeen;
 		internal NativeSystemTime LastUsed;
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 248)]
-		internal string cpd;
+		internal string Name;
 
-		internal void cpe()
+		internal void Initialize()
 		{
 			this.Size = (uint)Marshal.SizeOf(typeof(NativeRadioInfo));
 		}
@@ -86,39 +83,39 @@ internal static class NativeBluetooth
 	[StructLayout(LayoutKind.Sequential)]
 	internal struct NativeDeviceAddress
 	{
-		internal ulong cph;
+		internal ulong Value;
 	}
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothFindFirstRadio", SetLastError = true)]
-	internal static extern IntPtr cnh(ref NativeFindState findParams, out IntPtr radio);
+	internal static extern IntPtr BluetoothFindFirstRadio(ref NativeFindState findParams, out IntPtr radio);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothFindRadioClose", SetLastError = true)]
-	internal static extern bool cnj(IntPtr find);
+	internal static extern bool BluetoothFindRadioClose(IntPtr find);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothFindFirstDevice", SetLastError = true)]
-	internal static extern IntPtr cmx(ref NativeSearchOptions searchParams, ref NativeRadioInfo device);
+	internal static extern IntPtr BluetoothFindFirstDevice(ref NativeSearchOptions searchParams, ref NativeRadioInfo device);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothFindNextDevice", SetLastError = true)]
-	internal static extern bool cmy(IntPtr find, ref NativeRadioInfo device);
+	internal static extern bool BluetoothFindNextDevice(IntPtr find, ref NativeRadioInfo device);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothFindDeviceClose", SetLastError = true)]
-	internal static extern bool cmz(IntPtr find);
+	internal static extern bool BluetoothFindDeviceClose(IntPtr find);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothSetServiceState", SetLastError = true)]
-	internal static extern uint cnc(IntPtr radio, ref NativeRadioInfo device, ref Guid service, NativeServiceAction action);
+	internal static extern uint BluetoothSetServiceState(IntPtr radio, ref NativeRadioInfo device, ref Guid service, NativeServiceAction action);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothRemoveDevice", SetLastError = true)]
-	internal static extern uint cnb(ref NativeDeviceAddress address);
+	internal static extern uint BluetoothRemoveDevice(ref NativeDeviceAddress address);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothEnableDiscovery", SetLastError = true)]
-	internal static extern bool cnl(IntPtr radio, bool enabled);
+	internal static extern bool BluetoothEnableDiscovery(IntPtr radio, bool enabled);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothEnableIncomingConnections", SetLastError = true)]
-	internal static extern bool cnm(IntPtr radio, bool enabled);
+	internal static extern bool BluetoothEnableIncomingConnections(IntPtr radio, bool enabled);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothUpdateDeviceRecord", SetLastError = true)]
-	internal static extern uint cnn(ref NativeRadioInfo device);
+	internal static extern uint BluetoothUpdateDeviceRecord(ref NativeRadioInfo device);
 
 	[DllImport("irprops.cpl", EntryPoint = "BluetoothGetDeviceInfo", SetLastError = true)]
-	internal static extern uint cng(IntPtr radio, ref NativeRadioInfo device);
+	internal static extern uint BluetoothGetDeviceInfo(IntPtr radio, ref NativeRadioInfo device);
 }

@@ -70,7 +70,7 @@ internal sealed class NativeMemory2 : IDisposable
     /// <summary>
     /// Allocates a block in the process; returns zero when that fails.
     /// </summary>
-    internal IntPtr cef(uint size)
+    internal IntPtr Allocate(uint size)
     {
         if ( process == IntPtr.Zero ) {
             return IntPtr.Zero;
@@ -82,7 +82,7 @@ internal sealed class NativeMemory2 : IDisposable
         return address;
     }
 
-    internal void cek(IntPtr address, byte[] data)
+    internal void Write(IntPtr address, byte[] data)
     {
         UIntPtr written;
         WriteProcessMemory(process, address, data, (UIntPtr)(uint)data.Length, out written);
@@ -91,7 +91,7 @@ internal sealed class NativeMemory2 : IDisposable
     /// <summary>
     /// Gives up a block, which the receiving process frees.
     /// </summary>
-    internal void ceg(IntPtr address)
+    internal void Release(IntPtr address)
     {
         blocks.Remove(address);
     }

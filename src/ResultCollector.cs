@@ -19,12 +19,12 @@ public sealed class ResultCollector
 	/// <summary>
 	/// Whether the code set a result (null included).
 	/// </summary>
-	internal bool amq()
+	internal bool HasResult()
 	{
 		return hasResult;
 	}
 
-	internal object amr()
+	internal object GetResult()
 	{
 		return result;
 	}

@@ -8,7 +8,7 @@ internal sealed class SampleBuffer : List<ControlBinding>
   /// <summary>
   /// Removes every binding, releasing any key a binding still holds.
   /// </summary>
-  internal void auh()
+  internal void ReleaseAll()
   {
     foreach (ControlBinding binding in this)
     {
@@ -20,7 +20,7 @@ internal sealed class SampleBuffer : List<ControlBinding>
   /// <summary>
   /// The highest joystick index the bindings target, or -1 when none does.
   /// </summary>
-  internal int auk()
+  internal int GetHighestIndex()
   {
     int highest = -1;
     foreach (ControlBinding binding in this)

@@ -208,9 +208,9 @@ internal static class ScriptEvaluator
         {
           if (InvokeStatic(assemblyActive, typeName, functionEntryName, out functionResult, useArgs))
           {
-            if (resultTypeCheck.amq())
+            if (resultTypeCheck.HasResult())
             {
-              functionResult = resultTypeCheck.amr();
+              functionResult = resultTypeCheck.GetResult();
             }
             else
             {
@@ -230,9 +230,9 @@ internal static class ScriptEvaluator
           // error.
           loadException = ex.GetBaseException();
 
-          if (resultTypeCheck.amq())
+          if (resultTypeCheck.HasResult())
           {
-            functionResult = resultTypeCheck.amr();
+            functionResult = resultTypeCheck.GetResult();
           }
           else
           {

@@ -31,17 +31,17 @@ internal sealed class WiimoteEntry
 		Data.ID = ID;
 	}
 
-	internal void ecr()
+	internal void RaiseAttachmentsChanged()
 	{
 		Raise(AttachmentsChanged);
 	}
 
-	internal void ecs()
+	internal void RaiseDeviceInfoReceived()
 	{
 		Raise(DeviceInfoReceived);
 	}
 
-	internal void ect()
+	internal void RaiseDataReceived()
 	{
 		Raise(DataReceived);
 	}

@@ -215,9 +215,9 @@ internal class WiimoteHandle : IDisposable
 
 	/// <summary>
 	/// Opens the device, starts reading its reports and asks for its status and accelerometer
-	/// calibration; bef waits for the answers.
+	/// calibration; WaitUntilReady waits for the answers.
 	/// </summary>
-	internal void beg()
+	internal void Open()
 	{
 		IntPtr opened = CreateFile(this.devicePath, GENERIC_READ | GENERIC_WRITE, FILE_SHARE_READ_WRITE, IntPtr.Zero, OPEN_EXISTING, 0, IntPtr.Zero);
 		if (opened == InvalidHandle)
@@ -273,7 +273,7 @@ internal class WiimoteHandle : IDisposable
 	/// Waits up to timeout ms for the status and calibration answers; when they have not come,
 	/// asks again and waits retryAfter ms more. True once the remote is set up.
 	/// </summary>
-	internal bool bef(int timeout, int retryAfter)
+	internal bool WaitUntilReady(int timeout, int retryAfter)
 	{
 		if (this.ready.WaitOne(timeout))
 		{
@@ -305,7 +305,7 @@ internal class WiimoteHandle : IDisposable
 	internal void Reconnect()
 	{
 		this.Close();
-		this.beg();
+		this.Open();
 		this.SetLEDs(this.state.LEDState.LED1, this.state.LEDState.LED2, this.state.LEDState.LED3, this.state.LEDState.LED4);
 		this.SetReportType(this.reportType, this.sensitivity, this.continuous);
 	}

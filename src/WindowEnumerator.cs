@@ -22,7 +22,7 @@ internal sealed class WindowEnumerator
         this.callback = callback;
     }
 
-    internal IEnumerable<IntPtr> clt(IntPtr parent)
+    internal IEnumerable<IntPtr> GetChildWindows(IntPtr parent)
     {
         List<IntPtr> windows = new List<IntPtr>();
         EnumWindowsProc proc = (IntPtr window, IntPtr parameter) =>

@@ -35,8 +35,8 @@ public class ControllerTests : StandInRemoteTests
     ScreenManager.MakeIndex(0);
     // As the scan's InitializeDevice sets up each remote it finds.
     WiimoteHandle.EnumerateDevices(path => { remote = new WiimoteHandle(path); return false; });
-    remote.beg();
-    while (!remote.bef(100, 100)) { }
+    remote.Open();
+    while (!remote.WaitUntilReady(100, 100)) { }
     remote.SetReportType(WiimoteLib.InputReport.IRExtensionAccel, ReportPriority.Maximum, true);
   }
 
@@ -123,7 +123,7 @@ public class ControllerTests : StandInRemoteTests
     // A remote with a Motion Plus, connected anew; the controller turns its Motion Plus on.
     Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_MOTIONPLUS", "1");
     remote.Reconnect();
-    while (!remote.bef(100, 100)) { }
+    while (!remote.WaitUntilReady(100, 100)) { }
     var c = Make(new WiiMouseMPPointerController(remote, owner, Image(), new Point(73, 35), 0.5f, 1));
     Environment.SetEnvironmentVariable("WIIMOTE_STANDIN_MOTIONPLUS", null);
     c.SetOverlaySuppressed(true);

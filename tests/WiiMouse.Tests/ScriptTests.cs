@@ -75,8 +75,8 @@ public class ScriptTests
     Environment.SetEnvironmentVariable(StringDecoder.Decode(-1375310191), Path.GetTempPath());
     WiimoteHandle remote = null;
     WiimoteHandle.EnumerateDevices(path => { remote = new WiimoteHandle(path); return false; });
-    remote.beg();
-    while (!remote.bef(100, 100)) { }
+    remote.Open();
+    while (!remote.WaitUntilReady(100, 100)) { }
     remote.SetReportType(WiimoteLib.InputReport.IRExtensionAccel, ReportPriority.Maximum, true);
     var owner = new Form();
     owner.Show();
