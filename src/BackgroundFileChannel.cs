@@ -263,27 +263,27 @@ internal sealed class BackgroundFileChannel : IDisposable
 		protected void Feed(byte[] source, int count)
 		{
 			int i = 0;
-			int num = count;
-			while (num > 0)
+			int left = count;
+			while (left > 0)
 			{
 				if (this.Current == null)
 				{
 					if (this.HeaderFilled < 4)
 					{
-						int num2 = 4 - this.HeaderFilled;
-						if (num < num2)
+						int needed = 4 - this.HeaderFilled;
+						if (left < needed)
 						{
-							Array.Copy(source, i, this.HeaderBytes, this.HeaderFilled, num);
-							this.HeaderFilled += num;
-							i += num;
-							num = 0;
+							Array.Copy(source, i, this.HeaderBytes, this.HeaderFilled, left);
+							this.HeaderFilled += left;
+							i += left;
+							left = 0;
 						}
 						else
 						{
-							Array.Copy(source, i, this.HeaderBytes, this.HeaderFilled, num2);
-							this.HeaderFilled += num2;
-							i += num2;
-							num -= num2;
+							Array.Copy(source, i, this.HeaderBytes, this.HeaderFilled, needed);
+							this.HeaderFilled += needed;
+							i += needed;
+							left -= needed;
 						}
 					}
 					// The frame is created as soon as the fourth header byte lands, even when no
@@ -295,18 +295,18 @@ internal sealed class BackgroundFileChannel : IDisposable
 				}
 				else
 				{
-					int num2 = this.Current.GetRemaining();
-					if (num < num2)
+					int needed = this.Current.GetRemaining();
+					if (left < needed)
 					{
-						this.Current.Append(source, i, num);
-						i += num;
-						num = 0;
+						this.Current.Append(source, i, left);
+						i += left;
+						left = 0;
 					}
 					else
 					{
-						this.Current.Append(source, i, num2);
-						i += num2;
-						num -= num2;
+						this.Current.Append(source, i, needed);
+						i += needed;
+						left -= needed;
 					}
 				}
 				// This check runs in the same iteration the frame was filled or created. As a
@@ -345,12 +345,12 @@ internal sealed class BackgroundFileChannel : IDisposable
 			data = null;
 			while (this.IsEmpty())
 			{
-				int num = stream.Read(this.readBuffer, 0, this.readBuffer.Length);
-				if (num == 0)
+				int read = stream.Read(this.readBuffer, 0, this.readBuffer.Length);
+				if (read == 0)
 				{
 					return false;
 				}
-				this.Feed(this.readBuffer, num);
+				this.Feed(this.readBuffer, read);
 			}
 			data = this.Take().GetData();
 			return true;
@@ -397,11 +397,11 @@ internal sealed class BackgroundFileChannel : IDisposable
 		/// </summary>
 		protected uint Allocate(int length)
 		{
-			uint num;
+			uint id;
 			Monitor.Enter(this);
 			try
 			{
-				num = this.NextId;
+				id = this.NextId;
 				if (this.NextId == uint.MaxValue)
 				{
 					this.NextId = 0U;
@@ -410,13 +410,13 @@ internal sealed class BackgroundFileChannel : IDisposable
 				{
 					this.NextId += 1U;
 				}
-				this.Add(num, new BackgroundFileChannel.MessageFrame(num, length));
+				this.Add(id, new BackgroundFileChannel.MessageFrame(id, length));
 			}
 			finally
 			{
 				Monitor.Exit(this);
 			}
-			return num;
+			return id;
 		}
 
 		protected void Discard(uint id)
@@ -509,12 +509,12 @@ internal sealed class BackgroundFileChannel : IDisposable
 		/// </summary>
 		internal bool SendAll(byte[][] parts)
 		{
-			int num = 0;
+			int length = 0;
 			for (int i = 0; i < parts.Length; i++)
 			{
-				num += parts[i].Length;
+				length += parts[i].Length;
 			}
-			uint id = this.Allocate(num);
+			uint id = this.Allocate(length);
 			try
 			{
 				for (int i = 0; i < parts.Length; i++)

@@ -681,14 +681,14 @@ internal sealed class DeviceManager
 		{
 			return false;
 		}
-		int value;
-		if (!resourceIds.TryGetValue(resourceKey, out value))
+		int resourceId;
+		if (!resourceIds.TryGetValue(resourceKey, out resourceId))
 		{
 			// IDs are handed out starting at 1 and increase with each new key. An existing key
 			// returns false without uploading again.
-			value = nextResourceId;
+			resourceId = nextResourceId;
 			nextResourceId++;
-			resourceIds.Add(resourceKey, value);
+			resourceIds.Add(resourceKey, resourceId);
 			dataStream.Position = 0L;
 			// Shared memory is used when it is forced or when the revision is nonzero. Otherwise
 			// the data is sent in 512-byte chunks.
@@ -696,34 +696,34 @@ internal sealed class DeviceManager
 			{
 				using (NativeMemory2 sharedMemory = new NativeMemory2(protocolRevision))
 				{
-					byte[] array = new byte[dataStream.Length];
-					dataStream.Read(array, 0, (int)dataStream.Length);
+					byte[] data = new byte[dataStream.Length];
+					dataStream.Read(data, 0, (int)dataStream.Length);
 					// A zero pointer means the allocation failed, and the method returns false.
-					IntPtr intPtr = sharedMemory.Allocate((uint)dataStream.Length);
-					if (intPtr == IntPtr.Zero)
+					IntPtr address = sharedMemory.Allocate((uint)dataStream.Length);
+					if (address == IntPtr.Zero)
 					{
 						return false;
 					}
-					sharedMemory.Write(intPtr, array);
-					sharedMemory.Release(intPtr);
-					SendChunkHeader(value, channelType, time, (int)dataStream.Length, intPtr);
+					sharedMemory.Write(address, data);
+					sharedMemory.Release(address);
+					SendChunkHeader(resourceId, channelType, time, (int)dataStream.Length, address);
 					return true;
 				}
 			}
 			dataStream.Position = 0L;
-			byte[] array2 = new byte[512];
-			int num = 0;
-			int num2 = 512;
+			byte[] chunk = new byte[512];
+			int chunkIndex = 0;
+			int read = 512;
 			// The loop stops after the first short read. For example, a 1100-byte stream reads
 			// 512, 512 and 76 bytes and sends 3 writes. A 1024-byte stream reads 512, 512 and 0
 			// and also sends 3 writes, the last one carrying no new bytes.
-			while (num2 == 512)
+			while (read == 512)
 			{
-				num2 = dataStream.Read(array2, 0, 512);
-				// num is the chunk index, not a byte offset. The total stream length is sent with
+				read = dataStream.Read(chunk, 0, 512);
+				// chunkIndex counts chunks, not bytes. The total stream length is sent with
 				// every chunk.
-				SendMemoryWrite(value, channelType, time, num, (int)dataStream.Length, array2);
-				num++;
+				SendMemoryWrite(resourceId, channelType, time, chunkIndex, (int)dataStream.Length, chunk);
+				chunkIndex++;
 			}
 			return true;
 		}
