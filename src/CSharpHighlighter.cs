@@ -240,7 +240,7 @@ sealed class CSharpHighlighter : SyntaxHighlighterBase
     {
         // Only the low byte is kept, so characters above 255 are compared by that byte.
         byte b = (byte)start;
-        HighlightState analysis = (HighlightState)(object)stateBase;
+        HighlightState analysis = (HighlightState)stateBase;
         try
         {
             bool prevComment = analysis.LineCommentFound;

@@ -1036,7 +1036,7 @@ internal sealed class InputSimulator
             InputEvent64[] nudgeArray = new InputEvent64[] { nudgeStruct };
             // cbSize must match the layout exactly, or SendInput fails and returns 0.
             int InputSize64 = Marshal.SizeOf(nudgeStruct);
-            uint ReturnOutcome = SendInput((uint)1, nudgeArray, InputSize64);
+            uint ReturnOutcome = SendInput(1, nudgeArray, InputSize64);
             return ReturnOutcome;
         }
         InputEvent32 nudgeStruct32 = new InputEvent32();
@@ -1048,7 +1048,7 @@ internal sealed class InputSimulator
         nudgeStruct32.Mouse.Time = time;
         InputEvent32[] nudgeArray32 = new InputEvent32[] { nudgeStruct32 };
         int InputSize = Marshal.SizeOf(nudgeStruct32);
-        uint ReturnOutcome32 = SendInput((uint)1, nudgeArray32, InputSize);
+        uint ReturnOutcome32 = SendInput(1, nudgeArray32, InputSize);
         return ReturnOutcome32;
     }
 
@@ -1130,13 +1130,13 @@ internal sealed class InputSimulator
                 {
                     InputEvent64 keyPressStruct = Create64KeyBoardInputStructure(button, press, data);
                     InputEvent64[] keyPressArray = new InputEvent64[] { keyPressStruct };
-                    return SendInput((uint)1, keyPressArray, Marshal.SizeOf(keyPressStruct)) == 1;
+                    return SendInput(1, keyPressArray, Marshal.SizeOf(keyPressStruct)) == 1;
                 }
                 else
                 {
                     InputEvent32 keyPressStruct32 = CreateKeyBoardInputStructure(button, press, data);
                     InputEvent32[] keyPressArray32 = new InputEvent32[] { keyPressStruct32 };
-                    return SendInput((uint)1, keyPressArray32, Marshal.SizeOf(keyPressStruct32)) == 1;
+                    return SendInput(1, keyPressArray32, Marshal.SizeOf(keyPressStruct32)) == 1;
                 }
         }
     }

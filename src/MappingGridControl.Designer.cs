@@ -528,7 +528,7 @@ public sealed class MappingGridControl : UserControl
 
 	protected T GetColumn<T>(MappingGridControl.MappingColumn column) where T : DataGridViewColumn
 	{
-		return (T)((object)this.grid.Columns[(int)column]);
+		return (T)this.grid.Columns[(int)column];
 	}
 
 	protected DataGridViewComboBoxColumn GetJoystickColumn(MappingGridControl.MappingColumn column)
@@ -538,7 +538,7 @@ public sealed class MappingGridControl : UserControl
 
 	protected T GetCell<T>(int rowIndex, MappingGridControl.MappingColumn column) where T : DataGridViewCell
 	{
-		return (T)((object)this.grid.Rows[rowIndex].Cells[(int)column]);
+		return (T)this.grid.Rows[rowIndex].Cells[(int)column];
 	}
 
 	protected DataGridViewCell GetCellAt(int rowIndex, MappingGridControl.MappingColumn column)
@@ -553,7 +553,7 @@ public sealed class MappingGridControl : UserControl
 
 	protected T GetRowCell<T>(DataGridViewRow row, MappingGridControl.MappingColumn column) where T : DataGridViewCell
 	{
-		return (T)((object)row.Cells[(int)column]);
+		return (T)row.Cells[(int)column];
 	}
 
 	protected DataGridViewCell GetRowCellAt(DataGridViewRow row, MappingGridControl.MappingColumn column)

@@ -117,9 +117,9 @@ class SceneControl : UserControl
 			CanvasElement element = scene.FindByKey(InputSimulator.VirtualKey2.BACK);
 			if (element != null && element is KeyButton)
 			{
-				((KeyButton)(object)element).SetActive(true);
+				((KeyButton)element).SetActive(true);
 				this.Refresh();
-				((KeyButton)(object)element).SetActive(false);
+				((KeyButton)element).SetActive(false);
 				this.Invalidate();
 			}
 		}

@@ -6,7 +6,7 @@ static class ScreenExtensions {
     /// </summary>
     public static Size Resolution(this ScreenInfo screens) {
         // The cast goes through object because the two types are not directly convertible.
-        ScreenManager manager = (ScreenManager)(object)screens;
+        ScreenManager manager = (ScreenManager)screens;
         return manager.GetScreenValue((System.Windows.Forms.Screen screen) => ScreenMetrics.Resolution(screen), Size.Empty);
     }
 }

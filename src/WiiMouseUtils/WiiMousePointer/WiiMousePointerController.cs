@@ -29,12 +29,12 @@ namespace WiiMouseUtils.WiiMousePointer
         {
             // The cast throws InvalidCastException if the extension controller is not a
             // PointerTracker.
-            return ((PointerTracker)((object)this.GetExtensionController())).GetScale();
+            return ((PointerTracker)this.GetExtensionController()).GetScale();
         }
 
         internal void SetDeadZone(float value)
         {
-            ((PointerTracker)((object)this.GetExtensionController())).SetScale(value);
+            ((PointerTracker)this.GetExtensionController()).SetScale(value);
         }
 
         internal Boolean IsDoubleButtonDragEnabled()
