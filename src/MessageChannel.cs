@@ -133,12 +133,10 @@
         internal bool SendRaw(uint typeId, byte[] data, int length) {
             if (this.IsConnected()) {
                 byte[] buffer = System.BitConverter.GetBytes(typeId);
-                byte[] payload = data;
                 if (data != null && length < data.Length) {
-                    payload = new byte[length];
-                    System.Array.Copy(data, payload, length);
+                    System.Array.Resize(ref data, length);
                 }
-                return this.pipeReader.TrySend(new byte[][] {buffer, payload});
+                return this.pipeReader.TrySend(new byte[][] {buffer, data});
             }
             return false;
         }

@@ -220,13 +220,11 @@ internal class PipeClient
             {
                 throw new PipeCommFailureException();
             }
-            byte[] message = bytes;
             if (nBytes < bytes.Length)
             {
-                message = new byte[nBytes];
-                Array.Copy(bytes, message, nBytes);
+                Array.Resize(ref bytes, nBytes);
             }
-            return pipeReader.TrySend(new byte[][] { message });
+            return pipeReader.TrySend(new byte[][] { bytes });
         }
         return false;
     }
