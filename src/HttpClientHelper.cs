@@ -236,12 +236,11 @@ internal static class HttpClientHelper {
             System.Net.WebProxy proxy = null;
             // A disabled proxy gives null, even if an address is set.
             if (GetEnabled()) {
+                // Both branches use the address string as given, with any scheme and port it holds.
                 if (GetBypassLocal()) {
-                    // Bypass-local uses the address string as given; the other branch treats it as
-                    // a host name with port 443.
                     proxy = new System.Net.WebProxy(GetProxyAddress(), true);
                 } else {
-                    proxy = new System.Net.WebProxy(GetProxyAddress(), 443);
+                    proxy = new System.Net.WebProxy(GetProxyAddress(), false);
                 }
                 // Credentials are attached whenever the proxy is enabled, even if the user name is
                 // null or empty.

@@ -23,8 +23,8 @@ internal struct QuadrilateralMapper
     /// </summary>
     private bool bValid;
     /// <summary>
-    /// Reused 16-element row-major 4x4 buffers: m1 maps the quad to the unit square, m2 maps the
-    /// unit square to the border rectangle, m3 is their product.
+    /// 16-element row-major 4x4 buffers, new for each rebuild: m1 maps the quad to the unit square,
+    /// m2 maps the unit square to the border rectangle, m3 is their product.
     /// </summary>
     private float[] m1, m2, m3;
 
@@ -69,6 +69,8 @@ internal struct QuadrilateralMapper
     private void Invalidate()
     {
         bValid = false;
+        // A copy of this struct shares the arrays, so the rebuild gets its own.
+        m1 = m2 = m3 = null;
     }
 
     /// <summary>

@@ -550,6 +550,7 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
         // Scale is passed as the raw trackbar value, while its label shows the value divided by
         // 1000.
         wiiMouseSketchPenController.SetLedLostTimeout(scaleTrackBar.Value);
+        wiiMouseSketchPenController.SetKeyboardLedLostTimeout(keyboardTrackBar.Value);
         wiiMouseSketchPenController.SetJitterStop(thresholdTrackBar.Value / 1000f);
         wiiMouseSketchPenController.SetDualLedRightClickMinDistance(dragTrackBar.Value / 1000f);
         wiiMouseSketchPenController.SetDualLedRightClick(pressAndHoldCheckBox.Checked);
@@ -568,6 +569,7 @@ internal sealed class SketchPenSettingsForm : ControllerDialog
         opacityTrackBar.Value = (int)Math.Round(wiiMouseSketchPenController.GetSmoothing() * 100f);
         calibrationOptionCheckBox.Checked = wiiMouseSketchPenController.GetAutoCalibrate();
         scaleTrackBar.Value = wiiMouseSketchPenController.GetLedLostTimeout();
+        keyboardTrackBar.Value = wiiMouseSketchPenController.GetKeyboardLedLostTimeout();
         // Threshold is stored as a fraction times 1000: 0.01 becomes 10, within the 0..100 range.
         // A stored value above 0.1 would exceed Maximum and throw.
         thresholdTrackBar.Value = (int)Math.Round(wiiMouseSketchPenController.GetJitterStop() * 1000.0);

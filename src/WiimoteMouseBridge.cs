@@ -43,10 +43,11 @@ internal sealed partial class WiimoteMouseBridge : IDisposable
     }
 
     /// <summary>
-    /// Detaches the pipe handlers and stops the pipe.
+    /// Stops the poll timer, detaches the pipe handlers and stops the pipe.
     /// </summary>
     public void Dispose()
     {
+        PollTimer.Dispose();
         Connection.RemoveClientConnected(this.OnDeviceAdded);
         Connection.RemoveClientDisconnected(this.OnDeviceRemoved);
         Connection.RemoveObjectReceived(this.DispatchReport);

@@ -307,8 +307,11 @@ public class ControllerTests : StandInRemoteTests
       Play("ir none");
       Assert.Equal(1, Next(window, ButtonRelease));
     }
-    ApplyInDialog<SketchPenSettingsForm>(c, f => Field<TrackBar>(f, "thresholdTrackBar").Value = 30);
+    ApplyInDialog<SketchPenSettingsForm>(c, f => { Field<TrackBar>(f, "thresholdTrackBar").Value = 30; Field<TrackBar>(f, "keyboardTrackBar").Value = 150; });
     Assert.Equal(0.03f, c.GetJitterStop(), 3);
+    Assert.Equal(150, c.GetKeyboardLedLostTimeout());
+    // The dialog opens again on the applied keyboard time.
+    ApplyInDialog<SketchPenSettingsForm>(c, f => Assert.Equal(150, Field<TrackBar>(f, "keyboardTrackBar").Value));
 
     string saved = c.SerializeSettings();
     var again = new WiiMouseSketchPenController(remote, owner, 1);

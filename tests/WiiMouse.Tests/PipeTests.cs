@@ -73,7 +73,10 @@ public class PipeTests : StandInRemoteTests
     Func<string[]> instances = () => Directory.GetDirectories(dir, "winapi-pipe-*").SelectMany(Directory.GetFiles).ToArray();
     Assert.True(Pump(() => instances().Length == 1));
     string first = instances()[0];
+    object hub = typeof(WiiMouseNamedPipeController).GetField("SharedPipeHub", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
     controller.Dispose();
+    // The last controller's release stops the hub's poll timer with it.
+    Assert.False(Field<System.Timers.Timer>(hub, "PollTimer").Enabled);
     controller.SetWiimote(null);
     var again = new WiiMouseNamedPipeController(remote, owner, 1);
     var manager = new DeviceManager(null);

@@ -142,6 +142,18 @@ public class ScriptTests
       File.WriteAllLines(reports, new[] { "accel -1 0 1" });
       Assert.Matches("^axes 16 \\d+ \\d+ 1 ", WaitForState(joystick, " 1 16384 "));
       Assert.Empty(controller.GetScriptErrors());
+
+      // The template a new script opens with compiles, and its hooks run.
+      controller.SetScript(WiiMouseUtils.WiiMousePPJoy.WiimoteScriptPPJoyMapper.GetDefaultCode());
+      Assert.True(InBase<WiiMouseUtils.WiiMousePPJoy.WiimoteScriptPPJoyMapper>(controller, "scriptMapper").IsScriptReady());
+      for (int i = 0; i < 50; i++) { Application.DoEvents(); Thread.Sleep(10); }
+      Assert.Empty(controller.GetScriptErrors());
+
+      // A script turns Motion Plus off.
+      controller.SetMotionPlusEnabled(true);
+      controller.SetScript(script.Replace("Mapper) { }", "Mapper) { Mapper.MotionPlusEnabled = false; }"));
+      for (int i = 0; i < 500 && remote.GetMotionPlusType(); i++) { Application.DoEvents(); Thread.Sleep(10); }
+      Assert.False(remote.GetMotionPlusType());
     }
     finally
     {

@@ -49,6 +49,18 @@ public class TrackerTests
   }
 
   [Fact]
+  public void ACopiedCalibrationGivenANewCornerLeavesTheOriginalsMapping()
+  {
+    var original = new QuadrilateralMapper(new PointF(0.2f, 0.2f), new PointF(0.8f, 0.2f), new PointF(0.8f, 0.8f), new PointF(0.2f, 0.8f), new SizeF(0f, 0f));
+    var unit = new RectangleF(0f, 0f, 1f, 1f);
+    PointF before = original.MapToRectangle(unit, new PointF(0.3f, 0.3f), MappingBehavior.Ignore).Value;
+    var copy = original;
+    copy.TopLeft = new PointF(0f, 0f);
+    copy.MapToRectangle(unit, new PointF(0.3f, 0.3f), MappingBehavior.Ignore);
+    Assert.Equal(before, original.MapToRectangle(unit, new PointF(0.3f, 0.3f), MappingBehavior.Ignore).Value);
+  }
+
+  [Fact]
   public void PipeMessagesFitTheChannelAndDecodeOnTheOtherEnd()
   {
     // Both ends register the message types through RegisterCodec; every message fits the

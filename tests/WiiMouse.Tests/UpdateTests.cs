@@ -60,6 +60,13 @@ public class UpdateTests
   }
 
   [Fact]
+  public void AProxyAddressKeepsItsOwnSchemeAndPort()
+  {
+    var proxy = new HttpClientHelper.ProxySettings(true, "http://127.0.0.1:3128", false, "", "", "");
+    Assert.Equal(new Uri("http://127.0.0.1:3128/"), proxy.CreateProxy().Address);
+  }
+
+  [Fact]
   public void AFailedRequestIsReported()
   {
     // The server does not know the product and answers 404.

@@ -100,7 +100,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
             ClassicZL,
             [ProfileEntry(40, "Classic ZR", "The Classic Controller ZR Button")]
             ClassicZR,
-            [ProfileEntry(36, "Classic L Trigger", "The Classic Controller L Trigger")]
+            [ProfileEntry(37, "Classic L Trigger", "The Classic Controller L Trigger")]
             ClassicLTrigger,
             [ProfileEntry(38, "Classic R Trigger", "The Classic Controller R Trigger")]
             ClassicRTrigger,
@@ -701,7 +701,7 @@ namespace WiiMouseUtils.WiiMousePPJoy
                 mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerY)].SetLevel(pointerVector.GetY());
                 mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPointerZ)].SetLevel(pointerVector.GetZ());
             }
-            else if (!WiimoteHandle.SupportsMotionPlus(extensionType))
+            else if (WiimoteHandle.SupportsMotionPlus(extensionType))
             {
                 mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusRoll)].SetLevel(0F);
                 mappings.GetEncoder()[MappingInputExtensions.GetMappingLabel(MappingInputs.MotionPlusPitch)].SetLevel(0F);

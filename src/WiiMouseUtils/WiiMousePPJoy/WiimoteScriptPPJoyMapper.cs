@@ -192,7 +192,7 @@ namespace WiiMouseUtils.WiiMousePPJoy {
         }
         [MethodTemplate("Mouse Writing", "Sets the Mouse Y Coordinate for a screen", new string[] { "screen", "position" }, new string[] { "The 0 based screen index (-2 = entire desktop, -1 = primary screen)", "The mouse Y position relative to the screen (-1.0 to 1.0)" })]
         public new void SetMouseY(int screen, float position) {
-            base.SetDirectInputMouseY(screen, position);
+            base.SetMouseY(screen, position);
         }
         [MethodTemplate("Mouse Writing", "Sets the Mouse X and Y position for the desktop using DirectInput method", new string[] { "xPosition", "yPosition" }, new string[] { "The mouse X position relative to the desktop", "The mouse Y position relative to the desktop" })]
         public new void SetDirectInputMousePosition(int xPosition, int yPosition) {
@@ -317,7 +317,7 @@ namespace WiiMouseUtils.WiiMousePPJoy {
         [PropertyTemplate("Controller Information", "Gets or sets whether this controller has the Motion Plus enabled (and working)")]
         public bool MotionPlusEnabled {
             get { return WiimoteHandle.IsMotionPlus(ppJoyController.GetExtensionType()); }
-            set { ppJoyController.SetMotionPlusEnabled(true); }
+            set { ppJoyController.SetMotionPlusEnabled(value); }
         }
 
         [PropertyTemplate("WiiMote Read/Write", "Gets or sets the status of the Rumble on the WiiMote")]
@@ -516,8 +516,8 @@ namespace WiiMouseUtils.WiiMousePPJoy {
         }
 
         /// <summary>
-        /// The returned text is also used as the prefix of the default code and as the template
-        /// path stem, so changing it affects both.
+        /// The returned text is also used as the template path stem, so changing it changes the
+        /// class name that the hooks are looked up in.
         /// </summary>
         internal static string GetBaseDirectory() { return @"WiimoteScript"; }
         /// <summary>
@@ -528,18 +528,19 @@ namespace WiiMouseUtils.WiiMousePPJoy {
         internal static string GetHostAssemblyName() { return @"WiimoteScript"; }
         internal static string GetDefaultCode() {
             // The template's method names match the "BeforeMapping" and "AfterMapping" names that
-            // RunScriptHook invokes.
-            return GetBaseDirectory() + @"
+            // RunScriptHook invokes. It invokes them as static methods, and the script has no
+            // using line, so the mapper's type is named in full.
+            return @"
 	public class WiimoteScriptClass
 	{
 		// Params contains:
 		// Params[0] = The WiimotePPJoyController or WiiMousePPJoyController that calls this script
-		public void BeforeMapping(WiimoteScriptPPJoyMapper Mapper)
+		public static void BeforeMapping(WiiMouseUtils.WiiMousePPJoy.WiimoteScriptPPJoyMapper Mapper)
 		{
 			// ENTER INITIALIZATION CODE HERE
 		}
 
-		public void AfterMapping(WiimoteScriptPPJoyMapper Mapper)
+		public static void AfterMapping(WiiMouseUtils.WiiMousePPJoy.WiimoteScriptPPJoyMapper Mapper)
 		{
 			// ENTER MAPPING CODE HERE
 		}
