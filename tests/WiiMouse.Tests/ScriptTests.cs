@@ -146,14 +146,13 @@ public class ScriptTests
       // The template a new script opens with compiles, and its hooks run.
       controller.SetScript(WiiMouseUtils.WiiMousePPJoy.WiimoteScriptPPJoyMapper.GetDefaultCode());
       Assert.True(InBase<WiiMouseUtils.WiiMousePPJoy.WiimoteScriptPPJoyMapper>(controller, "scriptMapper").IsScriptReady());
-      for (int i = 0; i < 50; i++) { Application.DoEvents(); Thread.Sleep(10); }
+      StandInRemoteTests.Pump(() => controller.GetScriptErrors().Count > 0, 500);
       Assert.Empty(controller.GetScriptErrors());
 
       // A script turns Motion Plus off.
       controller.SetMotionPlusEnabled(true);
       controller.SetScript(script.Replace("Mapper) { }", "Mapper) { Mapper.MotionPlusEnabled = false; }"));
-      for (int i = 0; i < 500 && remote.GetMotionPlusType(); i++) { Application.DoEvents(); Thread.Sleep(10); }
-      Assert.False(remote.GetMotionPlusType());
+      Assert.True(StandInRemoteTests.Pump(() => !remote.GetMotionPlusType()));
     }
     finally
     {
